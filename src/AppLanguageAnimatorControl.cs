@@ -1,0 +1,55 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class AppLanguageAnimatorControl : MonoBehaviour 
+{
+	
+	public Animator _animator;
+	public string animatorFileName;
+	
+	public AppLanguageAnimatorControl() : base()
+	{
+		
+	}
+	
+	private void Start() 
+	{
+		// Unlike the image and text controls, this assumes a selected profile exists.
+		UpdateLang(Profile.selectedProfile.profileConfig.textLang);
+		AppLanguageManager.addAnimatorControl(this);
+	}
+	
+	private void OnDestroy()
+	{
+		AppLanguageManager.removeAnimatorControl(this);
+	}
+	
+	/// <summary>
+	/// Taiwan tries the "_tw" asset and falls back to the base name if it is missing; China loads
+	/// "_cn" with no fallback; Hong Kong and others use the base name.
+	/// </summary>
+	public void UpdateLang( int lang )
+	{
+		string poseString = "";
+		if( lang == ProfileConfig.TextLanguage_China )
+		{
+			poseString = "_cn";
+		}
+		else if( lang == ProfileConfig.TextLanguage_HongKong )
+		{
+		}
+		else if( lang == ProfileConfig.TextLanguage_Taiwan )
+		{
+			poseString = "_tw";
+			
+			_animator.runtimeAnimatorController = Resources.Load<RuntimeAnimatorController>(animatorFileName + poseString);
+			Debug.Log("_image.sprite:" + (_animator.runtimeAnimatorController == null));
+			if( _animator.runtimeAnimatorController != null )
+				return;
+			poseString = "";
+		}
+		
+		_animator.runtimeAnimatorController = Resources.Load<RuntimeAnimatorController>(animatorFileName + poseString);
+	}
+    
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Reports the newly selected index in a button group.
+/// </summary>
+public interface ETButtonSelectionGroupDelegate {
+	void didButtonSelectionGroupChange(int index);
+}
