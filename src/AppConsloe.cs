@@ -216,7 +216,7 @@ public class AppConsloe : MonoBehaviour,DragDropObjectDelegate {
 	void printData()
 	{
 		string data = string.Empty;
-		string[] filepaths = FileManager.listDirectory (Application.persistentDataPath, false, false, false);
+		string[] filepaths = FileManager.listDirectory (Application.persistentDataPath, false, false, false).ToArray();
 		foreach (string path in filepaths){
 			data += path + System.Environment.NewLine;
 		}

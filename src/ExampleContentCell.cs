@@ -67,8 +67,8 @@ public class ExampleContentCell : MonoBehaviour, AudioManagerDelegate, FileManag
         // Created here, so Update and resetGameClicked must not run before Start.
         completeAnimationHelper = new List<StringDragDropHelper>();
 
-        _btnSpeakCantonese.setButtonText(TextLocalized.getText("STRING_GamePlay_Draw_Choose_HK"));
-        _btnSpeakPutonghua.setButtonText(TextLocalized.getText("STRING_GamePlay_Draw_Choose_CN"));
+        ETMethod.setButtonText(_btnSpeakCantonese, TextLocalized.getText("STRING_GamePlay_Draw_Choose_HK"));
+        ETMethod.setButtonText(_btnSpeakPutonghua, TextLocalized.getText("STRING_GamePlay_Draw_Choose_CN"));
 
         // setup ticked/unticked button
         if(Profile.selectedProfile.profileConfig.dualLang == ProfileConfig.DaulLanguage_Close) {

@@ -4,10 +4,8 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Security.Cryptography;
 using ICSharpCode.SharpZipLib.Zip;
-using ICSharpCode.SharpZipLib.Checksums;
 using ICSharpCode.SharpZipLib.GZip;
 using ICSharpCode.SharpZipLib.Tar;
-using BrilanixPoint;
 using UnityEngine;
 using UnityEngine.UI;
 

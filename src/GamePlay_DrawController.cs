@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using System.Collections;
 using System.Collections.Generic;
-using FileManager;
+using SceneLoaderDelegate = FileManager.SceneLoaderDelegate;
 
 public class GamePlay_DrawController : MonoBehaviour, SceneLoaderDelegate, NavigationBarDelegate, DrawPanel.DrawPanelDelegate, DrawContentCellDelegate, ExampleContentCellDelegate
 {

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using System.Collections.Generic;
-using FileManager;
 /// <summary>
 /// Quiz screen: each page asks the child to pick the missing word of a shuffled example, and each
 /// miss costs one of five hearts.

@@ -192,7 +192,7 @@ public class MissionMap : MonoBehaviour, AppFileDownloaderDelegate, LoadingManag
 
         this._scrollRect.GetComponent<CanvasGroup>().blocksRaycasts = false;
 
-        AudioManager.BackgroundMusic.PlayDefaultBackgroundMusic();
+        AudioManager.BackgroundMusic.PlayDefaultBackgroundMusic(0);
         this._navigationBar._delegate = this;
         List<string> indexArray = new List<string>();
         indexArray.Add(TextLocalized.getText("STRING_GamePlay_Mission"));

@@ -1,5 +1,4 @@
 using System;
-using BrilanixPoint;
 using UnityEngine ;
 
 public class ProductInformation

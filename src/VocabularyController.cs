@@ -52,7 +52,7 @@ public class VocabularyCell : MonoBehaviour
 
     void Start()
     {
-        AudioManager.BackgroundMusic.PlayDefaultBackgroundMusic();
+        AudioManager.BackgroundMusic.PlayDefaultBackgroundMusic(0);
         
         _btnFreeTrialLock.onClick.AddListener(() =>
         {
@@ -80,8 +80,8 @@ public class VocabularyCell : MonoBehaviour
             this.didStoryBookClicked();
         });
 
-        _btnPurchaseLock.setButtonText(TextLocalized.getText("STRING_Vocabulary_Purchase"));
-        _btnFreeTrialLock.setButtonText(TextLocalized.getText("STRING_Vocabulary_Purchase"));
+        ETMethod.setButtonText(_btnPurchaseLock, TextLocalized.getText("STRING_Vocabulary_Purchase"));
+        ETMethod.setButtonText(_btnFreeTrialLock, TextLocalized.getText("STRING_Vocabulary_Purchase"));
     }
 
     void didButtonClicked()
@@ -376,7 +376,7 @@ public class VocabularyCell : MonoBehaviour
         if (completedCount < _mission.basicInfo.text.Count - 2)
         {
             Sprite sprite = Resources.Load<Sprite>("Data/Vocabulary/VocabularyDiamond_slot");
-            this._btnDiamond.setButtonImage(sprite);
+            ETMethod.setButtonImage(this._btnDiamond, sprite);
             _btnDiamond.interactable = false;
         }
 
