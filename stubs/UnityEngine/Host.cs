@@ -66,6 +66,9 @@ namespace UnityEngine
 
 		public static void Step ()
 		{
+			Action[] loads = pendingLoads.ToArray ();
+			pendingLoads.Clear ();
+			foreach (Action load in loads) load ();
 			frameCount++;
 			Time.deltaTime = FrameTime;
 			Time.time += FrameTime;
@@ -82,9 +85,6 @@ namespace UnityEngine
 			Each ("LateUpdate");
 			foreach (Object o in destroyQueue.ToArray ()) DestroyNow (o);
 			destroyQueue.Clear ();
-			Action[] loads = pendingLoads.ToArray ();
-			pendingLoads.Clear ();
-			foreach (Action load in loads) load ();
 		}
 
 		/// <summary>Steps frames until the condition holds or the game time limit passes; tells whether it held.</summary>
@@ -355,6 +355,10 @@ namespace UnityEngine
 				go.transform.SetParent (parent, false);
 				if (type == typeof (GameObject)) return go;
 				Component comp = go.AddComponent (type);
+				if (comp is UI.Button button) {
+					button.targetGraphic = go.AddComponent<UI.Image> ();
+					new GameObject ("Text", true).AddComponent<UI.Text> ().transform.SetParent (go.transform, false);
+				}
 				if (depth > 0 && comp is MonoBehaviour && type.Assembly != typeof (Object).Assembly) Wire (comp, depth - 1);
 				return comp;
 			}

@@ -40,6 +40,13 @@ namespace UnityEngine
 		public static Object Instantiate (Object original) { return Host.Clone (original); }
 		public static T Instantiate<T> (T original) where T : Object { return (T)Host.Clone (original); }
 
+		public static T FindObjectOfType<T> () where T : Object
+		{
+			foreach (GameObject go in Host.objects.ToArray ())
+				if (go.activeInHierarchy) foreach (Component c in go.components) if (c is T t && c) return t;
+			return null;
+		}
+
 		internal Object ShallowCopy () { return (Object)MemberwiseClone (); }
 	}
 

@@ -1,0 +1,68 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using Server;
+using Xunit;
+
+[assembly: CollectionBehavior (DisableTestParallelization = true)]
+
+/// <summary>
+/// Starts the app as the example does, on a fresh data folder and a fresh server stand-in, with the app's static state
+/// as a new process has it.
+/// </summary>
+public sealed class App : IDisposable
+{
+	static Dictionary<FieldInfo, object> initial;
+	public readonly string Data;
+	public readonly ServerStandIn Server;
+
+	public App (bool launch = true)
+	{
+		RestoreStatics ();
+		Data = Path.Combine (Path.GetTempPath (), "app-tests", Guid.NewGuid ().ToString ("N"));
+		Directory.CreateDirectory (Data);
+		Server = Scenes.StartServer (Path.Combine (Data, "server"));
+		if (launch) Launch ();
+	}
+
+	/// <summary>Runs the launch to Home, as the example does.</summary>
+	public void Launch ()
+	{
+		Scenes.Launch (Path.Combine (Data, "data"));
+		Assert.True (Until (() => Host.ActiveScene == "Home" && AppManager.sharedManager._canvasSplash == null, 60), "Home not reached");
+	}
+
+	public static bool Until (Func<bool> condition, float seconds = 30) { return Host.RunUntil (condition, seconds); }
+
+	public static T Find<T> () where T : UnityEngine.Object { return UnityEngine.Object.FindObjectOfType<T> (); }
+
+	/// <summary>Static fields of the app's scripts back to what they were before the first launch.</summary>
+	static void RestoreStatics ()
+	{
+		Assembly scripts = typeof (AppManager).Assembly;
+		var fields = scripts.GetTypes ().Where (t => !t.IsGenericTypeDefinition)
+			.SelectMany (t => t.GetFields (BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+			.Where (f => !f.IsLiteral && !f.IsInitOnly);
+		if (initial == null) {
+			initial = new Dictionary<FieldInfo, object> ();
+			foreach (FieldInfo f in fields) initial [f] = Copy (f.GetValue (null));
+		}
+		foreach (var pair in initial) pair.Key.SetValue (null, Copy (pair.Value));
+	}
+	static object Copy (object value)
+	{
+		if (value is IList list && value.GetType ().IsGenericType) return Activator.CreateInstance (value.GetType (), list);
+		if (value is IDictionary dict && value.GetType ().IsGenericType) return Activator.CreateInstance (value.GetType (), dict);
+		return value;
+	}
+
+	public void Dispose ()
+	{
+		Server.Dispose ();
+		try { Directory.Delete (Data, true); } catch (IOException) { }
+	}
+}
