@@ -11,7 +11,7 @@ using Server;
 /// The builders of every scene the code loads, standing in for the engine's scene files: each makes the scene's named
 /// objects and components and sets the fields that the editor would set; the rest is wired with blank objects.
 /// </summary>
-public static class Scenes
+public static partial class Scenes
 {
 	public static string Root { get { return AppContext.BaseDirectory; } }
 
@@ -42,6 +42,14 @@ public static class Scenes
 		Host.RegisterScene ("Home", BuildHome);
 		Host.RegisterScene ("PersonalControl", BuildPersonalControl);
 		Host.RegisterScene ("AlertControl", BuildAlertControl);
+		RegisterProfiles ();
+		RegisterRegister ();
+		RegisterMissions ();
+		RegisterDraw ();
+		RegisterTest ();
+		RegisterBooks ();
+		RegisterPurchase ();
+		RegisterComponents ();
 	}
 
 	// ---- helpers
@@ -135,13 +143,14 @@ public static class Scenes
 		Host.Wire (home);
 		Make<Image> ("Finger", home._gmFingerAnimation.transform);
 		root_banner_info_controller about = home._gmCompleteBlock_About;
+		about._animator.gameObject.AddComponent<CanvasGroup> ();
 		about.gameObject.SetActive (false);
 		home._gameObjectCSPage.SetActive (false);
-		Button register = Button ("BtnRegister", home._btnRegister.transform, home.showRegister);
-		Button web = Button ("BtnWebsite", home._gameObjectCSPage.transform, home.visitWebSite);
-		Button privacy = Button ("BtnPrivacy", home._gameObjectCSPage.transform, home.visitWebSite_Privacy);
-		Button mail = Button ("BtnSupport", home._gameObjectCSPage.transform, home.sendSupportEmail);
-		Button close = Button ("BtnClose", home._gameObjectCSPage.transform, () => home.showCSPage (false));
+		Button ("BtnRegister", home._btnRegister.transform, home.showRegister);
+		Button ("BtnWebsite", home._gameObjectCSPage.transform, home.visitWebSite);
+		Button ("BtnPrivacy", home._gameObjectCSPage.transform, home.visitWebSite_Privacy);
+		Button ("BtnSupport", home._gameObjectCSPage.transform, home.sendSupportEmail);
+		Button ("BtnClose", home._gameObjectCSPage.transform, () => home.showCSPage (false));
 	}
 
 	// ---- the parental gate (additive)
@@ -156,7 +165,7 @@ public static class Scenes
 		Host.Wire (gate);
 		Button[] pads = { gate.btnPad0, gate.btnPad1, gate.btnPad2, gate.btnPad3, gate.btnPad4, gate.btnPad5, gate.btnPad6, gate.btnPad7, gate.btnPad8, gate.btnPad9 };
 		for (int i = 0; i < pads.Length; i++) {
-			int n = i;
+			int n = i == 0 ? 10 : i;
 			pads [i].onClick.AddListener (() => gate.onButtonPadClicked (n));
 		}
 	}

@@ -7,7 +7,7 @@ using UnityEngine.UI;
 /// Home screen: sets up the buttons, background music, old-purchase prompt, profile selection and
 /// the way into the game menu.
 /// </summary>
-public class HomeControl : CheckUpdateMonoBehaviour, PersonalControllerDelegate, MemberRegisterDelegate, ProfileControlDelegate
+public class HomeControl : CheckUpdateMonoBehaviour, PersonalControllerDelegate, MemberRegisterDelegate, ProfileControlDelegate, AlertControllerDelegate
 {
 
     public static readonly string ALERT_NEED_PROFILE = "AlertNeedSelectProfile";
@@ -394,8 +394,8 @@ public class HomeControl : CheckUpdateMonoBehaviour, PersonalControllerDelegate,
 
 
     /// <summary>
-    /// Hides the base method rather than overriding it, so it runs only when called through a
-    /// HomeControl reference. The base handling runs first.
+    /// Hides the base method; HomeControl lists AlertControllerDelegate again so that alerts reach
+    /// it. The base handling runs first.
     /// </summary>
     public new void didSelectButton(AlertController alert, int index)
     {

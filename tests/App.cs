@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
+using UnityEngine.UI;
 using Server;
 using Xunit;
 
@@ -23,6 +24,7 @@ public sealed class App : IDisposable
 	public App (bool launch = true)
 	{
 		RestoreStatics ();
+		UnityEngine.Android.IABManager.Reset ();
 		Data = Path.Combine (Path.GetTempPath (), "app-tests", Guid.NewGuid ().ToString ("N"));
 		Directory.CreateDirectory (Data);
 		Server = Scenes.StartServer (Path.Combine (Data, "server"));
@@ -34,6 +36,25 @@ public sealed class App : IDisposable
 	{
 		Scenes.Launch (Path.Combine (Data, "data"));
 		Assert.True (Until (() => Host.ActiveScene == "Home" && AppManager.sharedManager._canvasSplash == null, 60), "Home not reached");
+	}
+
+	/// <summary>Runs the launch again on the same data folder, as a second start of the app.</summary>
+	public void Relaunch ()
+	{
+		RestoreStatics ();
+		AppConfig.App_ServerIP = Server.Address;
+		Launch ();
+	}
+
+	/// <summary>Answers the open parental gate with the three numbers it asks for, or a wrong first one.</summary>
+	public static void AnswerGate (bool right)
+	{
+		Assert.True (Until (() => Find<PersonalController> () != null, 5), "gate not opened");
+		PersonalController gate = Find<PersonalController> ();
+		var numbers = (List<int>)typeof (PersonalController).GetField ("_randomTargetNumber", BindingFlags.Instance | BindingFlags.NonPublic).GetValue (gate);
+		Button[] pads = { gate.btnPad0, gate.btnPad1, gate.btnPad2, gate.btnPad3, gate.btnPad4, gate.btnPad5, gate.btnPad6, gate.btnPad7, gate.btnPad8, gate.btnPad9 };
+		foreach (int n in right ? numbers : new List<int> { numbers [0] == 2 ? 3 : 2, 1, 1 }) Scenes.Click (pads [n % 10]);
+		Assert.True (Until (() => Find<PersonalController> () == null, 5), "gate not closed");
 	}
 
 	public static bool Until (Func<bool> condition, float seconds = 30) { return Host.RunUntil (condition, seconds); }
