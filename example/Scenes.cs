@@ -176,8 +176,8 @@ public static partial class Scenes
 		Canvas canvas = Canvas ("AlertControl");
 		AlertController alert = canvas.gameObject.AddComponent<AlertController> ();
 		alert._myCanvas = canvas;
-		alert._myUI = UI ("UI", canvas.transform);
-		alert._mainPanel = UI ("MainPanel", alert._myUI.transform);
+		alert._myUI = canvas.gameObject;
+		alert._mainPanel = UI ("MainPanel", canvas.transform);
 		alert._panOneButton = UI ("PanOneButton", alert._mainPanel.transform);
 		alert._panTwoButton = UI ("PanTwoButton", alert._mainPanel.transform);
 		alert._txtTitle = Make<Text> ("TxtTitle", alert._mainPanel.transform);
