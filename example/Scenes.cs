@@ -107,6 +107,7 @@ public static partial class Scenes
 
 		var app = new GameObject ("AppManager");
 		AppManager manager = app.AddComponent<AppManager> ();
+		app.AddComponent<AppConsloe> ();
 		GameObject others = UI ("OtherComponents", app.transform);
 		others.SetActive (false);
 		Make<FileManager> ("FileManager", others.transform);

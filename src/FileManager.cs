@@ -193,8 +193,8 @@ public class FileManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Only folders are gathered (noFiles is never read); with noSubDirectory false it recurses
-    /// depth-first, so each parent comes before its children.
+    /// Folders are gathered, then the folder's files unless noFiles; with noSubDirectory false it
+    /// recurses depth-first, so each parent comes before its children.
     /// </summary>
     public static List<string> listDirectory(string path, bool noDirectory, bool noFiles, bool noSubDirectory)
     {
@@ -211,6 +211,8 @@ public class FileManager : MonoBehaviour
                 result.AddRange(listDirectory(subDic.FullName, noDirectory, noFiles, noSubDirectory).ToArray());
             }
         }
+
+        if (!noFiles) { foreach (FileInfo file in dicInfo.GetFiles()) { result.Add(file.FullName); } }
 
         return result;
     }

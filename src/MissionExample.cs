@@ -63,6 +63,7 @@ public class MissionExample : MonoBehaviour
 
     public void setMissionIsPurchaseLocked(bool isLocked)
     {
+        _imgLockImage.gameObject.SetActive(isLocked);
     }
 
     public void setMissionIsLevelLocked(bool isLocked)

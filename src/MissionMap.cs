@@ -1233,5 +1233,12 @@ public class MissionMap : MonoBehaviour, AppFileDownloaderDelegate, LoadingManag
     }
     public void didAppFileDownloaderEnd(AppFileDownloader downloader)
     {
+        if (downloader != null)
+        {
+            downloader.gameObject.SetActive(false);
+        }
+        GameManager.currentManager.reloadWords();
+        MissionMap.finishedLevel = -1;
+        SceneManager.LoadScene("MissionMap");
     }
 }

@@ -174,7 +174,7 @@ public class ProfileConfig : StorageData
 			if(i<configArray.Length) {
 				 bool result =  int.TryParse(configArray[i],out value);
 				if(result == false) {
-					value = 0;
+					value = configArray[i] == bool.TrueString ? StoryBookDemo_True : 0;
 				}
 			}
 			ProfileConfig.setValue(profileConfig,i,value);

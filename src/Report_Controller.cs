@@ -135,16 +135,15 @@ public class Report_Controller : MonoBehaviour, NavigationBarDelegate {
                     }
 
 
-                    // The character is coloured in the row of the history's missionID for every
-                    // book that contains it. It can be added to _LearnedUniqueWord more than once,
-                    // which raises the count.
+                    // The character is coloured in the row of every book shown that contains it,
+                    // and counted once.
                     foreach (BookInfo bookInfo in GameManager.currentManager.getBookList()) {
-                        if (bookInfo.basicInfo.text.Contains(profileHistory.missionText)) {
+                        if (bookInfo.basicInfo.text.Contains(profileHistory.missionText) && _subContents.ContainsKey(bookInfo.bookID)) {
 
-                            _subContents[profileHistory.missionID].addColor(profileHistory.missionText);
-                            _LearnedUniqueWord.Add(profileHistory.missionText);
+                            _subContents[bookInfo.bookID].addColor(profileHistory.missionText);
                         }
                     }
+                    _LearnedUniqueWord.Add(profileHistory.missionText);
 
                     _LearnedUniqueOtherWord.Add(profileHistory.missionText);
                 }

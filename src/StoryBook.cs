@@ -126,8 +126,8 @@ public class StoryBook : MonoBehaviour, LoadingManagerDelegate,NavigationBarDele
 		//Update Pagging
 		updatePagging(true);
 
-		// Buttons stay hidden while paging; the next branch shows them again once only, on the
-		// first frame the scroll has settled.
+		// Buttons stay hidden while paging; the next branch reads the settled page aloud once, and
+		// the buttons show again when that reading ends.
 		if (this._isMoving) {
 			updateButtonActive (false);
 		}
@@ -135,7 +135,7 @@ public class StoryBook : MonoBehaviour, LoadingManagerDelegate,NavigationBarDele
 		if (!this._isMoving && this.isWaittingForRead)
         {
             this.isWaittingForRead = false;
-			updateButtonActive (true);
+			this._cellContentList [(int)_page.x].GetComponent<StoryBookCell> ().didButtonSpeakInDefaultLanguage ("StoryBookCall");
 		}
     }
 

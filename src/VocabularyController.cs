@@ -262,8 +262,8 @@ public class VocabularyCell : MonoBehaviour
                     int finishedID = Profile.selectedProfile.missionRecordInfo.getQuizFinisedID(_mission.bookID, quizName);
                     if (finishedID > 0)
                     {
-                        _imgQuizLockList[cellIndex].sprite = ETMethod.loadImageFromResource("Data/DragBall/starBall_played_" + finishedID);
-                        item.onClick.AddListener(() =>
+                        _imgQuizLockList[i].sprite = ETMethod.loadImageFromResource("Data/DragBall/starBall_played_" + finishedID);
+                        _btnQuizList[i].onClick.AddListener(() =>
                         {
                             this.didButtonLevelClicked(quizName, true);
                         });
@@ -272,14 +272,14 @@ public class VocabularyCell : MonoBehaviour
                     {  
                         if (maxIndex > completedCount)
                         {
-                            item.onClick.AddListener(() =>
+                            _btnQuizList[i].onClick.AddListener(() =>
                             {
                                 this.didButtonLevelClicked(quizName, false);
                             });
                         }
                         else
                         {
-                            item.onClick.AddListener(() =>
+                            _btnQuizList[i].onClick.AddListener(() =>
                             {
                                 this.didButtonLevelClicked(quizName, true);
                             });

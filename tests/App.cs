@@ -57,6 +57,19 @@ public sealed class App : IDisposable
 		Assert.True (Until (() => Find<PersonalController> () == null, 5), "gate not closed");
 	}
 
+	/// <summary>Start game from Home; on a first run the temporary profile is named on the profile form first.</summary>
+	public static void ToGameMenu (string name = "Amy")
+	{
+		Scenes.Click (Find<HomeControl> ()._btnStartGame);
+		Assert.True (Until (() => Host.ActiveScene == "GameMenu" || Find<ProfileController> () != null, 5));
+		if (Host.ActiveScene != "GameMenu") {
+			ProfileSettings form = Find<ProfileController> ()._profileSettingControl;
+			form._tfName.text = name;
+			Scenes.Click (form._btnConfirm);
+		}
+		Assert.True (Until (() => Host.ActiveScene == "GameMenu", 5), "GameMenu not reached");
+	}
+
 	public static bool Until (Func<bool> condition, float seconds = 30) { return Host.RunUntil (condition, seconds); }
 
 	public static T Find<T> () where T : UnityEngine.Object { return UnityEngine.Object.FindObjectOfType<T> (); }

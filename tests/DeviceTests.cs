@@ -31,17 +31,15 @@ public class DeviceTests
 	public void PageHistoriesAreUploadedWithTheirSpansAndLeaveTheQueue ()
 	{
 		using (var app = new App ()) {
-			Scenes.Click (App.Find<HomeControl> ()._btnStartGame);
-			Assert.True (App.Until (() => Host.ActiveScene == "GameMenu"));
+			App.ToGameMenu ();
 			Device.logHistory ("CloseApp");
-			Assert.True (App.Until (() => app.Server.DeviceHistories.Count >= 2));
-			var pages = app.Server.DeviceHistories.Select (h => h ["PageStart"] + ">" + h ["PageNext"]).ToList ();
-			Assert.Contains ("Home>Menu", pages);
-			Assert.Contains ("Menu>CloseApp", pages);
+			Assert.True (App.Until (() => app.Server.DeviceHistories.Any (h => h ["PageNext"] == "CloseApp")));
+			var pages = app.Server.DeviceHistories.Select (h => h ["PageStart"] + ">" + h ["PageNext"]);
+			Assert.Equal (new[] { "Home>Profile_Editing", "Profile_Editing>Profile_Setting", "Profile_Setting>Menu", "Menu>CloseApp" }, pages);
 			Assert.All (app.Server.DeviceHistories, h => Assert.Equal (AppConfig.device.GUID, h ["GUID"]));
 			App.Until (() => Queue ("historyArray").Count == 0, 2);
 			app.Relaunch ();
-			Assert.Single (Queue ("historyArray"));
+			Assert.Empty (Queue ("historyArray"));
 		}
 	}
 

@@ -49,8 +49,12 @@ public class HomeTests
 	public void StartGameOpensTheGameMenu ()
 	{
 		using (var app = new App ()) {
+			App.ToGameMenu ();
+			SceneManager.LoadScene ("Home");
+			Assert.True (App.Until (() => Home != null));
 			Scenes.Click (Home._btnStartGame);
 			Assert.True (App.Until (() => Host.ActiveScene == "GameMenu"));
+			Assert.Empty (Host.Errors);
 		}
 	}
 

@@ -81,7 +81,12 @@ namespace UnityEngine
 			return new Color (x.r + (y.r - x.r) * t, x.g + (y.g - x.g) * t, x.b + (y.b - x.b) * t, x.a + (y.a - x.a) * t);
 		}
 		public static Color operator * (Color x, Color y) { return new Color (x.r * y.r, x.g * y.g, x.b * y.b, x.a * y.a); }
-		public static bool operator == (Color x, Color y) { return x.r == y.r && x.g == y.g && x.b == y.b && x.a == y.a; }
+		/// <summary>Approximate, as Unity compares colours: the squared distance under 1e-10.</summary>
+		public static bool operator == (Color x, Color y)
+		{
+			float r = x.r - y.r, g = x.g - y.g, b = x.b - y.b, a = x.a - y.a;
+			return r * r + g * g + b * b + a * a < 9.99999944E-11f;
+		}
 		public static bool operator != (Color x, Color y) { return !(x == y); }
 		public override bool Equals (object o) { return o is Color c && this == c; }
 		public override int GetHashCode () { return r.GetHashCode () ^ g.GetHashCode () ^ b.GetHashCode () ^ a.GetHashCode (); }

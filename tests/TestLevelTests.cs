@@ -1,0 +1,269 @@
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using Xunit;
+
+public class TestLevelTests
+{
+	static readonly string[] QuizWords = { "一", "二", "三", "人" };
+
+	/// <summary>Opens a level of a book as the map does: the book and level selected, then MissionMap.loadGame.</summary>
+	static GamePlay_TestController Open (string bookID, string levelText, GamePlay_TestController previous = null)
+	{
+		BookInfo book = GameManager.currentManager.getBook (bookID);
+		GameManager.currentManager.selectedBook = book;
+		book.loadAdvancedInfo ();
+		GameManager.currentManager.selectedBookLevel = book.advancedInfo.levels.Single (l => l.text == levelText);
+		var map = new GameObject ("MissionMap");
+		map.SetActive (false);
+		map.AddComponent<MissionMap> ().loadGame ();
+		Object.Destroy (map);
+		return Opened (previous);
+	}
+	static GamePlay_TestController Opened (GamePlay_TestController previous = null)
+	{
+		GamePlay_TestController test = null;
+		Assert.True (App.Until (() => (test = App.Find<GamePlay_TestController> ()) != null && test != previous && test.LevelManagerLoadFlag), "test not opened");
+		return test;
+	}
+
+	/// <summary>Page n once its first reading has ended and it takes touches.</summary>
+	static TestContentCell Page (int n)
+	{
+		TestContentCell cell = GameObject.Find (n + "_ExampleContent").GetComponent<TestContentCell> ();
+		Assert.True (App.Until (() => cell.GetComponent<CanvasGroup> () != null && cell.GetComponent<CanvasGroup> ().blocksRaycasts), "page " + n + " not ready");
+		return cell;
+	}
+	static StringDragDropTarget Gap (TestContentCell cell) { return cell._targetPanel.GetComponentsInChildren<StringDragDropTarget> ().Single (t => t._helper == null); }
+	static StringDragDropHelper[] Tiles (TestContentCell cell) { return cell._choosePanel.GetComponentsInChildren<StringDragDropHelper> (); }
+	static StringDragDropHelper Tile (TestContentCell cell, bool right)
+	{
+		string answer = Gap (cell).text;
+		return Tiles (cell).First (t => (t.text == answer) == right && t.enableDrag);
+	}
+
+	static PointerEventData Pointer (Vector3 at) { return new PointerEventData (EventSystem.current) { position = at }; }
+	/// <summary>A finger drags the tile onto the point and lets go, through the handlers the engine calls.</summary>
+	static void Drag (StringDragDropHelper tile, Vector3 to)
+	{
+		Vector3 from = tile.transform.position;
+		tile.OnPointerDown (Pointer (from));
+		Host.Step ();
+		tile.OnDrag (Pointer ((from + to) / 2));
+		Host.Step ();
+		tile.OnDrag (Pointer (to));
+		Host.Step ();
+		tile.OnPointerUp (Pointer (to));
+		tile.OnEndDrag (Pointer (to));
+		Host.Step ();
+	}
+	/// <summary>Drops a wrong tile on the gap and waits until it has slid back.</summary>
+	static void Miss (TestContentCell cell)
+	{
+		StringDragDropHelper wrong = Tile (cell, false);
+		Drag (wrong, Gap (cell).transform.position);
+		Assert.True (App.Until (() => !wrong.isEnableAutoMove, 5), "wrong tile not back");
+	}
+	/// <summary>Drops the right tile on the gap of page n and waits for the alert.</summary>
+	static void Answer (GamePlay_TestController test, int n)
+	{
+		TestContentCell cell = Page (n);
+		Drag (Tile (cell, true), Gap (cell).transform.position);
+		Assert.True (App.Until (() => test._gm_Alert.activeInHierarchy, 5), "page " + n + " not completed");
+	}
+	/// <summary>Answers every page, missing first on page 0 as often as told.</summary>
+	static void PlayToEnd (GamePlay_TestController test, int pages, int misses)
+	{
+		for (int n = 0; n < pages; n++) {
+			for (int m = 0; n == 0 && m < misses; m++) Miss (Page (n));
+			Answer (test, n);
+			if (n < pages - 1) Scenes.Click (test._btn_Alert_Right);
+		}
+		Assert.True (test._gm_Alert_Finish.activeInHierarchy);
+	}
+	static string LoadingLevel ()
+	{
+		return (string)typeof (LoadingManager).GetField ("_loadingLevelName", BindingFlags.Instance | BindingFlags.NonPublic).GetValue (LoadingManager.sharedManager);
+	}
+	static bool HeartUsed (int i)
+	{
+		return GameObject.Find ("Life_" + i).GetComponent<Animator> ().GetCurrentAnimatorStateInfo (0).IsName ("life_used");
+	}
+
+	[Fact]
+	public void OpeningAQuizBuildsQuestionsFromTheExamplesWithFiveHeartsAndSpeaksTheFirst ()
+	{
+		using (var app = new App ()) {
+			GamePlay_TestController test = Open ("1", "Quiz-1-4");
+			Assert.NotNull (GameObject.Find ("4_ExampleContent"));
+			Assert.Null (GameObject.Find ("5_ExampleContent"));
+			BookInfo book = GameManager.currentManager.selectedBook;
+			var examples = book.advancedInfo.levels.Skip (1).Take (4).SelectMany (l => l.examples).ToList ();
+			for (int n = 0; n < 5; n++) {
+				TestContentCell cell = GameObject.Find (n + "_ExampleContent").GetComponent<TestContentCell> ();
+				string word = string.Concat (cell._targetPanel.GetComponentsInChildren<StringDragDropTarget> ().Select (t => t.text));
+				Assert.Contains (word, examples);
+				string answer = Gap (cell).text;
+				Assert.Contains (answer, QuizWords);
+				var tiles = Tiles (cell).Select (t => t.text).ToList ();
+				Assert.Equal (4, tiles.Distinct ().Count ());
+				Assert.Equal (QuizWords.OrderBy (w => w), tiles.OrderBy (w => w));
+			}
+			Assert.Equal (5, Enumerable.Range (0, 6).Count (i => GameObject.Find ("Life_" + i) != null));
+			Assert.True (App.Until (() => AudioManager.currentManager ().soundDict.ContainsKey ("First"), 5), "first question not spoken");
+			Assert.False (GameObject.Find ("1_ExampleContent").GetComponent<TestContentCell> ().isPlayedAudioFirst);
+			Page (0);
+			Assert.Empty (Host.Errors);
+		}
+	}
+
+	[Fact]
+	public void AWrongTileCostsAHeartAndSlidesBackTheRightOneFillsTheGapAndMovesOn ()
+	{
+		using (var app = new App ()) {
+			GamePlay_TestController test = Open ("1", "Quiz-1-4");
+			TestContentCell cell = Page (0);
+			StringDragDropHelper wrong = Tile (cell, false);
+			Vector3 start = wrong.transform.localPosition;
+			Miss (cell);
+			Assert.True (HeartUsed (0));
+			Assert.False (HeartUsed (1));
+			Assert.InRange (wrong.transform.localPosition.x - start.x, -3, 3);
+			Assert.InRange (wrong.transform.localPosition.y - start.y, -3, 3);
+			Assert.Null (Gap (cell)._helper);
+			// the hint panel comes up under the gap, with the speak buttons
+			Assert.True (App.Until (() => cell._gmActionPanel.GetComponent<CanvasGroup> ().alpha > 0.5f, 2), "hint not shown");
+			Scenes.Click (cell._btnSpeakCantonese);
+			Assert.True (App.Until (() => AudioManager.currentManager ().soundDict.ContainsKey ("Test"), 2), "not spoken");
+			Assert.Equal (0.6f, AudioManager.currentManager ().soundDict ["Test"].volume);
+			Assert.True (App.Until (() => !AudioManager.currentManager ().soundDict.ContainsKey ("Test"), 3));
+			Scenes.Click (cell._btnSpeakPutonghua);
+			Assert.True (App.Until (() => AudioManager.currentManager ().soundDict.ContainsKey ("Test"), 2), "not spoken");
+			Assert.Equal (1f, AudioManager.currentManager ().soundDict ["Test"].volume);
+
+			StringDragDropTarget gap = Gap (cell);
+			StringDragDropHelper right = Tile (cell, true);
+			Answer (test, 0);
+			Assert.Same (right, gap._helper);
+			Assert.Equal (gap.transform.localPosition, right.transform.localPosition);
+			Assert.True (test._gm_Alert_Right.activeSelf);
+			Assert.False (test._gm_Alert_Finish.activeSelf);
+			Scenes.Click (test._btn_Alert_Right);
+			Assert.False (test._gm_Alert.activeSelf);
+			TestContentCell next = Page (1);
+			Assert.True (next.isPlayedAudioFirst);
+			Assert.InRange (test._scrollabelPanel.GetComponent<RectTransform> ().anchoredPosition.x, -2049, -2047);
+			Assert.Empty (Host.Errors);
+		}
+	}
+
+	[Fact]
+	public void AQuizScoresTheHeartsLeftAsStarsRecordsTheLevelAndOpensTheMap ()
+	{
+		using (var app = new App ()) {
+			Profile profile = Profile.selectedProfile;
+			int stars = profile.star, diamonds = profile.diamand;
+			GamePlay_TestController test = Open ("1", "Quiz-1-4");
+			PlayToEnd (test, 5, 2);
+			Scenes.Click (test._btn_Alert_Finish);
+			Assert.Equal ("MissionMap", LoadingLevel ());
+			Assert.Equal (4, MissionMap.finishedLevel);
+			Assert.Equal (stars + 3, profile.star);
+			Assert.Equal (diamonds, profile.diamand);
+			Assert.Equal (3, profile.missionRecordInfo.getQuizFinisedID ("1", "Quiz-1-4"));
+			Assert.Equal (5, profile.missionRecordInfo.completedLevel ("1"));
+			ProfileHistory history = profile.profileHistoryArray.Last ();
+			Assert.Equal ("1", history.missionID);
+			Assert.Equal ("Quiz-1-4", history.missionText);
+			Assert.Equal (3, history.missionSource);
+			Assert.Empty (Host.Errors);
+		}
+	}
+
+	[Fact]
+	public void ATestScoresADiamondWhateverTheHeartsAndIsKeptInTheSavedProfile ()
+	{
+		using (var app = new App ()) {
+			int stars = Profile.selectedProfile.star, diamonds = Profile.selectedProfile.diamand;
+			GamePlay_TestController test = Open ("1", "Test-1-6");
+			Assert.NotNull (GameObject.Find ("9_ExampleContent"));
+			PlayToEnd (test, 10, 1);
+			Scenes.Click (test._btn_Alert_Finish);
+			Assert.Equal ("MissionMap", LoadingLevel ());
+			app.Relaunch ();
+			Profile profile = Profile.selectedProfile;
+			Assert.Equal (diamonds + 1, profile.diamand);
+			Assert.Equal (stars, profile.star);
+			Assert.Equal (7, profile.missionRecordInfo.completedLevel ("1"));
+			Assert.Contains (profile.profileHistoryArray, h => h.missionID == "1" && h.missionText == "Test-1-6");
+			Assert.Empty (Host.Errors);
+		}
+	}
+
+	[Fact]
+	public void AFreeQuizFromVocabularyKeepsItsScoreUnderItsNameAndReturnsToVocabulary ()
+	{
+		using (var app = new App ()) {
+			int stars = Profile.selectedProfile.star;
+			var vocabulary = new GameObject ("Vocabulary");
+			vocabulary.SetActive (false);
+			vocabulary.AddComponent<VocabularyController> ().didButtonLevelClciked (GameManager.currentManager.getBook ("1"), "Quiz-1-6");
+			Object.Destroy (vocabulary);
+			GamePlay_TestController test = Opened ();
+			Assert.Equal (TextLocalized.getText ("STRING_Vocabulary_Title"), test._navigationBar._indexString [0]);
+			PlayToEnd (test, 5, 1);
+			Scenes.Click (test._btn_Alert_Finish);
+			Assert.Equal ("Vocabulary", LoadingLevel ());
+			Assert.Equal (4, Profile.selectedProfile.missionRecordInfo.getQuizFinisedID ("1", "Quiz-1-6"));
+			Assert.Equal (stars, Profile.selectedProfile.star);
+			Assert.False (GamePlay_TestController.NonLevelFileData);
+			Assert.Empty (Host.Errors);
+		}
+	}
+
+	[Fact]
+	public void LosingEveryHeartOffersTryAgainWhichReloadsAndExitWhichOpensTheMap ()
+	{
+		using (var app = new App ()) {
+			GamePlay_TestController test = Open ("1", "Quiz-1-4");
+			TestContentCell cell = Page (0);
+			for (int m = 0; m < 4; m++) Miss (cell);
+			Assert.False (test._gm_Alert_Fail.activeInHierarchy);
+			Miss (cell);
+			Assert.True (test._gm_Alert_Fail.activeInHierarchy);
+			Assert.Equal (5, Enumerable.Range (0, 5).Count (HeartUsed));
+			Scenes.Click (test._btn_Alert_Fail_Try);
+			Assert.Equal ("GamePlay_Test", LoadingLevel ());
+			test = Opened (test);
+			Assert.Equal (0, Enumerable.Range (0, 5).Count (HeartUsed));
+			cell = Page (0);
+			for (int m = 0; m < 5; m++) Miss (cell);
+			Scenes.Click (test._btn_Alert_Fail_Cancel);
+			Assert.Equal ("MissionMap", LoadingLevel ());
+			Assert.Equal (0, Profile.selectedProfile.missionRecordInfo.getQuizFinisedID ("1", "Quiz-1-4"));
+			Assert.Null (Profile.selectedProfile.profileHistoryArray);
+			Assert.Empty (Host.Errors);
+		}
+	}
+
+	[Fact]
+	public void TheDemoRunsOnTheFirstTestOnly ()
+	{
+		using (var app = new App ()) {
+			GamePlay_TestController first = Open ("1", "Quiz-1-4");
+			TestDemo demo = GameObject.Find ("0_ExampleContent").GetComponent<TestContentCell> ().testDemo;
+			Page (0);
+			Assert.True (demo.gameObject.activeSelf);
+			Assert.Equal (3, demo.GetComponentsInChildren<Transform> ().Count (t => t.name.EndsWith ("_Demo")));
+			Assert.True (App.Until (() => PlayerPrefs.HasKey ("testDemo"), 10), "demo not ended");
+			Assert.False (demo.gameObject.activeSelf);
+
+			Open ("1", "Quiz-1-4", first);
+			TestContentCell cell = Page (0);
+			Host.RunFor (1);
+			Assert.False (cell.testDemo.gameObject.activeSelf);
+			Assert.Empty (Host.Errors);
+		}
+	}
+}
