@@ -116,7 +116,9 @@ public static partial class Scenes
 		Make<AudioManager> ("AudioManager", others.transform);
 		LoadingManager loading = Wired<LoadingManager> ("LoadingManager", others.transform);
 		loading._canvas.gameObject.SetActive (false);
-		Make<InAppPurchaseManager> ("InAppPurchaseManager", others.transform);
+		InAppPurchaseManager purchase = Make<InAppPurchaseManager> ("InAppPurchaseManager", others.transform);
+		purchase.mCampaignHelper = Make<CampaignHelper> ("CampaignHelper", others.transform);
+		Make<PromotionHelper> ("PromotionHelper", others.transform);
 		Make<NotificationManager> ("NotificationManager", others.transform);
 		GameObject language = UI ("AppLanguageManager", others.transform);
 		language.AddComponent<AppLanguageManager> ();

@@ -82,23 +82,28 @@ namespace UnityEngine.Android
 			Send("didLoadInformationSuccess", "1");
 		}
 
+		/// <summary>Seconds the store's purchase dialog is open before the answer comes.</summary>
+		public const float PurchaseDialogSeconds = 1f;
+
 		/// <summary>
-		/// Unpaid: didPurchaseProductFailedWithError with the product id. Paid: didPurchaseProductSuccess with
-		/// the receipt. Already owned: didPurchaseProductFailedWithError "Restore", as the store says so.
+		/// Answers after the store's purchase dialog (PurchaseDialogSeconds). Unpaid: didPurchaseProductFailedWithError
+		/// with the product id. Paid: didPurchaseProductSuccess with the receipt. Already owned:
+		/// didPurchaseProductFailedWithError "Restore", as the store says so.
 		/// </summary>
 		public void purchaseItem(string productId)
 		{
 			if (Owned.ContainsKey(productId))
 			{
-				Send("didPurchaseProductFailedWithError", "Restore");
+				Host.Later(PurchaseDialogSeconds, () => Send("didPurchaseProductFailedWithError", "Restore"));
 			}
 			else if (Paid || PaidProducts.Contains(productId))
 			{
-				Send("didPurchaseProductSuccess", Own(productId));
+				string receipt = Own(productId);
+				Host.Later(PurchaseDialogSeconds, () => Send("didPurchaseProductSuccess", receipt));
 			}
 			else
 			{
-				Send("didPurchaseProductFailedWithError", productId);
+				Host.Later(PurchaseDialogSeconds, () => Send("didPurchaseProductFailedWithError", productId));
 			}
 		}
 
