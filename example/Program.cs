@@ -22,7 +22,8 @@ public static class Program
 			Console.WriteLine ("device GUID: " + AppConfig.device.GUID);
 			Console.WriteLine ("update check answered: " + System.Linq.Enumerable.Any (server.Requests, r => r.Endpoint.StartsWith ("CheckUpdate")));
 			Console.WriteLine ("products loaded: " + InAppPurchaseManager.sharedManager.productList.Count);
-			Console.WriteLine ("profile text language: " + (Profile.selectedProfile == null ? "-" : Profile.selectedProfile.profileConfig.textLang.ToString ()));
+			int lang = Profile.selectedProfile == null ? -1 : Profile.selectedProfile.profileConfig.textLang;
+			Console.WriteLine ("profile text language: " + (lang == ProfileConfig.TextLanguage_HongKong ? "Hong Kong" : lang == ProfileConfig.TextLanguage_Taiwan ? "Taiwan" : lang == ProfileConfig.TextLanguage_China ? "China" : "-"));
 			Console.WriteLine ("scene: " + Host.ActiveScene + (home ? " (HomeControl started)" : " (Home not reached)"));
 			return home && Host.Errors.Count == 0 ? 0 : 1;
 		}
