@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Server;
 using Xunit;
@@ -57,6 +58,16 @@ public sealed class App : IDisposable
 		Assert.True (Until (() => Find<PersonalController> () == null, 5), "gate not closed");
 	}
 
+	/// <summary>Taps Home's Manage profile button and waits for the profile scene.</summary>
+	public static ProfileController OpenProfiles ()
+	{
+		Scenes.Click (Find<HomeControl> ()._btnManageProfile);
+		for (int i = 0; i < 3; i++) Host.Step ();
+		ProfileController list = Find<ProfileController> ();
+		Assert.NotNull (list);
+		return list;
+	}
+
 	/// <summary>Start game from Home; on a first run the temporary profile is named on the profile form first.</summary>
 	public static void ToGameMenu (string name = "Amy")
 	{
@@ -68,6 +79,68 @@ public sealed class App : IDisposable
 			Scenes.Click (form._btnConfirm);
 		}
 		Assert.True (Until (() => Host.ActiveScene == "GameMenu", 5), "GameMenu not reached");
+	}
+
+	/// <summary>Loads the menu as Home's start button does.</summary>
+	public static GameMenu Menu ()
+	{
+		SceneManager.LoadScene ("GameMenu");
+		Assert.True (Until (() => Host.ActiveScene == "GameMenu" && Find<GameMenu> () != null));
+		Until (() => false, 0.1f);
+		return Find<GameMenu> ();
+	}
+
+	public static MissionSelection Selection ()
+	{
+		Scenes.Click (Menu ()._btnMission);
+		Assert.True (Until (() => Find<MissionSelection> () != null && Find<MissionSelection> ()._cells.Count > 0));
+		Until (() => false, 0.1f);
+		return Find<MissionSelection> ();
+	}
+
+	/// <summary>Picks the book of this cell and waits until its map takes taps (after the first visit's scroll).</summary>
+	public static MissionMap Map (int bookCell)
+	{
+		Scenes.Click (Selection ()._cells [bookCell].GetComponent<MissionExample> ()._btnSelf);
+		Assert.True (Until (() => Host.ActiveScene == "MissionMap" && Find<MissionMap> () != null));
+		MissionMap map = Find<MissionMap> ();
+		Assert.True (Until (() => map._scrollRect.GetComponent<CanvasGroup> ().blocksRaycasts));
+		return map;
+	}
+
+	public static GameObject Cell (MissionMap map, int level)
+	{
+		return map._gmLevelPanel.transform.Cast<Transform> ().Select (t => t.gameObject).Single (g => g.name.StartsWith (level + "Cell"));
+	}
+
+	/// <summary>Taps level n's cell on the map of the book in this cell and waits for the level's scene.</summary>
+	public static void OpenLevel (int bookCell, int level, string scene)
+	{
+		Scenes.Click (Cell (Map (bookCell), level).GetComponent<Button> ());
+		Assert.True (Until (() => Host.ActiveScene == scene), scene + " not opened from the map");
+	}
+
+	/// <summary>Buys through the store stand-in, told by this test to answer paid; the purchase is kept as the store screen keeps it.</summary>
+	public static void Buy (string sku)
+	{
+		UnityEngine.Android.IABManager.PaidProducts.Add (sku);
+		var buyer = new Buyer ();
+		InAppPurchaseManager.purchase (buyer, sku);
+		Assert.True (Until (() => buyer.receipt != null));
+		Purchase.sharedPurchase ().addPurchasedBook (sku);
+	}
+	class Buyer : InAppPurchaseManagerDelegate
+	{
+		public string receipt;
+		public void didPurchaseSuccess (string receipt) { this.receipt = receipt; }
+		public void didPurchaseFail_isPurchasing (string SKU) { }
+		public void didPurchaseFail_isNotReady (string pid) { }
+		public void didPurchaseFail_isConnectionFail (string pid) { }
+		public void didPurchaseFail_isVerifyFail (string pid) { }
+		public void didRestoreSuccess (string receipt) { }
+		public void didRestoreFinish () { }
+		public void didRestoreFail (string text) { }
+		public InAppPurchaseManagerDelegate didPurchaseIsOwnedAndStartRestore () { return this; }
 	}
 
 	public static bool Until (Func<bool> condition, float seconds = 30) { return Host.RunUntil (condition, seconds); }

@@ -186,7 +186,8 @@ public class DrawTests
 	public void FinishRecordsTheLevelAndReturnsToTheMap ()
 	{
 		using (var app = new App ()) {
-			GamePlay_DrawController game = Open ("1", "一");
+			App.OpenLevel (0, 1, "GamePlay_Draw");
+			GamePlay_DrawController game = App.Find<GamePlay_DrawController> ();
 			Trace (ReadyToTrace (), Outline ("一") [0]);
 			Solve (NextExample (game, 0));
 			Assert.True (App.Until (() => Shown (game._btnNext)));

@@ -3,7 +3,6 @@ using System.IO;
 using System.IO.Compression;
 using System.Linq;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
@@ -17,19 +16,19 @@ public class MissionsTests
 		using (var app = new App ()) {
 			CheckUpdateMonoBehaviour.DailyCheckUpdateFlag = DateTime.Now.AddDays (-1).ToString ("MM/dd/yyyy");
 			int checks = app.Server.RequestsTo ("CheckUpdate_GooglePlay.asp").Count;
-			GameMenu menu = Menu ();
+			GameMenu menu = App.Menu ();
 			Assert.True (App.Until (() => CheckUpdateMonoBehaviour.DailyCheckUpdateFlag == DateTime.Now.ToString ("MM/dd/yyyy")));
 			Assert.Equal (checks + 1, app.Server.RequestsTo ("CheckUpdate_GooglePlay.asp").Count);
 
 			Scenes.Click (menu._btnMission);
 			Assert.True (App.Until (() => App.Find<MissionSelection> () != null));
-			Scenes.Click (Menu ()._btnVocabulary);
+			Scenes.Click (App.Menu ()._btnVocabulary);
 			AssertLoadAsked ("Vocabulary");
-			Scenes.Click (Menu ()._btnReport);
+			Scenes.Click (App.Menu ()._btnReport);
 			AssertLoadAsked ("Report");
-			Scenes.Click (Menu ()._btnPurchase);
+			Scenes.Click (App.Menu ()._btnPurchase);
 			AssertLoadAsked ("Purchase");
-			menu = Menu ();
+			menu = App.Menu ();
 			Scenes.Click (menu._navigationBar._btnLeftTop);
 			Assert.True (App.Until (() => Host.ActiveScene == "Home"));
 			Assert.Equal (checks + 1, app.Server.RequestsTo ("CheckUpdate_GooglePlay.asp").Count);
@@ -43,7 +42,7 @@ public class MissionsTests
 		using (var app = new App ()) {
 			Book ("1").loadAdvancedInfo ();
 			Profile.selectedProfile.completeMissionLevel ("1", "Test-1-6", 60);
-			MissionSelection selection = Selection ();
+			MissionSelection selection = App.Selection ();
 			MissionExample[] cells = selection._cells.Select (c => c.GetComponent<MissionExample> ()).ToArray ();
 			Assert.Equal (new[] { "數數看", "山與月", "天與地", "火與水" }, cells.Select (c => c._txtTitle.text));
 			Assert.Equal (new[] { true, false, false, false }, cells.Select (c => c._imgComplete.activeSelf));
@@ -69,9 +68,9 @@ public class MissionsTests
 	public void BoughtBookWithMissingContentIsUnpackedBeforeItsMapOpens ()
 	{
 		using (var app = new App ()) {
-			Buy (Book ("2").basicInfo.aSKU);
+			App.Buy (Book ("2").basicInfo.aSKU);
 			TakeAwayContent ("2");
-			MissionSelection selection = Selection ();
+			MissionSelection selection = App.Selection ();
 			Assert.False (selection._cells [1].GetComponent<MissionExample> ()._imgLockImage.gameObject.activeSelf);
 			Scenes.Click (selection._cells [1].GetComponent<MissionExample> ()._btnSelf);
 			AppFileDownloader downloader = AppManager.sharedManager._dataDownloader;
@@ -94,17 +93,15 @@ public class MissionsTests
 	public void FinishingALevelFliesTheStarRecordsItUnlocksTheNextAndBackKeepsThePlace ()
 	{
 		using (var app = new App ()) {
-			MissionMap map = Map (0);
-			Scenes.Click (Cell (map, 1).GetComponent<Button> ());
-			Assert.True (App.Until (() => Host.ActiveScene == "GamePlay_Draw"));
+			App.OpenLevel (0, 1, "GamePlay_Draw");
 			Assert.Equal ("一", GameManager.currentManager.selectedBookLevel.text);
 			Assert.Equal (0, Profile.selectedProfile.missionRecordInfo.stayLevel ("1"));
 
-			map = FinishLevel ();
+			MissionMap map = FinishLevel ();
 			Assert.Equal ("Number_0", StarDigits (map));
 			Assert.True (App.Until (() => StarDigits (map) == "Number_1"));
-			Assert.True (App.Until (() => Cell (map, 2).GetComponent<CanvasGroup> ().blocksRaycasts));
-			Assert.True (Cell (map, 2).GetComponent<Animator> ().GetCurrentAnimatorStateInfo (0).IsName ("star_unlock"));
+			Assert.True (App.Until (() => App.Cell (map, 2).GetComponent<CanvasGroup> ().blocksRaycasts));
+			Assert.True (App.Cell (map, 2).GetComponent<Animator> ().GetCurrentAnimatorStateInfo (0).IsName ("star_unlock"));
 			Assert.Equal (1, Profile.selectedProfile.missionRecordInfo.completedLevel ("1"));
 			Assert.Equal (1, Profile.selectedProfile.star);
 			Assert.Contains (Profile.selectedProfile.profileHistoryArray, h => h.missionID == "1" && h.missionText == "一");
@@ -122,18 +119,16 @@ public class MissionsTests
 	public void FinishedBookOffersTheNextBookWhichIsUnpackedBeforeItsMapOpens ()
 	{
 		using (var app = new App ()) {
-			Buy (Book ("1").basicInfo.aSKU);
-			Buy (Book ("2").basicInfo.aSKU);
+			App.Buy (Book ("1").basicInfo.aSKU);
+			App.Buy (Book ("2").basicInfo.aSKU);
 			TakeAwayContent ("2");
 			GameObject.Find ("AppManager").SendMessage ("setOOBDownloaded", "100");
 			Book ("1").loadAdvancedInfo ();
 			Profile.selectedProfile.completeMissionLevel ("1", "大", 60);
-			MissionMap map = Map (0);
-			Scenes.Click (Cell (map, 7).GetComponent<Button> ());
-			Assert.True (App.Until (() => Host.ActiveScene == "GamePlay_Test"));
+			App.OpenLevel (0, 7, "GamePlay_Test");
 			Assert.Equal (new[] { 1, 2, 3, 4, 5, 6 }, GameManager.currentManager.selectedTestList.Select (t => t.Value));
 
-			map = FinishLevel ();
+			MissionMap map = FinishLevel ();
 			Assert.True (App.Until (() => map._gmCompleteMission.activeSelf, 60));
 			Assert.True (Profile.selectedProfile.profileConfig.storyBookDemo);
 			Assert.Equal (1, Profile.selectedProfile.diamand);
@@ -156,15 +151,15 @@ public class MissionsTests
 		using (var app = new App ()) {
 			Book ("1").loadAdvancedInfo ();
 			for (int i = 1; i <= 6; i++) Profile.selectedProfile.completeMissionLevel ("1", Book ("1").advancedInfo.levels [i].text, 60);
-			MissionMap map = Map (0);
-			Assert.Null (Cell (map, 6).transform.Find ("ImgLock"));
-			Scenes.Click (Cell (map, 7).GetComponent<Button> ());
+			MissionMap map = App.Map (0);
+			Assert.Null (App.Cell (map, 6).transform.Find ("ImgLock"));
+			Scenes.Click (App.Cell (map, 7).GetComponent<Button> ());
 			Assert.True (map._gmPurchaseMission.activeSelf);
 			Scenes.Click (map._btnPurchaseBack);
-			Scenes.Click (Cell (map, 6).GetComponent<Button> ());
+			Scenes.Click (App.Cell (map, 6).GetComponent<Button> ());
 			Assert.False (map._gmPurchaseMission.activeSelf);
 			Assert.Equal ("大", GameManager.currentManager.selectedBookLevel.text);
-			Scenes.Click (Cell (map, 7).GetComponent<Button> ());
+			Scenes.Click (App.Cell (map, 7).GetComponent<Button> ());
 			Scenes.Click (map._btnPurchaseAndNextMission);
 			AssertLoadAsked ("Purchase");
 			Assert.Empty (Host.Errors);
@@ -175,21 +170,21 @@ public class MissionsTests
 	public void UnboughtBookLocksEveryLevelAndBoughtOnePlaysUpToOnePastTheLastCompleted ()
 	{
 		using (var app = new App ()) {
-			MissionMap map = Map (1);
-			Assert.NotNull (Cell (map, 1).transform.Find ("ImgLock"));
-			Assert.NotNull (Cell (map, 5).transform.Find ("ImgLock"));
-			Scenes.Click (Cell (map, 1).GetComponent<Button> ());
+			MissionMap map = App.Map (1);
+			Assert.NotNull (App.Cell (map, 1).transform.Find ("ImgLock"));
+			Assert.NotNull (App.Cell (map, 5).transform.Find ("ImgLock"));
+			Scenes.Click (App.Cell (map, 1).GetComponent<Button> ());
 			Assert.True (map._gmPurchaseMission.activeSelf);
 			Scenes.Click (map._btnPurchaseBack);
 			Assert.False (map._gmPurchaseMission.activeSelf);
 
-			Buy (Book ("2").basicInfo.aSKU);
-			map = Map (1);
-			Assert.Null (Cell (map, 1).transform.Find ("ImgLock"));
-			Assert.Equal ("1Cell_nextPlay", Cell (map, 1).name);
-			Assert.Equal ("2Cell_levelLocked", Cell (map, 2).name);
-			Assert.False (Cell (map, 2).GetComponent<CanvasGroup> ().blocksRaycasts);
-			Cell (map, 2).GetComponent<Button> ().onClick.Invoke ();
+			App.Buy (Book ("2").basicInfo.aSKU);
+			map = App.Map (1);
+			Assert.Null (App.Cell (map, 1).transform.Find ("ImgLock"));
+			Assert.Equal ("1Cell_nextPlay", App.Cell (map, 1).name);
+			Assert.Equal ("2Cell_levelLocked", App.Cell (map, 2).name);
+			Assert.False (App.Cell (map, 2).GetComponent<CanvasGroup> ().blocksRaycasts);
+			App.Cell (map, 2).GetComponent<Button> ().onClick.Invoke ();
 			App.Until (() => false, 1);
 			Assert.False (map._gmPurchaseMission.activeSelf);
 			Assert.Null (GameManager.currentManager.selectedBookLevel);
@@ -210,38 +205,6 @@ public class MissionsTests
 	}
 
 	static BookInfo Book (string id) { return GameManager.currentManager.getBook (id); }
-
-	/// <summary>Loads the menu as Home's start button does.</summary>
-	static GameMenu Menu ()
-	{
-		SceneManager.LoadScene ("GameMenu");
-		Assert.True (App.Until (() => Host.ActiveScene == "GameMenu" && App.Find<GameMenu> () != null));
-		App.Until (() => false, 0.1f);
-		return App.Find<GameMenu> ();
-	}
-
-	static MissionSelection Selection ()
-	{
-		Scenes.Click (Menu ()._btnMission);
-		Assert.True (App.Until (() => App.Find<MissionSelection> () != null && App.Find<MissionSelection> ()._cells.Count > 0));
-		App.Until (() => false, 0.1f);
-		return App.Find<MissionSelection> ();
-	}
-
-	/// <summary>Picks the book of this cell and waits until its map takes taps (after the first visit's scroll).</summary>
-	static MissionMap Map (int bookCell)
-	{
-		Scenes.Click (Selection ()._cells [bookCell].GetComponent<MissionExample> ()._btnSelf);
-		Assert.True (App.Until (() => Host.ActiveScene == "MissionMap" && App.Find<MissionMap> () != null));
-		MissionMap map = App.Find<MissionMap> ();
-		Assert.True (App.Until (() => map._scrollRect.GetComponent<CanvasGroup> ().blocksRaycasts));
-		return map;
-	}
-
-	static GameObject Cell (MissionMap map, int level)
-	{
-		return map._gmLevelPanel.transform.Cast<Transform> ().Select (t => t.gameObject).Single (g => g.name.StartsWith (level + "Cell"));
-	}
 
 	static BezierCurve Curve (string book, int stay)
 	{
@@ -264,29 +227,6 @@ public class MissionsTests
 		else App.Find<GamePlay_TestController> ()._btn_Alert_Finish.onClick.Invoke ();
 		Assert.True (App.Until (() => Host.ActiveScene == "MissionMap" && App.Find<MissionMap> () != null));
 		return App.Find<MissionMap> ();
-	}
-
-	/// <summary>Buys through the store stand-in, told by this test to answer paid; the purchase is kept as the store screen keeps it.</summary>
-	static void Buy (string sku)
-	{
-		UnityEngine.Android.IABManager.PaidProducts.Add (sku);
-		var buyer = new Buyer ();
-		InAppPurchaseManager.purchase (buyer, sku);
-		Assert.True (App.Until (() => buyer.receipt != null));
-		Purchase.sharedPurchase ().addPurchasedBook (sku);
-	}
-	class Buyer : InAppPurchaseManagerDelegate
-	{
-		public string receipt;
-		public void didPurchaseSuccess (string receipt) { this.receipt = receipt; }
-		public void didPurchaseFail_isPurchasing (string SKU) { }
-		public void didPurchaseFail_isNotReady (string pid) { }
-		public void didPurchaseFail_isConnectionFail (string pid) { }
-		public void didPurchaseFail_isVerifyFail (string pid) { }
-		public void didRestoreSuccess (string receipt) { }
-		public void didRestoreFinish () { }
-		public void didRestoreFail (string text) { }
-		public InAppPurchaseManagerDelegate didPurchaseIsOwnedAndStartRestore () { return this; }
 	}
 
 	/// <summary>A book unpacked at install but not on this device: its folder gone, its archive in the expansion download.</summary>

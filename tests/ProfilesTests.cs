@@ -7,16 +7,6 @@ public class ProfilesTests
 {
 	static void Frames (int n = 3) { for (int i = 0; i < n; i++) Host.Step (); }
 
-	/// <summary>Taps Home's Manage profile button and waits for the scene.</summary>
-	static ProfileController OpenProfiles ()
-	{
-		Scenes.Click (App.Find<HomeControl> ()._btnManageProfile);
-		Frames ();
-		ProfileController list = App.Find<ProfileController> ();
-		Assert.NotNull (list);
-		return list;
-	}
-
 	/// <summary>The alert on screen, once it has read its texts.</summary>
 	static AlertController OpenAlert ()
 	{
@@ -48,7 +38,7 @@ public class ProfilesTests
 	{
 		using (var app = new App ()) {
 			Saved ("Amy", "Ben", "Cat");
-			ProfileController list = OpenProfiles ();
+			ProfileController list = App.OpenProfiles ();
 			Assert.Equal (new[] { "Amy", "Ben", "Cat" }, list._cells.Select (c => Label (c.GetComponent<ProfileCell> ()._btnProfileName)));
 
 			Scenes.Click (list._cells [1].GetComponent<ProfileCell> ()._btnProfileName);
@@ -69,7 +59,7 @@ public class ProfilesTests
 	{
 		using (var app = new App ()) {
 			SignedIn ();
-			ProfileController list = OpenProfiles ();
+			ProfileController list = App.OpenProfiles ();
 			ProfileSettings form = list._profileSettingControl;
 			Assert.True (form._myUI.activeSelf);
 			form._tfName.text = "Amy";
@@ -104,7 +94,7 @@ public class ProfilesTests
 	public void SecondAddOfAnUnregisteredUserOpensRegisterControl ()
 	{
 		using (var app = new App ()) {
-			ProfileController list = OpenProfiles ();
+			ProfileController list = App.OpenProfiles ();
 			ProfileSettings form = list._profileSettingControl;
 			form._tfName.text = "Amy";
 			Scenes.Click (form._btnConfirm);
@@ -129,7 +119,7 @@ public class ProfilesTests
 	{
 		using (var app = new App ()) {
 			Saved ("Amy", "Ben");
-			ProfileController list = OpenProfiles ();
+			ProfileController list = App.OpenProfiles ();
 			ProfileSettings form = list._profileSettingControl;
 			Scenes.Click (list._btnEditProfile);
 			Assert.Equal ("Amy", form._tfName.text);
@@ -167,7 +157,7 @@ public class ProfilesTests
 	public void ChineseTextLanguageLoadsTheCnStringsAndBooks ()
 	{
 		using (var app = new App ()) {
-			ProfileController list = OpenProfiles ();
+			ProfileController list = App.OpenProfiles ();
 			ProfileSettings form = list._profileSettingControl;
 			form._tfName.text = "Amy";
 			Scenes.Click (form._groupTextLang.buttonGroup [ProfileConfig.TextLanguage_China]);
@@ -204,7 +194,7 @@ public class ProfilesTests
 	public void EmptyNameIsRefusedWithItsAlert ()
 	{
 		using (var app = new App ()) {
-			ProfileSettings form = OpenProfiles ()._profileSettingControl;
+			ProfileSettings form = App.OpenProfiles ()._profileSettingControl;
 			Scenes.Click (form._btnConfirm);
 			Assert.Equal ("請輸入名字。", OpenAlert ()._txtHint.text);
 			Assert.True (form._myUI.activeSelf);
@@ -242,7 +232,7 @@ public class ProfilesTests
 	{
 		using (var app = new App ()) {
 			Saved ("Amy", "Ben");
-			ProfileController list = OpenProfiles ();
+			ProfileController list = App.OpenProfiles ();
 			ProfileSettings form = list._profileSettingControl;
 			Scenes.Click (list._btnEditProfile);
 			Scenes.Click (form._btnCancel);
@@ -256,7 +246,7 @@ public class ProfilesTests
 	public void NameIsCutToSixteenWithWideCharactersCountingTwo ()
 	{
 		using (var app = new App ()) {
-			ProfileSettings form = OpenProfiles ()._profileSettingControl;
+			ProfileSettings form = App.OpenProfiles ()._profileSettingControl;
 			form._tfName.text = "一二三四五六七八九";
 			Scenes.Click (form._btnConfirm);
 			Assert.Equal ("一二三四五六七八", Profile.profiles [0].profileName);

@@ -16,20 +16,26 @@ public class RegisterTests
 	/// <summary>Home's register button, then the register screen once it has started.</summary>
 	static RegisterController OpenRegister ()
 	{
-		HomeControl home = App.Find<HomeControl> ();
-		Scenes.Click (home._btnRegister.GetComponentInChildren<Button> ());
+		Scenes.Click (App.Find<HomeControl> ()._btnRegister.GetComponentInChildren<Button> ());
+		return RegisterScreen ();
+	}
+
+	/// <summary>The register screen once it has started.</summary>
+	static RegisterController RegisterScreen ()
+	{
 		Assert.True (App.Until (() => App.Find<RegisterController> () != null && App.Find<RegisterController> ()._txtTitle.text.Length > 0));
 		return App.Find<RegisterController> ();
 	}
 
-	/// <summary>Types the e-mail, taps Register, opens the e-mail link, waits for the status poll and taps OK on the success alert.</summary>
-	static void Register (App app, string email = Email)
+	/// <summary>On the register screen (from Home unless given): types the e-mail, taps Register, opens the e-mail link,
+	/// waits for the status poll and taps OK on the success alert.</summary>
+	static void Register (App app, RegisterController screen = null)
 	{
-		RegisterController screen = OpenRegister ();
-		screen._ifEmail.text = email;
+		screen = screen ?? OpenRegister ();
+		screen._ifEmail.text = Email;
 		Scenes.Click (screen._btnRegister);
 		Assert.True (App.Until (() => app.Server.RequestsTo ("MemberRegister.asp").Count == 1 && Alert ("") is AlertController a && a._panOneButton.activeSelf));
-		app.Server.VerifyMember (email);
+		app.Server.VerifyMember (Email);
 		Assert.True (App.Until (() => Alert ("RegisterSuccess") != null, 10));
 		Scenes.Click (Alert ("RegisterSuccess")._btnCancel1);
 		Assert.True (App.Until (() => App.Find<RegisterController> () == null));
@@ -43,6 +49,13 @@ public class RegisterTests
 			if (alert != null && alert._myUI != null && alert.tag == tag) return alert;
 		}
 		return null;
+	}
+
+	/// <summary>Names the profile on the profile form and taps Confirm.</summary>
+	static void Confirm (ProfileSettings form, string name)
+	{
+		form._tfName.text = name;
+		Scenes.Click (form._btnConfirm);
 	}
 
 	/// <summary>A named profile added through Profile.addProfile, as ProfileController does on confirm.</summary>
@@ -106,16 +119,24 @@ public class RegisterTests
 	}
 
 	[Fact]
-	public void RegisteredMemberProfilesAreUploadedAndUpdated ()
+	public void RegisteringFromProfileControlAllowsTheAddAndProfilesAreUploadedAndUpdated ()
 	{
 		using (var app = new App ()) {
-			Register (app);
-			Profile ben = AddProfile ("Ben");
+			ProfileController list = App.OpenProfiles ();
+			ProfileSettings form = list._profileSettingControl;
+			Confirm (form, "Amy");
+			Scenes.Click (list._btnAddProfile);
+			Assert.True (App.Until (() => Alert (ProfileController.ALERT_REGISTER_HINT) != null));
+			Scenes.Click (Alert (ProfileController.ALERT_REGISTER_HINT)._btnConfirm2);
+			Register (app, RegisterScreen ());
+			Assert.True (form._myUI.activeSelf);
+			Confirm (form, "Ben");
+			Profile ben = Profile.profiles [1];
 			Assert.True (App.Until (() => ben.isSavedToServer));
 			Assert.Equal ("Ben", app.Server.Profiles.Single (p => p.ProfileKey == ben.profileKey).Name);
 
-			ben.profileName = "Benny";
-			Profile.addProfile (ben);
+			Scenes.Click (list._btnEditProfile);
+			Confirm (form, "Benny");
 			Assert.True (App.Until (() => app.Server.Profiles.Single (p => p.ProfileKey == ben.profileKey).Name == "Benny"));
 			Assert.Contains (SavedProfiles (), p => p.profileKey == ben.profileKey && p.isSavedToServer);
 			string token = app.Server.Members.Single ().AccessToken;

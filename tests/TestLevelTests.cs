@@ -21,6 +21,12 @@ public class TestLevelTests
 		Object.Destroy (map);
 		return Opened (previous);
 	}
+	/// <summary>Opens level n of book 1 with a tap on its cell on the map.</summary>
+	static GamePlay_TestController FromMap (int level)
+	{
+		App.OpenLevel (0, level, "GamePlay_Test");
+		return Opened ();
+	}
 	static GamePlay_TestController Opened (GamePlay_TestController previous = null)
 	{
 		GamePlay_TestController test = null;
@@ -163,8 +169,10 @@ public class TestLevelTests
 	{
 		using (var app = new App ()) {
 			Profile profile = Profile.selectedProfile;
+			GameManager.currentManager.getBook ("1").loadAdvancedInfo ();
+			profile.completeMissionLevel ("1", "人", 10);
 			int stars = profile.star, diamonds = profile.diamand;
-			GamePlay_TestController test = Open ("1", "Quiz-1-4");
+			GamePlay_TestController test = FromMap (5);
 			PlayToEnd (test, 5, 2);
 			Scenes.Click (test._btn_Alert_Finish);
 			Assert.Equal ("MissionMap", LoadingLevel ());
@@ -185,8 +193,12 @@ public class TestLevelTests
 	public void ATestScoresADiamondWhateverTheHeartsAndIsKeptInTheSavedProfile ()
 	{
 		using (var app = new App ()) {
+			BookInfo book = GameManager.currentManager.getBook ("1");
+			App.Buy (book.basicInfo.aSKU);
+			book.loadAdvancedInfo ();
+			Profile.selectedProfile.completeMissionLevel ("1", "大", 10);
 			int stars = Profile.selectedProfile.star, diamonds = Profile.selectedProfile.diamand;
-			GamePlay_TestController test = Open ("1", "Test-1-6");
+			GamePlay_TestController test = FromMap (7);
 			Assert.NotNull (GameObject.Find ("9_ExampleContent"));
 			PlayToEnd (test, 10, 1);
 			Scenes.Click (test._btn_Alert_Finish);

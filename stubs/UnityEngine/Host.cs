@@ -330,8 +330,6 @@ namespace UnityEngine
 						foreach (object item in l) copy.Add (Map (item, map));
 						f.SetValue (target, copy);
 					} else if (v is Events.UnityEventBase e) f.SetValue (target, e.Copy ());
-					else if (!f.FieldType.IsValueType && f.FieldType.Namespace != null && f.FieldType.Namespace.StartsWith ("UnityEngine.UI") && !(v is Object))
-						f.SetValue (target, v);
 				}
 		}
 		static object Map (object v, Dictionary<object, object> map) { return v != null && map.TryGetValue (v, out object m) ? m : v; }
