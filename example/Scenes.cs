@@ -42,14 +42,27 @@ public static class Scenes
 		Host.RegisterScene ("Home", BuildHome);
 		Host.RegisterScene ("PersonalControl", BuildPersonalControl);
 		Host.RegisterScene ("AlertControl", BuildAlertControl);
-		RegisterProfiles ();
-		RegisterRegister ();
-		RegisterMissions ();
-		RegisterDraw ();
-		RegisterTest ();
-		RegisterBooks ();
-		RegisterPurchase ();
-		RegisterComponents ();
+		Host.RegisterScene ("ProfileControl", BuildProfileControl);
+		Host.RegisterScene ("RegisterControl", BuildRegisterControl);
+		Host.RegisterScene ("GameMenu", BuildGameMenu);
+		Host.RegisterScene ("MissionSelection", BuildMissionSelection);
+		Host.RegisterScene ("MissionMap", BuildMissionMap);
+		Host.RegisterScene ("GamePlay_Draw", BuildGamePlayDraw);
+		for (int i = 0; i < WordBooks.GetLength (0); i++) {
+			string hex = WordBooks [i, 0], book = WordBooks [i, 1];
+			Host.RegisterScene (hex, () => BuildWord (hex, book));
+		}
+		foreach (string book in new[] { "1", "2" })
+			Host.RegisterScene ("RunningAnimation_Book_" + book, BuildRunningAnimation);
+		Host.RegisterScene ("GamePlay_Test", BuildTest);
+		Host.RegisterScene ("Vocabulary", BuildVocabulary);
+		Host.RegisterScene ("StoryBook", BuildStoryBook);
+		Host.RegisterScene ("Report", BuildReport);
+		Host.RegisterScene ("Purchase", BuildPurchase);
+		Host.RegisterScene ("CampaignSamsung", BuildCampaignSamsung);
+		Host.RegisterScene ("MainScene", BuildMainScene);
+		Host.RegisterScene ("LevelListing", () => Canvas ("LevelListing"));
+		Host.RegisterScene ("TestSound", BuildTestSound);
 	}
 
 	// ---- helpers
@@ -193,11 +206,6 @@ public static class Scenes
 		alert._txtConfirm2 = alert._btnConfirm2.GetComponentInChildren<Text> ();
 	}
 
-	static void RegisterProfiles ()
-	{
-		Host.RegisterScene ("ProfileControl", BuildProfileControl);
-	}
-
 	// ---- the profile list with its create/edit form (additive, from Home's Manage profile)
 	static void BuildProfileControl ()
 	{
@@ -234,11 +242,6 @@ public static class Scenes
 		return form;
 	}
 
-	static void RegisterRegister ()
-	{
-		Host.RegisterScene ("RegisterControl", BuildRegisterControl);
-	}
-
 	// ---- member registration (additive): found by ControllerLoader as "RegisterControl"; closing destroys the whole screen
 	static void BuildRegisterControl ()
 	{
@@ -246,13 +249,6 @@ public static class Scenes
 		RegisterController register = canvas.gameObject.AddComponent<RegisterController> ();
 		register._myUI = canvas.gameObject;
 		Host.Wire (register);
-	}
-
-	static void RegisterMissions ()
-	{
-		Host.RegisterScene ("GameMenu", BuildGameMenu);
-		Host.RegisterScene ("MissionSelection", BuildMissionSelection);
-		Host.RegisterScene ("MissionMap", BuildMissionMap);
 	}
 
 	// ---- the game menu: four buttons and the bar (the menu adds its listeners itself)
@@ -384,17 +380,6 @@ public static class Scenes
 		{ "4e00", "1" }, { "4e8c", "1" }, { "4e09", "1" }, { "4eba", "1" }, { "5927", "1" },
 		{ "53e3", "2" }, { "65e5", "2" }, { "5c71", "2" }, { "6728", "2" }, { "6708", "2" }, { "5c0f", "2" },
 	};
-
-	static void RegisterDraw ()
-	{
-		Host.RegisterScene ("GamePlay_Draw", BuildGamePlayDraw);
-		for (int i = 0; i < WordBooks.GetLength (0); i++) {
-			string hex = WordBooks [i, 0], book = WordBooks [i, 1];
-			Host.RegisterScene (hex, () => BuildWord (hex, book));
-		}
-		foreach (string book in new[] { "1", "2" })
-			Host.RegisterScene ("RunningAnimation_Book_" + book, BuildRunningAnimation);
-	}
 
 	// ---- GamePlay_Draw: the draw page at x = 0 and the example pages to its right, the Next/Replay/Finish buttons
 	static void BuildGamePlayDraw ()
@@ -532,11 +517,6 @@ public static class Scenes
 		runner.AddComponent<Animator> ();
 	}
 
-	static void RegisterTest ()
-	{
-		Host.RegisterScene ("GamePlay_Test", BuildTest);
-	}
-
 	// ---- GamePlay_Test: the fill-the-gap pages, a page each question, with the hearts and the alerts
 	static void BuildTest ()
 	{
@@ -601,13 +581,6 @@ public static class Scenes
 		cell._defaultHelperCell = helper.gameObject;
 		cell._defaultBorderCell = Make<Image> ("BorderCell").gameObject;
 		return cell.gameObject;
-	}
-
-	static void RegisterBooks ()
-	{
-		Host.RegisterScene ("Vocabulary", BuildVocabulary);
-		Host.RegisterScene ("StoryBook", BuildStoryBook);
-		Host.RegisterScene ("Report", BuildReport);
 	}
 
 	// ---- Vocabulary: one page a book, made from the VocabularyCell prefab
@@ -725,12 +698,6 @@ public static class Scenes
 		return row;
 	}
 
-	static void RegisterPurchase ()
-	{
-		Host.RegisterScene ("Purchase", BuildPurchase);
-		Host.RegisterScene ("CampaignSamsung", BuildCampaignSamsung);
-	}
-
 	// ---- Purchase: the store list, its package view and the complete panels
 	static void BuildPurchase ()
 	{
@@ -776,13 +743,6 @@ public static class Scenes
 	{
 		Canvas canvas = Canvas ("CampaignSamsung");
 		Wired<CampaignSamsungController> ("CampaignSamsungController", canvas.transform);
-	}
-
-	static void RegisterComponents ()
-	{
-		Host.RegisterScene ("MainScene", BuildMainScene);
-		Host.RegisterScene ("LevelListing", () => Canvas ("LevelListing"));
-		Host.RegisterScene ("TestSound", BuildTestSound);
 	}
 
 	// ---- the prototype menu: its buttons are wired in its Start
