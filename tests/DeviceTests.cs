@@ -36,7 +36,11 @@ public class DeviceTests
 			Assert.True (App.Until (() => app.Server.DeviceHistories.Any (h => h ["PageNext"] == "CloseApp")));
 			var pages = app.Server.DeviceHistories.Select (h => h ["PageStart"] + ">" + h ["PageNext"]);
 			Assert.Equal (new[] { "Home>Profile_Editing", "Profile_Editing>Profile_Setting", "Profile_Setting>Menu", "Menu>CloseApp" }, pages);
-			Assert.All (app.Server.DeviceHistories, h => Assert.Equal (AppConfig.device.GUID, h ["GUID"]));
+			Assert.All (app.Server.DeviceHistories, h => {
+				Assert.Equal (AppConfig.device.GUID, h ["GUID"]);
+				var format = System.Globalization.CultureInfo.InvariantCulture;
+				Assert.True (System.DateTime.ParseExact (h ["TimeEnter"], AppConfig.App_DateTimeFormat, format) <= System.DateTime.ParseExact (h ["TimeExit"], AppConfig.App_DateTimeFormat, format));
+			});
 			App.Until (() => Queue ("historyArray").Count == 0, 2);
 			app.Relaunch ();
 			Assert.Empty (Queue ("historyArray"));

@@ -15,6 +15,8 @@ public class LaunchTests
 			Assert.Contains (AppConfig.device.GUID, File.ReadAllText (Path.Combine (Application.persistentDataPath, "Resource/Save/UserConfig.dat")));
 			Assert.Equal (ProfileConfig.TextLanguage_HongKong, Profile.selectedProfile.profileConfig.textLang);
 			Assert.NotNull (App.Find<HomeControl> ());
+			Assert.False (AppManager.sharedManager._dataDownloader.gameObject.activeSelf);
+			Assert.False (Directory.Exists (FileManager.AddAppStoragePath ("Downloads/")));
 			Assert.Empty (Host.Errors);
 		}
 	}
