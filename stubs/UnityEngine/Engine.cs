@@ -55,8 +55,6 @@ namespace UnityEngine
 	public sealed class Debug
 	{
 		public static void Log (object message) { Console.WriteLine (message); }
-		public static void LogWarning (object message) { Console.WriteLine (message); }
-		public static void LogError (object message) { Console.WriteLine (message); }
 	}
 
 	public sealed class Screen
@@ -121,7 +119,6 @@ namespace UnityEngine
 	public sealed class Texture2D : Texture
 	{
 		public Texture2D (int width, int height, TextureFormat format, bool mipmap) { this.width = width; this.height = height; }
-		public Texture2D (int width, int height) { this.width = width; this.height = height; }
 		/// <summary>Reads the size from the PNG header; nothing is decoded.</summary>
 		public bool LoadImage (byte[] data)
 		{

@@ -375,8 +375,6 @@ namespace UnityEngine
 		public static float deltaTime { get; internal set; } = Host.FrameTime;
 		public static float fixedDeltaTime { get { return Host.FrameTime; } }
 		public static float realtimeSinceStartup { get { return time; } }
-		public static float timeSinceLevelLoad { get { return time; } }
-		public static int frameCount { get { return Host.frameCount; } }
 	}
 
 	public class YieldInstruction { }
@@ -398,8 +396,6 @@ namespace UnityEngine
 	public class AsyncOperation : YieldInstruction
 	{
 		public bool isDone { get; internal set; }
-		public float progress { get { return isDone ? 1 : 0; } }
-		public bool allowSceneActivation { get; set; } = true;
 	}
 
 	public sealed class Coroutine : YieldInstruction

@@ -46,7 +46,6 @@ namespace UnityEngine
 			Vector3 v = b - a; float m = v.magnitude;
 			return m <= d || m == 0 ? b : a + v * (d / m);
 		}
-		public static float Distance (Vector3 a, Vector3 b) { return (a - b).magnitude; }
 		public static Vector3 operator + (Vector3 a, Vector3 b) { return new Vector3 (a.x + b.x, a.y + b.y, a.z + b.z); }
 		public static Vector3 operator - (Vector3 a, Vector3 b) { return new Vector3 (a.x - b.x, a.y - b.y, a.z - b.z); }
 		public static Vector3 operator * (Vector3 a, float d) { return new Vector3 (a.x * d, a.y * d, a.z * d); }
@@ -74,7 +73,6 @@ namespace UnityEngine
 		public static Color white { get { return new Color (1, 1, 1); } }
 		public static Color black { get { return new Color (0, 0, 0); } }
 		public static Color green { get { return new Color (0, 1, 0); } }
-		public static Color clear { get { return new Color (0, 0, 0, 0); } }
 		public static Color Lerp (Color x, Color y, float t)
 		{
 			t = Mathf.Clamp01 (t);

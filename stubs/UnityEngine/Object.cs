@@ -28,7 +28,6 @@ namespace UnityEngine
 		public override string ToString () { return name + " (" + GetType ().Name + ")"; }
 
 		public static void Destroy (Object o) { if (o) Host.destroyQueue.Add (o); }
-		public static void Destroy (Object o, float t) { Destroy (o); }
 		public static void DestroyObject (Object o) { Destroy (o); }
 		public static void DestroyImmediate (Object o) { Host.DestroyNow (o); }
 		public static void DontDestroyOnLoad (Object o)
@@ -231,7 +230,6 @@ namespace UnityEngine
 			_parent.children.Remove (this);
 			_parent.children.Insert (Math.Max (0, Math.Min (i, _parent.children.Count)), this);
 		}
-		public int GetSiblingIndex () { return _parent == null ? 0 : _parent.children.IndexOf (this); }
 
 		public Transform Find (string n)
 		{
@@ -262,7 +260,6 @@ namespace UnityEngine
 			get { return _parent == null ? localEulerAngles : _parent.eulerAngles + localEulerAngles; }
 			set { localEulerAngles = _parent == null ? value : value - _parent.eulerAngles; }
 		}
-		public Vector3 lossyScale { get { return _parent == null ? localScale : Scale (_parent.lossyScale); } }
 	}
 
 	public sealed class RectTransform : Transform
