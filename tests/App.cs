@@ -143,6 +143,12 @@ public sealed class App : IDisposable
 		public InAppPurchaseManagerDelegate didPurchaseIsOwnedAndStartRestore () { return this; }
 	}
 
+	/// <summary>The scene a job goes on to has been loaded.</summary>
+	public static void AssertLoaded (string scene)
+	{
+		Assert.True (Until (() => Host.ActiveScene == scene), scene + " not loaded");
+	}
+
 	public static bool Until (Func<bool> condition, float seconds = 30) { return Host.RunUntil (condition, seconds); }
 
 	public static T Find<T> () where T : UnityEngine.Object { return UnityEngine.Object.FindObjectOfType<T> (); }

@@ -34,16 +34,6 @@ public class BooksTests
 
 	static VocabularyCell Page (int index) { return GameObject.Find (index + "_Vocabulary").GetComponent<VocabularyCell> (); }
 
-	/// <summary>Another helper's scene: loaded when it is registered; when not yet, the ask shows where it stops
-	/// (a plain load is refused with an error, LoadingManager keeps the name and stays busy).</summary>
-	static void AssertLoadAsked (string scene)
-	{
-		if (Host.HasScene (scene)) {
-			Assert.True (App.Until (() => Host.ActiveScene == scene), scene + " not loaded");
-			return;
-		}
-		if (!Host.Errors.Remove ("Scene '" + scene + "' couldn't be loaded because it has not been added to the build settings")) AssertLoadingAsked (scene);
-	}
 	static void AssertLoadingAsked (string scene)
 	{
 		LoadingManager loading = LoadingManager.sharedManager;
@@ -83,7 +73,7 @@ public class BooksTests
 			Assert.False (GamePlay_DrawController.DisableUpdateScore);
 			Assert.Equal ("Vocabulary", GamePlay_DrawController.ComeFromViewName);
 			Assert.Empty (Host.Errors);
-			AssertLoadAsked ("GamePlay_Draw");
+			App.AssertLoaded ("GamePlay_Draw");
 
 			Open (GamePlay_DrawController.ComeFromViewName);
 			Assert.Equal (Vector2.zero, App.Find<VocabularyController> ()._scrollabelPanel.GetComponent<RectTransform> ().anchoredPosition);
@@ -101,13 +91,13 @@ public class BooksTests
 			Assert.Equal ("Quiz-1-4", GameManager.currentManager.selectedBookLevel.text);
 			Assert.Equal (new[] { 1, 2, 3, 4 }, TestList ());
 			Assert.Equal ("Vocabulary", GamePlay_TestController.ComeFromViewName);
-			AssertLoadAsked ("GamePlay_Test");
+			App.AssertLoaded ("GamePlay_Test");
 
 			Open ("Vocabulary");
 			Scenes.Click (Page (0)._btnDiamond);
 			Assert.Equal ("Test-1-6", GameManager.currentManager.selectedBookLevel.text);
 			Assert.Equal (new[] { 1, 2, 3, 4, 5, 6 }, TestList ());
-			AssertLoadAsked ("GamePlay_Test");
+			App.AssertLoaded ("GamePlay_Test");
 
 			Open ("Vocabulary");
 			Scenes.Click (Page (0)._btnBook);
@@ -142,7 +132,7 @@ public class BooksTests
 			Assert.Equal ("Vocabulary", Host.ActiveScene);
 			Assert.Empty (Host.Errors);
 			Scenes.Click (locked._btnPurchaseLock);
-			AssertLoadAsked ("Purchase");
+			App.AssertLoaded ("Purchase");
 		}
 	}
 
@@ -152,7 +142,7 @@ public class BooksTests
 		using (var app = new App ()) {
 			Open ("Vocabulary");
 			Scenes.Click (App.Find<VocabularyController> ()._navigationBar._btnLeftTop);
-			AssertLoadAsked ("GameMenu");
+			App.AssertLoaded ("GameMenu");
 		}
 	}
 
@@ -355,7 +345,7 @@ public class BooksTests
 		using (var app = new App ()) {
 			Open ("Report");
 			Scenes.Click (App.Find<Report_Controller> ()._navigationBar._btnLeftTop);
-			AssertLoadAsked ("GameMenu");
+			App.AssertLoaded ("GameMenu");
 		}
 	}
 

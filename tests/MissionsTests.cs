@@ -23,11 +23,11 @@ public class MissionsTests
 			Scenes.Click (menu._btnMission);
 			Assert.True (App.Until (() => App.Find<MissionSelection> () != null));
 			Scenes.Click (App.Menu ()._btnVocabulary);
-			AssertLoadAsked ("Vocabulary");
+			App.AssertLoaded ("Vocabulary");
 			Scenes.Click (App.Menu ()._btnReport);
-			AssertLoadAsked ("Report");
+			App.AssertLoaded ("Report");
 			Scenes.Click (App.Menu ()._btnPurchase);
-			AssertLoadAsked ("Purchase");
+			App.AssertLoaded ("Purchase");
 			menu = App.Menu ();
 			Scenes.Click (menu._navigationBar._btnLeftTop);
 			Assert.True (App.Until (() => Host.ActiveScene == "Home"));
@@ -161,7 +161,7 @@ public class MissionsTests
 			Assert.Equal ("大", GameManager.currentManager.selectedBookLevel.text);
 			Scenes.Click (App.Cell (map, 7).GetComponent<Button> ());
 			Scenes.Click (map._btnPurchaseAndNextMission);
-			AssertLoadAsked ("Purchase");
+			App.AssertLoaded ("Purchase");
 			Assert.Empty (Host.Errors);
 		}
 	}
@@ -194,15 +194,6 @@ public class MissionsTests
 	}
 
 	// ---- helpers
-
-	/// <summary>Another issue's scene was asked for: it is loaded once its builder is registered; until then the engine stand-in
-	/// logs the load of an unknown scene, as Unity does, and that log is taken as the ask.</summary>
-	static void AssertLoadAsked (string scene)
-	{
-		string unknown = "Scene '" + scene + "' couldn't be loaded";
-		Assert.True (App.Until (() => Host.ActiveScene == scene || Host.Errors.Any (e => e.StartsWith (unknown))), scene + " not asked for");
-		Host.Errors.RemoveAll (e => e.StartsWith (unknown));
-	}
 
 	static BookInfo Book (string id) { return GameManager.currentManager.getBook (id); }
 

@@ -107,10 +107,8 @@ public class ProfilesTests
 			Scenes.Click (alert._btnConfirm2);
 			Frames ();
 			Assert.Single (Profile.loadSave ());
-			if (Host.HasScene ("RegisterControl")) {
-				Assert.Contains ("RegisterControl", Host.LoadedScenes);
-				Assert.Empty (Host.Errors);
-			} else Assert.Contains (Host.Errors, e => e.Contains ("'RegisterControl'"));
+			Assert.Contains ("RegisterControl", Host.LoadedScenes);
+			Assert.Empty (Host.Errors);
 		}
 	}
 
@@ -183,10 +181,8 @@ public class ProfilesTests
 			Scenes.Click (form._btnConfirm);
 			Frames ();
 			Assert.Equal ("Amy", Profile.loadSave () [0].profileName);
-			if (Host.HasScene ("GameMenu")) {
-				Assert.Equal ("GameMenu", Host.ActiveScene);
-				Assert.Empty (Host.Errors);
-			} else Assert.Contains (Host.Errors, e => e.Contains ("'GameMenu'"));
+			Assert.Equal ("GameMenu", Host.ActiveScene);
+			Assert.Empty (Host.Errors);
 		}
 	}
 

@@ -29,8 +29,8 @@ namespace Server
                 case "device.asp": return DeviceGuid(form);
                 case "devicehistory.asp": return DeviceLog(form, _deviceHistories);
                 case "deviceaction.asp": return DeviceLog(form, _deviceActions);
-                case "devicecurrency.asp": return DeviceCurrency(form);
-                case "devicetoken.asp": return DeviceToken(form);
+                case "devicecurrency.asp": return DeviceValue(form, "Currency", _currencies);
+                case "devicetoken.asp": return DeviceValue(form, "DeviceToken", _tokens);
                 case "memberregister.asp": return MemberRegister(form);
                 case "memberverifystatus.asp": return MemberVerifyStatus(form);
                 case "memberprofile.asp": return MemberProfile(form);
@@ -143,34 +143,19 @@ namespace Server
             }
         }
 
-        /// <summary>DeviceCurrency.asp: DeviceID, Currency, DeviceOS → code 1 and the currency kept; code 0 when a field is empty.</summary>
-        private Dictionary<string, object> DeviceCurrency(Dictionary<string, string> form)
+        /// <summary>DeviceCurrency.asp (Currency) and DeviceToken.asp (DeviceToken), with DeviceID and DeviceOS → code 1 and
+        /// the value kept by DeviceID; code 0 when a field is empty.</summary>
+        private Dictionary<string, object> DeviceValue(Dictionary<string, string> form, string field, Dictionary<string, string> store)
         {
             string deviceId = Field(form, "DeviceID");
-            string currency = Field(form, "Currency");
-            if (deviceId.Length == 0 || currency.Length == 0)
+            string value = Field(form, field);
+            if (deviceId.Length == 0 || value.Length == 0)
             {
-                return Code(0, "DeviceID or Currency missing");
+                return Code(0, "DeviceID or " + field + " missing");
             }
             lock (_gate)
             {
-                _currencies[deviceId] = currency;
-            }
-            return Code(1);
-        }
-
-        /// <summary>DeviceToken.asp: DeviceID, DeviceToken, DeviceOS → code 1 and the token kept; code 0 when a field is empty.</summary>
-        private Dictionary<string, object> DeviceToken(Dictionary<string, string> form)
-        {
-            string deviceId = Field(form, "DeviceID");
-            string token = Field(form, "DeviceToken");
-            if (deviceId.Length == 0 || token.Length == 0)
-            {
-                return Code(0, "DeviceID or DeviceToken missing");
-            }
-            lock (_gate)
-            {
-                _tokens[deviceId] = token;
+                store[deviceId] = value;
             }
             return Code(1);
         }
