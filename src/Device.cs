@@ -265,9 +265,20 @@ public class Device : ConnectionDelegate
 
 	public void didConnectionFail(int requestCode, Dictionary<string, string> header)
 	{
-		if (requestCode == Device.REQUEST_Currency && requestCode == 1)
+		// A failed post lets its in-flight entry or lock go, so that it is sent again later.
+		if (requestCode == Device.REQUEST_Currency)
 		{
-			AppManager.sharedManager.isWaittingToUploadCurrency = false;
+			PlayerPrefs.DeleteKey("isPostingCurrency");
+		}
+		if (requestCode == Device.REQUEST_LOGACTION)
+		{
+			this.uploadingAction = null;
+			AppConfig.saveData();
+		}
+		if (requestCode == Device.REQUEST_LOGHistory)
+		{
+			this.uploadingHistory = null;
+			AppConfig.saveData();
 		}
 	}
 

@@ -82,4 +82,28 @@ public class DeviceTests
 			Assert.Single (app.Server.RequestsTo ("DeviceToken.asp"));
 		}
 	}
+
+	[Fact]
+	public void LogsAndTheCurrencyQueuedWhileTheServerIsDownAreSentOnTheNextStart ()
+	{
+		using (var app = new App (false)) {
+			app.Server.Stop ();
+			app.Launch ();
+			App.Until (() => false, 6);
+			app.Server.Start ();
+			app.Relaunch ();
+			Assert.True (App.Until (() => !AppManager.sharedManager.isWaittingToUploadCurrency), "currency not posted after a failed post");
+			Assert.Equal ("HKD", app.Server.Currencies [SystemInfo.deviceUniqueIdentifier]);
+			app.Server.Stop ();
+			app.Relaunch ();
+			App.ToGameMenu ();
+			Device.logHistory ("CloseApp");
+			Device.logAction ("Open", "Book", "2");
+			App.Until (() => false, 6);
+			app.Server.Start ();
+			app.Relaunch ();
+			Assert.True (App.Until (() => app.Server.DeviceHistories.Any (h => h ["PageNext"] == "CloseApp") && app.Server.DeviceActions.Count == 1), "queued logs not sent");
+			Assert.True (App.Until (() => Queue ("historyArray").Count == 0 && Queue ("actionArray").Count == 0), "sent logs left in the queue");
+		}
+	}
 }
