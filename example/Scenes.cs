@@ -167,6 +167,7 @@ public static class Scenes
 		Button ("BtnPrivacy", home._gameObjectCSPage.transform, home.visitWebSite_Privacy);
 		Button ("BtnSupport", home._gameObjectCSPage.transform, home.sendSupportEmail);
 		Button ("BtnClose", home._gameObjectCSPage.transform, () => home.showCSPage (false));
+		Make<Image> ("ConsolePressArea", canvas.transform).gameObject.AddComponent<LongPressObject> ().time = 3;
 	}
 
 	// ---- the parental gate (additive)

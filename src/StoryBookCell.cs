@@ -211,8 +211,8 @@ public class StoryBookCell : MonoBehaviour,AudioManagerDelegate,FileManager.Audi
 
     public void didAudioNotFound(string tag, string path)
     {
-        // A missing clip is still passed on, with null, under the same tag.
-        AudioManager.currentManager().play(tag,this,null,false);
+        // A missing clip is still passed on, with null, under the same tag without its pitch.
+        AudioManager.currentManager().play(tag.Split('|')[0],this,null,false);
     }
 
     public void didAudioPlayFinished(string tag)

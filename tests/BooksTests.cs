@@ -271,6 +271,20 @@ public class BooksTests
 	}
 
 	[Fact]
+	public void StoryBookGoesOnPastAPageWhoseClipIsMissing ()
+	{
+		using (var app = new App ()) {
+			File.Delete (FileManager.DefaultBooksDirectory + "1/Example/2/1/Audio_HK.mp3");
+			StoryBook story = OpenStory ();
+			Assert.True (App.Until (() => story._btnNext.gameObject.activeSelf));
+			Scenes.Click (story._btnNext);
+			Assert.True (App.Until (() => !story._btnNext.gameObject.activeSelf));
+			Assert.True (App.Until (() => story._btnNext.gameObject.activeSelf && story._btnBack.gameObject.activeSelf), "stuck on the page without its clip");
+			Assert.Empty (Host.Errors);
+		}
+	}
+
+	[Fact]
 	public void StoryBookReadsInPutonghuaForAPutonghuaProfile ()
 	{
 		using (var app = new App ()) {

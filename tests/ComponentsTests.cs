@@ -418,10 +418,9 @@ public class ComponentsTests
 				GameObject main = canvas.Find ("AppConsloe_MainPanel").gameObject;
 				Text text = main.GetComponentsInChildren<Text> (true).First (t => t.name == "AppConsloe_Text");
 				Assert.False (toggle.activeSelf);
-				var logo = Parts.Make<LongPressObject> ("Logo", App.Find<HomeControl> ().transform);
-				logo.time = 2;
+				var logo = App.Find<LongPressObject> ();
 				logo.OnPointerDown (Parts.Pointer ());
-				Host.RunFor (2.1f);
+				Host.RunFor (3.1f);
 				logo.OnPointerUp (Parts.Pointer ());
 				Assert.True (toggle.activeSelf);
 
@@ -444,7 +443,7 @@ public class ComponentsTests
 
 				logo.OnPointerDown (Parts.Pointer ());
 				logo.OnPointerUp (Parts.Pointer ());
-				Host.RunFor (2.1f);
+				Host.RunFor (3.1f);
 				Assert.False (toggle.activeSelf);
 				Assert.Empty (Host.Errors);
 			}
