@@ -25,11 +25,12 @@ public static class Scenes
 		return server;
 	}
 
-	/// <summary>Sets the data folders, registers every scene and loads the launch scene.</summary>
+	/// <summary>Sets the data folders, registers every scene and loads the launch scene; the activity starts the expansion file's download.</summary>
 	public static void Launch (string dataFolder)
 	{
 		Setup (dataFolder);
 		UnityEngine.SceneManagement.SceneManager.LoadScene ("Launch");
+		UnityEngine.Android.ExpansionFileDownload.Start ();
 	}
 
 	public static void Setup (string dataFolder)

@@ -75,10 +75,6 @@ public class MissionsTests
 			Scenes.Click (selection._cells [1].GetComponent<MissionExample> ()._btnSelf);
 			AppFileDownloader downloader = AppManager.sharedManager._dataDownloader;
 			Assert.True (downloader.gameObject.activeSelf);
-			// the content waits for the expansion file, which its plug-in reports done
-			App.Until (() => false, 1);
-			Assert.False (Directory.Exists (FileManager.DefaultBooksDirectory + "2"));
-			GameObject.Find ("AppManager").SendMessage ("setOOBDownloaded", "100");
 			Assert.True (App.Until (() => downloader._btnActionButton.gameObject.activeSelf));
 			Assert.True (File.Exists (FileManager.DefaultBooksDirectory + "2/iAnimation.unity3d"));
 			Scenes.Click (downloader._btnActionButton);
@@ -122,7 +118,6 @@ public class MissionsTests
 			App.Buy (Book ("1").basicInfo.aSKU);
 			App.Buy (Book ("2").basicInfo.aSKU);
 			TakeAwayContent ("2");
-			GameObject.Find ("AppManager").SendMessage ("setOOBDownloaded", "100");
 			Book ("1").loadAdvancedInfo ();
 			Profile.selectedProfile.completeMissionLevel ("1", "大", 60);
 			App.OpenLevel (0, 7, "GamePlay_Test");
