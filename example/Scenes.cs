@@ -375,12 +375,12 @@ public static class Scenes
 	}
 
 	/// <summary>
-	/// The words of the shipped content (Words/&lt;hex&gt;) with the book whose levels teach them (or, for a word no level
-	/// teaches, the book whose Requirement lists it): each word's animation bundle holds a scene named after its hex.
+	/// The words of the shipped content (Words/&lt;hex&gt;) with the first book whose levels teach them: each word's
+	/// animation bundle holds a scene named after its hex.
 	/// </summary>
 	static readonly string[,] WordBooks = {
-		{ "4e00", "1" }, { "4e8c", "1" }, { "4e09", "1" }, { "4eba", "1" }, { "5927", "1" },
-		{ "53e3", "2" }, { "65e5", "2" }, { "5c71", "2" }, { "6728", "2" }, { "6708", "2" }, { "5c0f", "2" },
+		{ "4e00", "1" }, { "4e8c", "1" }, { "4e09", "1" }, { "4eba", "1" }, { "5927", "1" }, { "5c0f", "1" },
+		{ "53e3", "1" }, { "65e5", "1" }, { "5c71", "2" }, { "6728", "2" }, { "6708", "2" },
 	};
 
 	// ---- GamePlay_Draw: the draw page at x = 0 and the example pages to its right, the Next/Replay/Finish buttons
@@ -693,7 +693,7 @@ public static class Scenes
 	{
 		Report_User_Sub_Content row = Make<Report_User_Sub_Content> ("UserSubContent");
 		row.GetComponent<RectTransform> ().sizeDelta = new Vector2 (1800, 300);
-		row._txtText = new Image [5];
+		row._txtText = new Image [8];
 		for (int i = 0; i < row._txtText.Length; i++) row._txtText [i] = Make<Image> ("Text" + i, row.transform);
 		Host.Wire (row);
 		foreach (GameObject dim in new[] { row._gmDimView, row._gmDimViewLastTen, row._gmFullDim, row._gmPreparing }) dim.SetActive (false);

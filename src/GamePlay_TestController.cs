@@ -288,7 +288,6 @@ public class GamePlay_TestController : MonoBehaviour, LoadingManagerDelegate, Na
 			NonLevelFileData = false;
 			LoadingManager.sharedManager.loadLevel ("MissionMap");
 		} else if (command == 0) {
-			NonLevelFileData = false;
 			LoadingManager.sharedManager.loadLevel ("GamePlay_Test");
 		} else if (command == 1) {
 			this._page++;

@@ -16,7 +16,7 @@ public class BooksTests
 	static readonly Color Tinted = new Color (1.0f, 0.9647059f, 0.5372549f);
 	static readonly Color Learned = new Color (0.5019608f, 0, 0);
 	static readonly Color Coloured = new Color (242 / 255f, 105 / 255f, 102 / 255f);
-	static readonly string[] Book1 = { "Start", "一", "二", "三", "人", "Quiz-1-4", "大", "Test-1-6" };
+	static readonly string[] Book1 = { "Start", "一", "二", "三", "人", "Quiz-1-4", "大", "小", "口", "日", "Test-1-9" };
 
 	/// <summary>The profile finishes these levels, as the end of a level records them.</summary>
 	static void Finish (string bookID, params string[] levels)
@@ -95,8 +95,8 @@ public class BooksTests
 
 			Open ("Vocabulary");
 			Scenes.Click (Page (0)._btnDiamond);
-			Assert.Equal ("Test-1-6", GameManager.currentManager.selectedBookLevel.text);
-			Assert.Equal (new[] { 1, 2, 3, 4, 5, 6 }, TestList ());
+			Assert.Equal ("Test-1-9", GameManager.currentManager.selectedBookLevel.text);
+			Assert.Equal (new[] { 1, 2, 3, 4, 5, 6, 7, 8, 9 }, TestList ());
 			App.AssertLoaded ("GamePlay_Test");
 
 			Open ("Vocabulary");
@@ -158,9 +158,7 @@ public class BooksTests
 		}
 	}
 
-	/// <summary>The slots after the book's last quiz open a free quiz on the words after it, with no level file.
-	/// The ask is read at once and no frame run after it: on the shipped content that quiz holds one word (大), and
-	/// GamePlay_Test never opens with fewer than four (its wrong-word loop does not end).</summary>
+	/// <summary>The slots after the book's last quiz open a free quiz on the words after it, with no level file.</summary>
 	[Fact]
 	public void VocabularyEveryQuizSlotOpensAQuizWithoutScoreBeyondTheLevelsDone ()
 	{
@@ -172,8 +170,8 @@ public class BooksTests
 				Assert.Equal ("1", GameManager.currentManager.selectedBook.bookID);
 				Assert.Null (GameManager.currentManager.selectedBookLevel);
 				Assert.True (GamePlay_TestController.NonLevelFileData);
-				Assert.Equal ("Quiz-6-6", GamePlay_TestController.NonLevelFileDataName);
-				Assert.Equal (new[] { 6 }, TestList ());
+				Assert.Equal ("Quiz-6-9", GamePlay_TestController.NonLevelFileDataName);
+				Assert.Equal (new[] { 6, 7, 8, 9 }, TestList ());
 				Assert.True (GamePlay_TestController.DisableUpdateScore);
 			}
 			AssertLoadingAsked ("GamePlay_Test");
@@ -344,8 +342,9 @@ public class BooksTests
 			Finish ("2", "Start", "口");
 			Open ("Report");
 			Report_Controller report = App.Find<Report_Controller> ();
-			Assert.Equal (new[] { Coloured, Coloured, Color.white, Color.white, Color.white }, report._subContents ["1"]._txtText.Select (i => i.color));
-			Assert.Equal (new[] { Coloured, Color.white, Color.white, Color.white, Color.white }, report._subContents ["2"]._txtText.Select (i => i.color));
+			Color w = Color.white;
+			Assert.Equal (new[] { Coloured, Coloured, w, w, w, w, Coloured, w }, report._subContents ["1"]._txtText.Select (i => i.color));
+			Assert.Equal (new[] { Coloured, w, w, w, w, w, w, w }, report._subContents ["2"]._txtText.Select (i => i.color));
 			Assert.All (report._subContents ["3"]._txtText, i => Assert.Equal (Color.white, i.color));
 			Assert.Equal ("3個字", report._userMainContent._txtContent [2].text);
 			Assert.Equal ("3分0秒", report._userMainContent._txtContent [1].text);
@@ -367,14 +366,11 @@ public class BooksTests
 	public void ReportColoursACharacterInEveryBookHoldingItAndCountsItOnce ()
 	{
 		using (var app = new App ()) {
-			string words = Path.Combine (FileManager.DefaultPreviewDirectory, "2", "Word_HK.xml");
-			File.WriteAllText (words, File.ReadAllText (words).Replace ("|山|", "|人|"));
-			GameManager.currentManager.reload ();
 			Finish ("1", "人");
 			Open ("Report");
 			Report_Controller report = App.Find<Report_Controller> ();
 			Assert.Equal (Coloured, report._subContents ["1"]._txtText [3].color);
-			Assert.Equal (Coloured, report._subContents ["2"]._txtText [2].color);
+			Assert.Equal (Coloured, report._subContents ["2"]._txtText [7].color);
 			Assert.Equal ("1個字", report._userMainContent._txtContent [2].text);
 			Assert.Empty (Host.Errors);
 		}

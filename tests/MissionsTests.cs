@@ -41,7 +41,7 @@ public class MissionsTests
 	{
 		using (var app = new App ()) {
 			Book ("1").loadAdvancedInfo ();
-			Profile.selectedProfile.completeMissionLevel ("1", "Test-1-6", 60);
+			Profile.selectedProfile.completeMissionLevel ("1", "Test-1-9", 60);
 			MissionSelection selection = App.Selection ();
 			MissionExample[] cells = selection._cells.Select (c => c.GetComponent<MissionExample> ()).ToArray ();
 			Assert.Equal (new[] { "數數看", "山與月", "天與地", "火與水" }, cells.Select (c => c._txtTitle.text));
@@ -119,9 +119,9 @@ public class MissionsTests
 			App.Buy (Book ("2").basicInfo.aSKU);
 			TakeAwayContent ("2");
 			Book ("1").loadAdvancedInfo ();
-			Profile.selectedProfile.completeMissionLevel ("1", "大", 60);
-			App.OpenLevel (0, 7, "GamePlay_Test");
-			Assert.Equal (new[] { 1, 2, 3, 4, 5, 6 }, GameManager.currentManager.selectedTestList.Select (t => t.Value));
+			Profile.selectedProfile.completeMissionLevel ("1", "日", 60);
+			App.OpenLevel (0, 10, "GamePlay_Test");
+			Assert.Equal (new[] { 1, 2, 3, 4, 5, 6, 7, 8, 9 }, GameManager.currentManager.selectedTestList.Select (t => t.Value));
 
 			MissionMap map = FinishLevel ();
 			Assert.True (App.Until (() => map._gmCompleteMission.activeSelf, 60));

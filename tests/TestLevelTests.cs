@@ -27,6 +27,14 @@ public class TestLevelTests
 		App.OpenLevel (0, level, "GamePlay_Test");
 		return Opened ();
 	}
+	/// <summary>Taps a quiz slot of book 1's page in Vocabulary.</summary>
+	static GamePlay_TestController FromVocabulary (int slot)
+	{
+		UnityEngine.SceneManagement.SceneManager.LoadScene ("Vocabulary");
+		Assert.True (App.Until (() => GameObject.Find ("0_Vocabulary") != null));
+		Scenes.Click (GameObject.Find ("0_Vocabulary").GetComponent<VocabularyCell> ()._btnQuizList [slot]);
+		return Opened ();
+	}
 	static GamePlay_TestController Opened (GamePlay_TestController previous = null)
 	{
 		GamePlay_TestController test = null;
@@ -196,9 +204,9 @@ public class TestLevelTests
 			BookInfo book = GameManager.currentManager.getBook ("1");
 			App.Buy (book.basicInfo.aSKU);
 			book.loadAdvancedInfo ();
-			Profile.selectedProfile.completeMissionLevel ("1", "大", 10);
+			Profile.selectedProfile.completeMissionLevel ("1", "日", 10);
 			int stars = Profile.selectedProfile.star, diamonds = Profile.selectedProfile.diamand;
-			GamePlay_TestController test = FromMap (7);
+			GamePlay_TestController test = FromMap (10);
 			Assert.NotNull (GameObject.Find ("9_ExampleContent"));
 			PlayToEnd (test, 10, 1);
 			Scenes.Click (test._btn_Alert_Finish);
@@ -207,29 +215,43 @@ public class TestLevelTests
 			Profile profile = Profile.selectedProfile;
 			Assert.Equal (diamonds + 1, profile.diamand);
 			Assert.Equal (stars, profile.star);
-			Assert.Equal (7, profile.missionRecordInfo.completedLevel ("1"));
-			Assert.Contains (profile.profileHistoryArray, h => h.missionID == "1" && h.missionText == "Test-1-6");
+			Assert.Equal (10, profile.missionRecordInfo.completedLevel ("1"));
+			Assert.Contains (profile.profileHistoryArray, h => h.missionID == "1" && h.missionText == "Test-1-9");
 			Assert.Empty (Host.Errors);
 		}
 	}
 
 	[Fact]
-	public void AFreeQuizFromVocabularyKeepsItsScoreUnderItsNameAndReturnsToVocabulary ()
+	public void AFreeQuizSlotFromVocabularyIsPlayedToItsEndKeepsItsScoreUnderItsNameAndReturnsToVocabulary ()
 	{
 		using (var app = new App ()) {
 			int stars = Profile.selectedProfile.star;
-			var vocabulary = new GameObject ("Vocabulary");
-			vocabulary.SetActive (false);
-			vocabulary.AddComponent<VocabularyController> ().didButtonLevelClciked (GameManager.currentManager.getBook ("1"), "Quiz-1-6");
-			Object.Destroy (vocabulary);
-			GamePlay_TestController test = Opened ();
+			GamePlay_TestController test = FromVocabulary (1);
+			Assert.Equal ("Quiz-6-9", GamePlay_TestController.NonLevelFileDataName);
 			Assert.Equal (TextLocalized.getText ("STRING_Vocabulary_Title"), test._navigationBar._indexString [0]);
 			PlayToEnd (test, 5, 1);
 			Scenes.Click (test._btn_Alert_Finish);
 			Assert.Equal ("Vocabulary", LoadingLevel ());
-			Assert.Equal (4, Profile.selectedProfile.missionRecordInfo.getQuizFinisedID ("1", "Quiz-1-6"));
+			Assert.Equal (4, Profile.selectedProfile.missionRecordInfo.getQuizFinisedID ("1", "Quiz-6-9"));
 			Assert.Equal (stars, Profile.selectedProfile.star);
 			Assert.False (GamePlay_TestController.NonLevelFileData);
+			Assert.Empty (Host.Errors);
+		}
+	}
+
+	[Fact]
+	public void TryAgainAfterLosingEveryHeartInAFreeQuizGivesTheSameQuiz ()
+	{
+		using (var app = new App ()) {
+			GamePlay_TestController test = FromVocabulary (2);
+			TestContentCell cell = Page (0);
+			for (int m = 0; m < 5; m++) Miss (cell);
+			Scenes.Click (test._btn_Alert_Fail_Try);
+			test = Opened (test);
+			Assert.True (GamePlay_TestController.NonLevelFileData);
+			Assert.Equal ("Quiz-6-9", GamePlay_TestController.NonLevelFileDataName);
+			Assert.Contains (Gap (Page (0)).text, new[] { "大", "小", "口", "日" });
+			PlayToEnd (test, 5, 0);
 			Assert.Empty (Host.Errors);
 		}
 	}
