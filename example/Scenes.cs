@@ -375,12 +375,12 @@ public static class Scenes
 	}
 
 	/// <summary>
-	/// The words of the shipped content (Words/&lt;hex&gt;) with the first book whose levels teach them: each word's
+	/// The words of the shipped content (Words/&lt;hex&gt;) with the one book whose levels teach them: each word's
 	/// animation bundle holds a scene named after its hex.
 	/// </summary>
 	static readonly string[,] WordBooks = {
-		{ "4e00", "1" }, { "4e8c", "1" }, { "4e09", "1" }, { "4eba", "1" }, { "5927", "1" }, { "5c0f", "1" },
-		{ "53e3", "1" }, { "65e5", "1" }, { "5c71", "2" }, { "6728", "2" }, { "6708", "2" },
+		{ "4e00", "1" }, { "4e8c", "1" }, { "4e09", "1" }, { "4eba", "1" }, { "5927", "1" }, { "5c0f", "1" }, { "5341", "1" }, { "4e2d", "1" },
+		{ "53e3", "2" }, { "65e5", "2" }, { "5c71", "2" }, { "6728", "2" }, { "6708", "2" }, { "738b", "2" }, { "5b50", "2" }, { "624b", "2" },
 	};
 
 	// ---- GamePlay_Draw: the draw page at x = 0 and the example pages to its right, the Next/Replay/Finish buttons
@@ -600,7 +600,7 @@ public static class Scenes
 		Host.Wire (vocabulary);
 	}
 
-	/// <summary>A book's page: five word buttons and three star-ball quiz slots on the main panel, the dim panels over it.</summary>
+	/// <summary>A book's page: a word button for each of a book's eight words and three star-ball quiz slots on the main panel, the dim panels over it.</summary>
 	static GameObject VocabularyCellPrefab ()
 	{
 		VocabularyCell cell = Make<VocabularyCell> ("VocabularyCell");
@@ -609,7 +609,7 @@ public static class Scenes
 		Transform main = cell._gmMainContentPanel.transform;
 		cell._imgContent = Make<Image> ("ImgContent", main);
 		cell._btnTextList = new List<Button> ();
-		for (int i = 0; i < 5; i++) cell._btnTextList.Add (Button ("BtnText" + i, main));
+		for (int i = 0; i < 8; i++) cell._btnTextList.Add (Button ("BtnText" + i, main));
 		cell._gmStarBallPanel = UI ("StarBallPanel", main);
 		cell._btnQuizList = new List<Button> ();
 		cell._imgQuizLockList = new List<Image> ();

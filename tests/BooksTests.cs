@@ -16,7 +16,7 @@ public class BooksTests
 	static readonly Color Tinted = new Color (1.0f, 0.9647059f, 0.5372549f);
 	static readonly Color Learned = new Color (0.5019608f, 0, 0);
 	static readonly Color Coloured = new Color (242 / 255f, 105 / 255f, 102 / 255f);
-	static readonly string[] Book1 = { "Start", "一", "二", "三", "人", "Quiz-1-4", "大", "小", "口", "日", "Test-1-9" };
+	static readonly string[] Book1 = { "Start", "一", "二", "三", "人", "Quiz-1-4", "大", "小", "十", "中", "Test-1-9" };
 
 	/// <summary>The profile finishes these levels, as the end of a level records them.</summary>
 	static void Finish (string bookID, params string[] levels)
@@ -45,18 +45,29 @@ public class BooksTests
 
 	// ---- issue 10: Vocabulary
 
+	/// <summary>Each book shows a page, tinted by the levels done, whose word buttons open every word of the book.</summary>
 	[Fact]
 	public void VocabularyShowsAPageABookTintedByTheLevelsDone ()
 	{
 		using (var app = new App ()) {
+			App.Buy (GameManager.currentManager.getBook ("2").basicInfo.aSKU);
 			Finish ("1", "Start", "一", "二");
 			Open ("Vocabulary");
 			Assert.Equal (4, App.Find<VocabularyController> ()._scrollabelPanel.transform.childCount);
 			VocabularyCell book1 = Page (0);
 			Assert.NotNull (book1._imgContent.sprite);
-			Assert.Equal (new[] { Color.white, Color.white, Tinted, Tinted, Tinted }, book1._btnTextList.Select (b => b.targetGraphic.color));
+			Color t = Tinted;
+			Assert.Equal (new[] { Color.white, Color.white, t, t, t, t, t, t }, book1._btnTextList.Select (b => b.targetGraphic.color));
 			Assert.False (book1._btnDiamond.interactable);
 			Assert.False (book1._btnBook.gameObject.activeSelf);
+			foreach (int page in new[] { 0, 1 }) {
+				var opened = new List<string> ();
+				foreach (Button word in Page (page)._btnTextList) {
+					Scenes.Click (word);
+					opened.Add (GameManager.currentManager.selectedBookLevel.text);
+				}
+				Assert.Equal (GameManager.currentManager.getBook (page).basicInfo.text.Where (w => w.Length == 1), opened);
+			}
 			Assert.Empty (Host.Errors);
 		}
 	}
@@ -343,7 +354,7 @@ public class BooksTests
 			Open ("Report");
 			Report_Controller report = App.Find<Report_Controller> ();
 			Color w = Color.white;
-			Assert.Equal (new[] { Coloured, Coloured, w, w, w, w, Coloured, w }, report._subContents ["1"]._txtText.Select (i => i.color));
+			Assert.Equal (new[] { Coloured, Coloured, w, w, w, w, w, w }, report._subContents ["1"]._txtText.Select (i => i.color));
 			Assert.Equal (new[] { Coloured, w, w, w, w, w, w, w }, report._subContents ["2"]._txtText.Select (i => i.color));
 			Assert.All (report._subContents ["3"]._txtText, i => Assert.Equal (Color.white, i.color));
 			Assert.Equal ("3個字", report._userMainContent._txtContent [2].text);
@@ -366,11 +377,14 @@ public class BooksTests
 	public void ReportColoursACharacterInEveryBookHoldingItAndCountsItOnce ()
 	{
 		using (var app = new App ()) {
+			string words = Path.Combine (FileManager.DefaultPreviewDirectory, "2", "Word_HK.xml");
+			File.WriteAllText (words, File.ReadAllText (words).Replace ("|山|", "|人|"));
+			GameManager.currentManager.reload ();
 			Finish ("1", "人");
 			Open ("Report");
 			Report_Controller report = App.Find<Report_Controller> ();
 			Assert.Equal (Coloured, report._subContents ["1"]._txtText [3].color);
-			Assert.Equal (Coloured, report._subContents ["2"]._txtText [7].color);
+			Assert.Equal (Coloured, report._subContents ["2"]._txtText [2].color);
 			Assert.Equal ("1個字", report._userMainContent._txtContent [2].text);
 			Assert.Empty (Host.Errors);
 		}

@@ -205,6 +205,27 @@ public class DrawTests
 		}
 	}
 
+	/// <summary>Book 2 bought alone, book 1 left on its free trial: book 2's first word is played from its map to Finish.</summary>
+	[Fact]
+	public void ABookBoughtAlonePlaysItsFirstLevelFromTheMapToFinish ()
+	{
+		using (var app = new App ()) {
+			App.Buy (GameManager.currentManager.getBook ("2").basicInfo.aSKU);
+			App.OpenLevel (1, 1, "GamePlay_Draw");
+			GamePlay_DrawController game = App.Find<GamePlay_DrawController> ();
+			DrawPanel panel = ReadyToTrace ();
+			foreach (Vector2[] stroke in Outline ("口")) Trace (panel, stroke);
+			Solve (NextExample (game, 0));
+			Assert.True (App.Until (() => Shown (game._btnNext)));
+			Solve (NextExample (game, 1));
+			Assert.True (App.Until (() => Shown (game._btnFinish)), "last example not finished");
+			Scenes.Click (game._btnFinish);
+			Assert.Equal (1, Profile.selectedProfile.missionRecordInfo.completedLevel ("2"));
+			Assert.True (App.Until (() => Host.ActiveScene == "MissionMap"), "not back on the map");
+			Assert.Empty (Host.Errors);
+		}
+	}
+
 	[Fact]
 	public void AWordOfAnotherUnboughtBookSendsTheUserHome ()
 	{

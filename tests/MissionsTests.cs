@@ -119,7 +119,7 @@ public class MissionsTests
 			App.Buy (Book ("2").basicInfo.aSKU);
 			TakeAwayContent ("2");
 			Book ("1").loadAdvancedInfo ();
-			Profile.selectedProfile.completeMissionLevel ("1", "日", 60);
+			Profile.selectedProfile.completeMissionLevel ("1", "中", 60);
 			App.OpenLevel (0, 10, "GamePlay_Test");
 			Assert.Equal (new[] { 1, 2, 3, 4, 5, 6, 7, 8, 9 }, GameManager.currentManager.selectedTestList.Select (t => t.Value));
 

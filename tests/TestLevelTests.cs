@@ -204,7 +204,7 @@ public class TestLevelTests
 			BookInfo book = GameManager.currentManager.getBook ("1");
 			App.Buy (book.basicInfo.aSKU);
 			book.loadAdvancedInfo ();
-			Profile.selectedProfile.completeMissionLevel ("1", "日", 10);
+			Profile.selectedProfile.completeMissionLevel ("1", "中", 10);
 			int stars = Profile.selectedProfile.star, diamonds = Profile.selectedProfile.diamand;
 			GamePlay_TestController test = FromMap (10);
 			Assert.NotNull (GameObject.Find ("9_ExampleContent"));
@@ -250,7 +250,7 @@ public class TestLevelTests
 			test = Opened (test);
 			Assert.True (GamePlay_TestController.NonLevelFileData);
 			Assert.Equal ("Quiz-6-9", GamePlay_TestController.NonLevelFileDataName);
-			Assert.Contains (Gap (Page (0)).text, new[] { "大", "小", "口", "日" });
+			Assert.Contains (Gap (Page (0)).text, new[] { "大", "小", "十", "中" });
 			PlayToEnd (test, 5, 0);
 			Assert.Empty (Host.Errors);
 		}
