@@ -14,8 +14,9 @@ public class AppLanguageAnimatorControl : MonoBehaviour
 	
 	private void Start() 
 	{
-		// Unlike the image and text controls, this assumes a selected profile exists.
-		UpdateLang(Profile.selectedProfile.profileConfig.textLang);
+		// Like the image and text controls, a later updateLang reaches it when no profile exists yet.
+		if( Profile.selectedProfile != null )
+			UpdateLang(Profile.selectedProfile.profileConfig.textLang);
 		AppLanguageManager.addAnimatorControl(this);
 	}
 	

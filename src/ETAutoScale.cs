@@ -33,7 +33,7 @@ public class ETAutoScale : MonoBehaviour {
 	{
 		scaleSize = newScaleSize;
 		RectTransform myRect = gameObject.GetComponent<RectTransform>();
-		myRect.localScale = new Vector2( scaleSize, scaleSize );
+		myRect.localScale = new Vector3( scaleSize, scaleSize, myRect.localScale.z );
 		isFixed = true;
 	}
 }

@@ -46,10 +46,7 @@ public class ETButtonMutilTargetGraphic : MonoBehaviour, IEventSystemHandler, IP
 		bool allIsFinish = true;
 		foreach (Image image in this.gameObject.GetComponentsInChildren<Image>()) 
 		{
-			// Reset for every image, so only the last image checked decides whether the tween has
-			// finished.
-			allIsFinish = true;
-
+			// Any image still short of its target keeps the tween running.
 			if(image != _image)
 			{
 				Color originColor = getOriginColor(image);

@@ -111,9 +111,10 @@ public class ETPositionConverter
 			if(rectParent != null){
 				// Moving the anchor toward a parent edge moves the origin by the change times the
 				// parent size, so it is subtracted. Only anchorMin is used, and the parent's
-				// sizeDelta is taken as its size.
-				anchorPos.x = anchorPos.x + (newAnchorMin.x - anchorMin.x) * -rectParent.sizeDelta.x ;
-				anchorPos.y = anchorPos.y + (newAnchorMin.y - anchorMin.y) * -rectParent.sizeDelta.y ;
+				// size is its real size, also when it stretches in its own parent.
+				Vector2 parentSize = ETMethod.getNatSize(rectParent);
+				anchorPos.x = anchorPos.x + (newAnchorMin.x - anchorMin.x) * -parentSize.x ;
+				anchorPos.y = anchorPos.y + (newAnchorMin.y - anchorMin.y) * -parentSize.y ;
 			}
 		}
 		//pivot 影響 回本個位置。 Anchor影響本個在這個位置。

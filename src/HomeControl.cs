@@ -112,7 +112,8 @@ public class HomeControl : CheckUpdateMonoBehaviour, PersonalControllerDelegate,
             _gAnimator.CrossFade("home_graphic_start", 0);
             waitAnimation();
 
-            ETMethod.setButtonText(_btnManageProfile, Profile.selectedProfile.profileName);
+            if (Profile.selectedProfile != null)
+                ETMethod.setButtonText(_btnManageProfile, Profile.selectedProfile.profileName);
 
             _btnParentsCorner.onClick.AddListener(
                 delegate { buttonParentsConrnerClicked(); }
@@ -330,11 +331,11 @@ public class HomeControl : CheckUpdateMonoBehaviour, PersonalControllerDelegate,
 
         AppLanguageManager.updateLang(Profile.selectedProfile.profileConfig.textLang);
 
-        // Cleared after the call, so buttonStartGameClicked still sees the flag set while it runs.
+        // Cleared before the call, so a profile screen that the call opens again keeps the flag.
         if (ProfileSettings.SaveAndGoMenu)
         {
-            buttonStartGameClicked();
             ProfileSettings.SaveAndGoMenu = false;
+            buttonStartGameClicked();
         }
     }
 

@@ -20,6 +20,8 @@ public class LongPressObject : MonoBehaviour , IPointerDownHandler , IPointerUpH
 	public void OnPointerDown (PointerEventData eventData)
 	{
 		enable = true;
+		// A new press starts its own timer, so an earlier press's timer is stopped.
+		StopAllCoroutines ();
 		StartCoroutine (showButtonOnTime (time));
 	}
 	public void OnPointerUp (PointerEventData eventData)

@@ -932,7 +932,8 @@ public class MissionMap : MonoBehaviour, AppFileDownloaderDelegate, LoadingManag
                         BookLevelInfo currentLevel = info.advancedInfo.levels[MissionMap.finishedLevel + 1];
 
 
-                        if (currentLevel.type == LevelType.Quiz)
+                        // Only the quiz just finished waits unlocked for its stars to fly in.
+                        if (currentLevel.type == LevelType.Quiz && i == MissionMap.finishedLevel + 1)
                         {
                             anim.CrossFade("starball_idle_unlocked", 0.0f);
                         }

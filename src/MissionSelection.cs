@@ -192,7 +192,7 @@ public class MissionSelection : CheckUpdateMonoBehaviour, AppFileDownloaderDeleg
 		this._gmFinger.GetComponent<RectTransform>().SetAsLastSibling();
 
         Vector2 natSize = ETMethod.getNatSize(_scrollRect.gameObject.GetComponent<RectTransform>());
-        _scrollRect.enabled = natSize.y < tOffsetY;
+        _scrollRect.enabled = natSize.y < -tOffsetY;
     }
 
     #region MissionExampleDelegate
@@ -272,7 +272,7 @@ public class MissionSelection : CheckUpdateMonoBehaviour, AppFileDownloaderDeleg
             BookInfo unlockBook = GameManager.currentManager.selectedBook;
 
             // On any answer but Confirm, this walks back through earlier books. It stops at the
-            // first book in the chain or at one whose previous book is complete.
+            // first book in the chain, at one whose previous book is complete or not found.
             if (index != AlertController.Confirm)
             {
                 while (true)
@@ -293,7 +293,11 @@ public class MissionSelection : CheckUpdateMonoBehaviour, AppFileDownloaderDeleg
                             {
                                 unlockBook = previousBook;
                             }
-                        }                        
+                        }
+                        else
+                        {
+                            break;
+                        }
                     }
                 }
             }

@@ -134,10 +134,9 @@ public class NavigationBar : MonoBehaviour
             if (_gmIndexList.Count != 0)
                 _gmIndexNextList.Add(addButtonIndexNext());
 
-            // IndexOf returns the first match, so if a label repeats, a later copy is not marked
-            // last. Only a label whose first occurrence is the final entry gets the highlight
-            // colour.
-            _gmIndexList.Add(addButtonIndex(s, _indexString.IndexOf(s) == _indexString.Count - 1));
+            // The buttons made so far give this label's position, so only the final entry gets
+            // the highlight colour, even when its label repeats.
+            _gmIndexList.Add(addButtonIndex(s, _gmIndexList.Count == _indexString.Count - 1));
         }
     }
 
@@ -716,8 +715,7 @@ public class NavigationBar : MonoBehaviour
 
     public void setTitle(string title, int size)
     {
-        // This reads the text before making sure the title exists. Call enableTitle or
-        // setTitle(string) first.
+        createTittleButton();
         Text textObj = _btnTitle.gameObject.GetComponentInChildren<Text>();
         textObj.fontSize = size;
         setTitle(title);

@@ -72,7 +72,10 @@ public class PersonalController : MonoBehaviour
 
     public void onButtonPadClicked(int clickPadNumber)
     {
-        // Each press fills the next text slot, so _txtList needs at least three entries.
+        // Each press fills the next text slot, so _txtList needs at least three entries. Presses
+        // after the third, while the entry is checked, are ignored.
+        if (_resultTargetNumber.Count >= 3)
+            return;
         int txtPosition = _resultTargetNumber.Count;
         _txtList[txtPosition].text = clickPadNumber.ToString();
         _resultTargetNumber.Add(clickPadNumber);

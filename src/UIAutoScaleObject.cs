@@ -18,7 +18,7 @@ public class UIAutoScaleObject : MonoBehaviour {
 			float autoScale = ((float)Screen.width)/((float)Screen.height) / 
 				(this.developmentSize.x / this.developmentSize.y); 
 			rectTransform.localScale = new Vector3 (autoScale * rectTransform.localScale.x, 
-			                                        autoScale * rectTransform.localScale.y);
+			                                        autoScale * rectTransform.localScale.y, rectTransform.localScale.z);
 		}
 		// Scaling happens once, then the component removes itself.
 		Destroy (this);

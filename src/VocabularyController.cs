@@ -594,9 +594,8 @@ public class VocabularyController : MonoBehaviour, LoadingManagerDelegate, Navig
 
             if (loadedMissionID != null && book.bookID == loadedMissionID)
             {
-                // Restores the returning book's position. The 409 offset is a fixed constant and
-                // is not derived from the canvas width.
-                _scrollabelPanel.GetComponent<RectTransform>().anchoredPosition = new Vector2(-exampleCellCurrentPositionX + 409f, 0);
+                // Restores the returning book's position, centred as the first cell is.
+                _scrollabelPanel.GetComponent<RectTransform>().anchoredPosition = new Vector2(-exampleCellCurrentPositionX + exampleCellInitPositionX, 0);
             }
             exampleCellCurrentPositionX += rect.sizeDelta.x + exampleCellDistanceX;
         }

@@ -208,6 +208,7 @@ public class ComponentsTests
 				Assert.Equal (2, auto.transform.localScale.x);
 				Assert.Equal (2, auto.transform.localScale.y);
 				Assert.Equal (4, board.transform.localScale.x);
+				Assert.Equal (1, board.transform.localScale.z);
 				canvas.sizeDelta = new Vector2 (1024, 768);
 				Host.Step ();
 				Assert.Equal (1, auto.transform.localScale.y);
@@ -229,6 +230,7 @@ public class ComponentsTests
 				Assert.Equal (0.75f, wideObject.localScale.x, 4);
 				Assert.Equal (0.75f, wideObject.localScale.y, 4);
 				Assert.Equal (4 / 3f, square.transform.localScale.x, 4);
+				Assert.Equal (1, wideObject.localScale.z);
 				Assert.False (wide);
 				Host.Step ();
 				Assert.Equal (0.75f, wideObject.localScale.x, 4);
@@ -249,6 +251,13 @@ public class ComponentsTests
 				Assert.Equal (new Vector2 (-440, 395), ETPositionConverter.convertPosition (rect, ETPositionConverter.PositionType.BottomRight, ETPositionConverter.PositionType.BottomRight));
 				Assert.Equal (new Vector2 (10, 20), ETPositionConverter.convertPosition (rect, ETPositionConverter.PositionType.None, ETPositionConverter.PositionType.None));
 				Assert.Equal (new Vector2 (10, 20), rect.anchoredPosition);
+
+				RectTransform stretched = Parts.Make<RectTransform> ("Stretched", parent);
+				stretched.anchorMin = Vector2.zero;
+				stretched.anchorMax = Vector2.one;
+				stretched.sizeDelta = Vector2.zero;
+				rect.SetParent (stretched, false);
+				Assert.Equal (new Vector2 (460, -355), ETPositionConverter.convertPosition (rect, ETPositionConverter.PositionType.TopLeft, ETPositionConverter.PositionType.TopLeft));
 			}
 		}
 	}
@@ -354,6 +363,20 @@ public class ComponentsTests
 				bar._isBackToExitApp = true;
 				bar.SendMessage ("didAndroidClickedBackButton", "");
 				Assert.True (Host.QuitRequested);
+				Assert.Empty (Host.Errors);
+			}
+		}
+
+		[Fact]
+		public void NavigationBarTitleGivenWithItsSizeFirstIsMadeWithThatSize ()
+		{
+			using (Parts.Engine ()) {
+				var bar = Parts.Wired<NavigationBar> ("NavigationBar");
+				Host.Step ();
+				bar.setTitle ("Amy", 80);
+				Text title = GameObject.Find ("TextTitle").GetComponent<Text> ();
+				Assert.Equal ("Amy", title.text);
+				Assert.Equal (80, title.fontSize);
 				Assert.Empty (Host.Errors);
 			}
 		}

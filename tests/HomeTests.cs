@@ -59,6 +59,21 @@ public class HomeTests
 	}
 
 	[Fact]
+	public void HomeWithNoProfileSelectedStillTakesItsButtons ()
+	{
+		using (var app = new App ()) {
+			App.ToGameMenu ();
+			Profile.selectedProfile = null;
+			SceneManager.LoadScene ("Home");
+			Assert.True (App.Until (() => Home != null));
+			Host.Step ();
+			Scenes.Click (Home._btnManageProfile);
+			Assert.True (App.Until (() => App.Find<ProfileController> () != null, 5));
+			Assert.Empty (Host.Errors);
+		}
+	}
+
+	[Fact]
 	public void MuteMusicTogglesAndSavesTheSetting ()
 	{
 		using (var app = new App ()) {

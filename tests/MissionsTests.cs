@@ -2,6 +2,8 @@ using System;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
+using System.Reflection;
+using System.Threading.Tasks;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -185,6 +187,35 @@ public class MissionsTests
 			Assert.Null (GameManager.currentManager.selectedBookLevel);
 			Assert.Equal ("MissionMap", Host.ActiveScene);
 			Assert.Empty (Host.Errors);
+		}
+	}
+
+	[Fact]
+	public void BookSelectionScrollsOnlyWhenItsBooksOverflowTheView ()
+	{
+		using (var app = new App ()) {
+			MissionSelection selection = App.Selection ();
+			Assert.False (selection._scrollRect.enabled);
+			((RectTransform)selection._scrollRect.transform).sizeDelta = new Vector2 (2048, 600);
+			typeof (MissionSelection).GetMethod ("reloadTable", BindingFlags.Instance | BindingFlags.NonPublic).Invoke (selection, null);
+			Assert.True (selection._scrollRect.enabled);
+			Assert.Empty (Host.Errors);
+		}
+	}
+
+	/// <summary>Declining to go on walks back to the first unfinished book, and stops at one whose previous book is not in the list.</summary>
+	[Fact]
+	public void DecliningTheNextBookStopsAtABookWhosePreviousIsMissing ()
+	{
+		using (var app = new App ()) {
+			MissionSelection selection = App.Selection ();
+			Book ("2").basicInfo.previousMission = "9";
+			GameManager.currentManager.selectedBook = Book ("2");
+			var alert = new GameObject ("Alert").AddComponent<AlertController> ();
+			alert.tag = "ContinueNextMission";
+			Assert.True (Task.Run (() => selection.didSelectButton (alert, AlertController.Cancel)).Wait (5000), "the walk back never ends");
+			Assert.Equal ("2", GameManager.currentManager.selectedBook.bookID);
+			Assert.True (LoadingManager.sharedManager._isLoadingLevel);
 		}
 	}
 

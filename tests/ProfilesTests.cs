@@ -219,6 +219,14 @@ public class ProfilesTests
 			AppLanguageManager.updateLang (ProfileConfig.TextLanguage_Taiwan);
 			Assert.Equal ("用戶", text._text.text);
 			Assert.Equal ("Data/Logo_tw", image._image.sprite.name);
+
+			Profile.selectedProfile = null;
+			var early = new GameObject ("Intro").AddComponent<AppLanguageAnimatorControl> ();
+			early.animatorFileName = "Animation/Intro";
+			Host.Wire (early);
+			Frames ();
+			AppLanguageManager.updateLang (ProfileConfig.TextLanguage_China);
+			Assert.Equal ("Animation/Intro_cn", early._animator.runtimeAnimatorController.name);
 			Assert.Empty (Host.Errors);
 		}
 	}
