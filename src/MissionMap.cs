@@ -295,7 +295,7 @@ public class MissionMap : MonoBehaviour, AppFileDownloaderDelegate, LoadingManag
         {
             GameObject newImg = new GameObject();
             newImg.transform.SetParent(this._viewBackground.transform);
-            newImg.transform.localScale = Vector2.one;
+            newImg.transform.localScale = Vector3.one;
             RectTransform newImg_transform = newImg.AddComponent<RectTransform>();
             newImg_transform.pivot = newImg_transform.anchorMax = newImg_transform.anchorMin = new Vector2(0.5f, 1.0f);
             newImg_transform.sizeDelta = s.rect.size;

@@ -149,6 +149,8 @@ public class MissionsTests
 			Book ("1").loadAdvancedInfo ();
 			for (int i = 1; i <= 6; i++) Profile.selectedProfile.completeMissionLevel ("1", Book ("1").advancedInfo.levels [i].text, 60);
 			MissionMap map = App.Map (0);
+			Assert.All (map._viewBackground.transform.Cast<Transform> (), t => Assert.Equal (Vector3.one, t.localScale));
+			Assert.NotEmpty (map._viewBackground.transform.Cast<Transform> ());
 			Assert.Null (App.Cell (map, 6).transform.Find ("ImgLock"));
 			Scenes.Click (App.Cell (map, 7).GetComponent<Button> ());
 			Assert.True (map._gmPurchaseMission.activeSelf);
