@@ -109,6 +109,7 @@ public class AppFile : FileManager.CreateFileDelegate, FileManager.UnZipFileDele
 
 	public void didConnectionFail( int requestCode, Dictionary<string, string> header ) 
 	{
+		isDownloading = false;
 		_delegate.didAppFileDownloadFail(this);
 	}
 	
@@ -122,6 +123,7 @@ public class AppFile : FileManager.CreateFileDelegate, FileManager.UnZipFileDele
 	public void didCreateFileFail( string filePath )
 	{
 		// A failed write starts the download again, with no retry limit.
+		isDownloading = false;
 		doDownload();
 	}
 	

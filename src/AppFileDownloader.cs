@@ -134,6 +134,11 @@ public class AppFileDownloader : MonoBehaviour, AppFile.AppFileDelegate, AlertCo
 				_delegate.didAppFileDownloaderHasNewFiles(this, _downloadQueue.Count > 0);
 			}
 		}
+		else if( requestCode == Preparing_Download_Code )
+		{
+			// Any other code ends the check as a failed connection does.
+			((ConnectionDelegate)this).didConnectionFail(requestCode, header);
+		}
 	}
 
 	void ConnectionDelegate.didConnectionFail( int requestCode, Dictionary<string, string> header ) 
@@ -233,6 +238,7 @@ public class AppFileDownloader : MonoBehaviour, AppFile.AppFileDelegate, AlertCo
 		}
     	
     	_isStarted = true;
+    	_isCheckUpdate = false;
 		
 		_txtTitle.text = TextLocalized.getText("Downloader_Title");
 		_txtHint.text = TextLocalized.getText("Downloader_Preparing");
@@ -525,11 +531,6 @@ public class AppFileDownloader : MonoBehaviour, AppFile.AppFileDelegate, AlertCo
 		else
 		{
 			_fileTotalSizeDownloaded += appFile.fileSize;
-		}
-		
-		if( appFile.fileSize == 0 )
-		{
-			_fileTotalSizeDownloaded += 1;
 		}
 		
 		downloadNext();

@@ -72,8 +72,10 @@ public class AudioManager : MonoBehaviour
 						_delegate.didAudioPlayFinished(tag);
 					}
 				}
-				catch (Exception)
+				catch (Exception e)
 				{
+					// The delegate's fault is logged and the source is still cleaned up.
+					Debug.Log(e);
 				}
 				UnityEngine.Object.Destroy(audioSource);
 			}

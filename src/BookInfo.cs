@@ -195,7 +195,9 @@ public class BookInfo
 						foreach (string exampleWord in _levelInfo.examples) {
 							string key = exampleWord;
 							string value = string.Format ("{0}/{1}", _levelInfo.index, _levelInfo.examples.IndexOf (exampleWord));
-							_exampleDict.Add (key, value);
+							if (!_exampleDict.ContainsKey (key)) {
+								_exampleDict.Add (key, value);
+							}
 						}
 						_advancedInfo.levels.Add (_levelInfo);
 					}

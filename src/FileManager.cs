@@ -233,7 +233,19 @@ public class FileManager : MonoBehaviour
 
         yield return 0;
 
-		File.WriteAllBytes(filePath + fileName, bytes);
+		try
+		{
+			File.WriteAllBytes(filePath + fileName, bytes);
+		}
+		catch (Exception)
+		{
+			// A failed write is reported to the delegate instead of finishing.
+			if (_delegate != null)
+			{
+				_delegate.didCreateFileFail(filePath + fileName);
+			}
+			yield break;
+		}
 
         yield return 0;
         
@@ -353,8 +365,11 @@ public class FileManager : MonoBehaviour
             
             AssetBundle newAssetBundle = WWWLoader.assetBundle;
             // Holding the bundle here keeps its scenes available until unloadSceneFromPath unloads
-            // it, objects included.
-            loadedAssets.Add(path, newAssetBundle);
+            // it, objects included; an overlapping load of the same path keeps the first.
+            if (!loadedAssets.ContainsKey(path))
+            {
+                loadedAssets.Add(path, newAssetBundle);
+            }
         }
 
         _delegate.didSceneLoaded(path);
@@ -452,6 +467,12 @@ public class FileManager : MonoBehaviour
                 Directory.CreateDirectory(targetPath);
             }
 
+            // A directory entry has nothing to write.
+            if (zipEntry.IsDirectory)
+            {
+                continue;
+            }
+
             // 建立目的檔案
             FileStream outputStream = File.Create(unzipToFilePath + zipEntry.Name);
 
@@ -500,10 +521,8 @@ public class FileManager : MonoBehaviour
                 }
             }
             
-			// 看是否解壓縮完畢
-			if (currentFileSize == totalSize) {
-				outputStream.Close();
-			}
+			// Closed whether or not the entry's size was known (-1 when the archive stores it after the data).
+			outputStream.Close();
         }
         
 		zipInputStream.Close();

@@ -54,11 +54,14 @@ public class LoadingManager : MonoBehaviour
         
         _loadingLevelName = level;
         
-        // If the level can't be loaded, _isLoadingLevel stays true and every later loadLevel call
-        // is ignored.
+        // If the level can't be loaded, nothing is started and the flag is cleared again.
         if (Application.CanStreamedLevelBeLoaded(level))
         {
             StartCoroutine(showLoadingAndLoadLevel(level));
+        }
+        else
+        {
+            _isLoadingLevel = false;
         }
     }
 

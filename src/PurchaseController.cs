@@ -490,7 +490,7 @@ public class PurchaseController : MonoBehaviour, AppFileDownloaderDelegate,Alert
 		int code = int.Parse (detail ["code"].ToString ());		
 		
 		// Only the current reply's books are kept here. The restore list keeps growing across
-		// replies and replaces this one when the last restore reply arrives.
+		// replies, replaces this one when the last restore reply arrives, and starts afresh.
 		_prepareDownloadBooks.Clear();
 		
 		if (code == 1) {	
@@ -529,6 +529,7 @@ public class PurchaseController : MonoBehaviour, AppFileDownloaderDelegate,Alert
 				newAlert.hideUI();
 				
 				_prepareDownloadBooks = _prepareDownloadBooksRestore;
+				_prepareDownloadBooksRestore = new List<string>();
 				// The block argument only records which flow finished; 1 means restore and 0 means
 				// purchase.
 				startDownload(1);				

@@ -129,7 +129,7 @@ public class Purchase_Package_View : MonoBehaviour,Purchase_Package_Content_View
                                 {
                                     if (and.Trim().StartsWith("-"))
                                     {//必须排除
-                                        if (!GameManager.currentManager.getBook(and.Replace("-",string.Empty)).isPurchased)
+                                        if (!GameManager.currentManager.getBook(and.Trim().Replace("-",string.Empty)).isPurchased)
                                         {//符合条件
                                             showSKUContent = true;
                                             break;
@@ -137,7 +137,7 @@ public class Purchase_Package_View : MonoBehaviour,Purchase_Package_Content_View
                                     }
                                     else
                                     {//必须包含
-                                        if (GameManager.currentManager.getBook(and).isPurchased)
+                                        if (GameManager.currentManager.getBook(and.Trim()).isPurchased)
                                         {//符合条件
                                             showSKUContent = true;
                                             break;
@@ -158,7 +158,7 @@ public class Purchase_Package_View : MonoBehaviour,Purchase_Package_Content_View
                                 {
                                     if (and.Trim().StartsWith("-"))
                                     {//必须排除
-                                        if (GameManager.currentManager.getBook(and.Replace("-", string.Empty)).isPurchased)
+                                        if (GameManager.currentManager.getBook(and.Trim().Replace("-", string.Empty)).isPurchased)
                                         {//不符合条件
                                             isExclude = true;
                                             break;
@@ -166,7 +166,7 @@ public class Purchase_Package_View : MonoBehaviour,Purchase_Package_Content_View
                                     }
                                     else
                                     {//必须包含
-                                        if (GameManager.currentManager.getBook(and).isPurchased == false)
+                                        if (GameManager.currentManager.getBook(and.Trim()).isPurchased == false)
                                         {//不符合条件
                                             isExclude = true;
                                             break;

@@ -55,6 +55,8 @@ public class MissionsTests
 			Assert.True (App.Until (() => App.Find<AlertController> () != null));
 			Assert.Equal ("MissionSelection", Host.ActiveScene);
 
+			// A level not in the build loads nothing and later loads still run.
+			LoadingManager.sharedManager.loadLevel ("LevelNotInTheBuild");
 			Scenes.Click (cells [0]._btnSelf);
 			Assert.Equal ("1", GameManager.currentManager.selectedBook.bookID);
 			Assert.True (LoadingManager.sharedManager._isLoadingLevel);

@@ -1,3 +1,5 @@
+using System.IO;
+using System.IO.Compression;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.Android;
@@ -168,6 +170,41 @@ public class PurchaseTests
 			Assert.True (app.Server.ReceiptChecks.Single ().Verified);
 			Assert.True (Owned ("2"));
 			Assert.Equal (new [] { Book2 }, Saved ().purchaseList ());
+			Assert.Empty (Host.Errors);
+		}
+	}
+
+	[Fact]
+	public void ASecondRestoreUnpacksTheBooksOfEveryReceipt ()
+	{
+		using (var app = new App ()) {
+			PurchaseController store = OpenStore ();
+			IABManager.PaidProducts.Add (Book2);
+			app.Server.VerifyReceipts = true;
+			Scenes.Click (store._btnRestorePurchse);
+			Assert.True (App.Until (() => AlertHint () == TextLocalized.getText ("STRING_Purchase_Alert_Hint_Restore")));
+			Host.Step ();
+			Scenes.Click (App.Find<AlertController> ()._btnConfirm2);
+			Assert.True (App.Until (() => store._gmPurchaseComplete.activeInHierarchy), "restore did not finish");
+
+			// Both books' content is gone and the store now holds both receipts.
+			IABManager.PaidProducts.Add (Book1);
+			foreach (string id in new[] { "1", "2" }) {
+				Directory.Delete (FileManager.DefaultBooksDirectory + id, true);
+				string zip = FileManager.AddAppStoragePath ("download") + "/Books/" + id + ".zip";
+				Directory.CreateDirectory (Path.GetDirectoryName (zip));
+				using (ZipArchive archive = ZipFile.Open (zip, ZipArchiveMode.Create))
+					using (var w = new StreamWriter (archive.CreateEntry (id + "/iAnimation.unity3d").Open ())) w.Write ("bundle");
+			}
+			GameManager.currentManager.reload ();
+			Scenes.Click (store._btnPurchaseCompleteCancel);
+			Scenes.Click (store._btnRestorePurchse);
+			Assert.True (App.Until (() => AlertHint () == TextLocalized.getText ("STRING_Purchase_Alert_Hint_Restore")));
+			Host.Step ();
+			Scenes.Click (App.Find<AlertController> ()._btnConfirm2);
+			Assert.True (App.Until (() => store.downloader._btnActionButton.gameObject.activeInHierarchy), "download not finished");
+			Assert.True (File.Exists (FileManager.DefaultBooksDirectory + "1/iAnimation.unity3d"));
+			Assert.True (File.Exists (FileManager.DefaultBooksDirectory + "2/iAnimation.unity3d"));
 			Assert.Empty (Host.Errors);
 		}
 	}

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
@@ -9,14 +10,23 @@ public class UpdateTests
 	/// <summary>Puts a zip of the given files (name, source file or text) in the server's content folder.</summary>
 	static void Zip (App app, string entry, params (string name, string from)[] files)
 	{
-		string zip = Path.Combine (app.Server.ContentFolder, entry);
-		Directory.CreateDirectory (Path.GetDirectoryName (zip));
-		using (ZipArchive archive = ZipFile.Open (zip, ZipArchiveMode.Create))
-			foreach (var f in files) {
-				using (var w = new StreamWriter (archive.CreateEntry (f.name).Open ()))
-					w.Write (File.Exists (f.from) ? File.ReadAllText (f.from) : f.from);
-			}
+		ZipAt (Path.Combine (app.Server.ContentFolder, entry), false, files);
 	}
+
+	/// <summary>A zip at this path; streamed, each entry's sizes follow its data (as a zip written to a pipe has them); a name ending in '/' is a folder entry.</summary>
+	static void ZipAt (string zip, bool streamed, params (string name, string from)[] files)
+	{
+		Directory.CreateDirectory (Path.GetDirectoryName (zip));
+		MemoryStream bytes = streamed ? new Unseekable () : new MemoryStream ();
+		using (ZipArchive archive = new ZipArchive (bytes, ZipArchiveMode.Create, true))
+			foreach (var f in files) {
+				ZipArchiveEntry e = archive.CreateEntry (f.name);
+				if (!f.name.EndsWith ("/"))
+					using (var w = new StreamWriter (e.Open ())) w.Write (File.Exists (f.from) ? File.ReadAllText (f.from) : f.from);
+			}
+		File.WriteAllBytes (zip, bytes.ToArray ());
+	}
+	class Unseekable : MemoryStream { public override bool CanSeek { get { return false; } } }
 
 	/// <summary>A version 1111 beyond the unpacked content: the word 水, a book 5 with the words of book 2, and its root.</summary>
 	static void NewContent (App app)
@@ -56,6 +66,23 @@ public class UpdateTests
 	}
 
 	[Fact]
+	public void AnArchiveWhoseSaveFailsIsFetchedAgain ()
+	{
+		using (var app = new App ()) {
+			NewContent (app);
+			// A folder in the way of the first archive's file fails its save until it is gone.
+			string blocked = FileManager.AddAppStoragePath ("Downloads/5.zip");
+			Directory.CreateDirectory (blocked);
+			app.Relaunch ();
+			Assert.True (App.Until (() => app.Server.RequestsTo ("1111/Books/5.zip").Count >= 2), "not fetched again");
+			Directory.Delete (blocked);
+			AppFileDownloader downloader = AppManager.sharedManager._dataDownloader;
+			Assert.True (App.Until (() => downloader._btnActionButton.gameObject.activeInHierarchy), "download not finished");
+			Assert.Equal (4, Directory.GetFiles (FileManager.AddAppStoragePath ("Downloads/")).Length);
+		}
+	}
+
+	[Fact]
 	public void AnOptionalUpdateOpensTheLinkOrCarriesOn ()
 	{
 		using (var app = new App (false)) {
@@ -90,6 +117,32 @@ public class UpdateTests
 			downloader.setDownloadBookID ("2");
 			Assert.True (App.Until (() => downloader._btnActionButton.gameObject.activeInHierarchy));
 			Assert.True (File.Exists (FileManager.DefaultBooksDirectory + "2/iAnimation.unity3d"));
+		}
+	}
+
+	[Fact]
+	public void LocalZipsFillTheBarAThirdEachAndUnpackFolderAndStreamedEntries ()
+	{
+		using (var app = new App ()) {
+			string word = FileManager.DefaultWordsDirectory + "738b", local = FileManager.AddAppStoragePath ("download");
+			ZipAt (local + "/Words/738b.zip", false, Directory.GetFiles (word).Select (f => ("738b/" + Path.GetFileName (f), f)).ToArray ());
+			ZipAt (local + "/Books/1.zip", true, ("1/", ""), ("1/iAnimation.unity3d", "bundle"));
+			ZipAt (local + "/Books/2.zip", false, ("2/iAnimation.unity3d", "bundle"));
+			Directory.Delete (word, true);
+			Directory.Delete (FileManager.DefaultBooksDirectory + "2", true);
+			GameManager.currentManager.reload ();
+			AppFileDownloader downloader = AppManager.sharedManager._dataDownloader;
+			downloader.gameObject.SetActive (true);
+			downloader.setDownloadBookID ("1|2");
+			var bar = new List<(string text, bool last)> ();
+			Assert.True (App.Until (() => { bar.Add ((downloader._txtProgressWhite.text, Directory.Exists (word))); return downloader._btnActionButton.gameObject.activeInHierarchy; }));
+			// Books 1 and 2 and the word 王: the bar is full only once the last of the three unpacks.
+			Assert.Contains (bar, b => b.text == "100%");
+			Assert.All (bar.Where (b => b.text == "100%"), b => Assert.True (b.last));
+			Assert.Equal ("bundle", File.ReadAllText (FileManager.DefaultBooksDirectory + "1/iAnimation.unity3d"));
+			Assert.True (File.Exists (word + "/Config.xml"));
+			// The launch's update check is over: this is a download's hint.
+			Assert.Equal (TextLocalized.getText ("Downloader_Finished"), downloader._txtHint.text);
 		}
 	}
 }
