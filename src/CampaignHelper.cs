@@ -90,6 +90,7 @@ public class CampaignHelper : MonoBehaviour
 			isRequesting=false;
 		} else {
 			PlayerPrefs.SetString (GetCampaignFinishedFlag, "FALSE");
+			PlayerPrefs.Save ();
 		}
 	}
 	public void getCampaignFail(){

@@ -31,8 +31,9 @@ public class CampaignRequest : ConnectionDelegate {
 	}
 	public string getSerial(){
 		string serial = string.Empty;
-		AndroidJavaObject build = new AndroidJavaObject("android.os.Build");
-		serial = build.GetStatic<string>("SERIAL");
+		using (AndroidJavaObject build = new AndroidJavaObject("android.os.Build")) {
+			serial = build.GetStatic<string>("SERIAL");
+		}
 		return serial;
 	}
 	#region ConnectionDelegate implementation

@@ -22,7 +22,7 @@ public class Connection : MonoBehaviour {
 
 	public static string addUserMemberInfo(string url){
 		if (AppConfig.userConfig.hasRegistered) {
-			return string.Format(url+"&"+"Email={0}&"+"Password={1}",AppConfig.userConfig.registerEmail,AppConfig.userConfig.registerPassword);
+			return string.Format(url+"&"+"Email={0}&"+"Password={1}",WWW.EscapeURL(AppConfig.userConfig.registerEmail),WWW.EscapeURL(AppConfig.userConfig.registerPassword));
 		} 
 		return url;
 	}
@@ -43,7 +43,7 @@ public class Connection : MonoBehaviour {
 		url+=string.Format("&DeviceUID={0}",SystemInfo.deviceUniqueIdentifier);
 		url+=string.Format("&AppVersion={0}",AppConfig.App_CurrentVersion);
 		url+=string.Format("&AppTextLanguage={0}",Application.systemLanguage);
-		conn.url=Connection.addServerIP(Connection.addUserMemberInfo(url));
+		conn.url=Connection.addServerIP(addRegisterMemberInfo ? Connection.addUserMemberInfo(url) : url);
 		conn.requestCode=requestCode;
 		conn.GET();
 	}
@@ -57,7 +57,7 @@ public class Connection : MonoBehaviour {
 		postValue.Add("DeviceUID",SystemInfo.deviceUniqueIdentifier);
 		postValue.Add("AppVersion",AppConfig.App_CurrentVersion);
 		postValue.Add ("AppTextLanguage",Application.systemLanguage.ToString());
-		conn.postValue=Connection.addUserMemberInfo(postValue);
+		conn.postValue=addRegisterMemberInfo ? Connection.addUserMemberInfo(postValue) : postValue;
 		conn.requestCode=requestCode;
 		conn.POST();
 	}
@@ -123,6 +123,7 @@ class WWWConnection : MonoBehaviour{
 			Dictionary<string, string> error=new Dictionary<string, string>();
 			error.Add("Error","No Network Connection");
 			_delegate.didConnectionFail (requestCode, error);
+			Destroy(this);
 			return null;
 		}
 
@@ -139,6 +140,7 @@ class WWWConnection : MonoBehaviour{
 					Dictionary<string, string> errDict=new Dictionary<string, string>();
 					errDict.Add("error:","Application Connection Timeout.");
 					_delegate.didConnectionFail (requestCode,errDict);
+					www.Dispose();
 					Destroy(this);
 					yield break;
 				}
@@ -160,8 +162,11 @@ class WWWConnection : MonoBehaviour{
 			}
 		} else {
 			Debug.Log("www:e:"+www.text);
-			_delegate.didConnectionFail (requestCode, www.responseHeaders);
+			Dictionary<string, string> errDict=new Dictionary<string, string>();
+			errDict.Add("Error",www.error);
+			_delegate.didConnectionFail (requestCode, errDict);
 		}
+		www.Dispose();
 		Destroy(this);
 
 	}

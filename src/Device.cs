@@ -48,8 +48,10 @@ public class Device : ConnectionDelegate
 
 	public DateTime historyTime;
 
+	[NonSerialized]
 	private DeviceAction uploadingAction;
 
+	[NonSerialized]
 	private DeviceHistory uploadingHistory;
 
 	private string _configString = "Testing";
@@ -249,6 +251,7 @@ public class Device : ConnectionDelegate
 						// code releases the lock and posts the same value again.
 						if (num == 1)
 						{
+							PlayerPrefs.DeleteKey("isPostingCurrency");
 							AppManager.sharedManager.isWaittingToUploadCurrency = false;
 						}
 						else
@@ -352,7 +355,7 @@ public class Device : ConnectionDelegate
 		{
 			return;
 		}
-		if (text != string.Empty)
+		if (!string.IsNullOrEmpty(text))
 		{
 			// Example: on "Home" since 10:00 then logHistory("Book") at 10:05 queues Home→Book
 			// with enter 10:00 and exit 10:05.
@@ -429,10 +432,13 @@ public class Device : ConnectionDelegate
 				if (activ!=null) {
 					ETWifiInfo = activ.CallStatic<AndroidJavaObject>("instance",currentActivity);  
 					ETWifiInfo.Call("GetMacAddress");
+					ETWifiInfo.Dispose();
 				}
 			}finally{
 				if(activ!=null)
 					activ.Dispose();
+				if(currentActivity!=null)
+					currentActivity.Dispose();
 			}	
 		}
 	}

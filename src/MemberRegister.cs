@@ -32,6 +32,7 @@ public class MemberRegister : AlertControllerDelegate, ConnectionDelegate, Regis
     }
 
     private string mAlert;
+    private static float waitForRetrySecond = 5f;
 
     /// <summary>
     /// Polls every second until no profile is waiting for history. Then it turns the waiting alert
@@ -156,6 +157,16 @@ public class MemberRegister : AlertControllerDelegate, ConnectionDelegate, Regis
 
             }
 
+            // Without earlier profiles to load, or on an error code, the waiting alert ends here.
+            AlertController pending = AlertController.getAlert(mAlert);
+            if (pending != null && pending.tag != ALERT_LOAD_PREVIOUS_PROFILEHistory)
+            {
+                pending.setHint(TextLocalized.getText(code == 0 ? "STRING_Profile_Complete_Hint" : "STRING_Register_ConnectFail"));
+                pending.setOneButton(TextLocalized.getText("STRING_Profile_Complete"));
+                pending.hiddenButton(false);
+                pending.setIsConnection(false);
+                mAlert = string.Empty;
+            }
         }
 
 
@@ -165,9 +176,15 @@ public class MemberRegister : AlertControllerDelegate, ConnectionDelegate, Regis
     {
         if (requestCode == Profile.REQUEST_GET_PROFILE)
         {
-            // A failed profile request is retried with the same alert.
-            mAlert = Profile.loadPreviousProfile(this, mAlert);
+            // A failed profile request is retried with the same alert, after a wait.
+            mMonoBehaviour.StartCoroutine(retryPreviousProfile(waitForRetrySecond));
         }
+    }
+
+    private IEnumerator retryPreviousProfile(float second)
+    {
+        yield return new WaitForSeconds(second);
+        mAlert = Profile.loadPreviousProfile(this, mAlert);
     }
 
     public void didConnectionUpdate(float progress)

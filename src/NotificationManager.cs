@@ -50,6 +50,8 @@ public class NotificationManager : MonoBehaviour, NotificationRequest.Notificati
 				}
 			}
 			_gcmManager.Call ("GetDeviceToken");
+			// Start ran before the manager existed, so the badge is cleared here.
+			NotificationManager.setBadge(-1);
 		}
 		
 		yield return 0;

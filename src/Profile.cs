@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Collections;
 using System.Collections.Generic;
 using System;
 using System.IO;
@@ -27,6 +28,7 @@ public class Profile : ConnectionDelegate
 	public static readonly int REQUEST_GET_PROFILE = 4;
 
 	private static readonly string ALERT_GET_PROFILE = "GetProfileAlertTag";
+	private static float waitForRetrySecond = 5f;
 
 	public static Profile selectedProfile = null;
 	public static string profileFileName;
@@ -200,6 +202,7 @@ public class Profile : ConnectionDelegate
 		}
 		else if(requestCode == Profile.REQUEST_UPDATE_PROFILE) {
 			if(resCode == 0) {
+				this.isProfileUpdated = false;
 				Profile.removed(this);
 			}
 		}
@@ -219,7 +222,7 @@ public class Profile : ConnectionDelegate
 						DateTime competeDate;
 						DateTime.TryParse(competeDateString, out competeDate);
 						
-						ProfileHistory history = this.createHistory(bookID, levelText, playTime, competeDate);
+						ProfileHistory history = this.createHistory(bookID, levelText, playTime, competeDate, missionSource);
 						history.isSentToServer = true;
 						this.addHistory(history);
 						
@@ -244,8 +247,15 @@ public class Profile : ConnectionDelegate
 	public void didConnectionFail (int requestCode, Dictionary<string,string> header)
 	{
 		if(requestCode == Profile.REQUEST_GET_HISTORY) {
-			this.loadPreviousProfileHistory();
+			// A failed history request is sent again after a wait, not at once.
+			AppManager.sharedManager.StartCoroutine(this.retryProfileHistory(waitForRetrySecond));
 		}
+	}
+
+	private IEnumerator retryProfileHistory(float second)
+	{
+		yield return new WaitForSeconds(second);
+		this.loadPreviousProfileHistory();
 	}
 	
 	public void didConnectionUpdate (float progress)

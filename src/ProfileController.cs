@@ -1,5 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
+using System.Collections;
 using System.Collections.Generic;
 
 /// <summary>
@@ -39,6 +40,7 @@ public class ProfileController : MonoBehaviour, AlertControllerDelegate,Connecti
     /// polls it every frame.
     /// </summary>
     private string alertViewDownloadProfile = string.Empty;
+    private static float waitForRetrySecond = 5f;
 
     void ProfileSettingsDelegate.didProfileSettingSavedAndGoMenuAction ()
     {
@@ -363,8 +365,8 @@ public class ProfileController : MonoBehaviour, AlertControllerDelegate,Connecti
     {
         Dictionary<string, object> rObject = result["result"] as Dictionary<string, object>;
         int code = int.Parse(rObject["code"].ToString());
-        // Only a successful REQUEST_GET_PROFILE is handled; the rest are ignored. Assumes the
-        // response always carries "result" and "code".
+        // Only REQUEST_GET_PROFILE is handled; the rest are ignored. Assumes the response always
+        // carries "result" and "code".
         if (requestCode == Profile.REQUEST_GET_PROFILE && code == 0) {
             bool hasData = rObject["hasData"].ToString().Equals("1");
             if (hasData) {
@@ -384,15 +386,32 @@ public class ProfileController : MonoBehaviour, AlertControllerDelegate,Connecti
                 }
             }
         } 
+        if (requestCode == Profile.REQUEST_GET_PROFILE) {
+            // Without earlier profiles to load, or on an error code, the progress alert ends here.
+            AlertController pending = AlertController.getAlert(alertViewDownloadProfile);
+            if (pending != null && pending.tag != ALERT_LOAD_PREVIOUS_PROFILEHistory) {
+                pending.setHint(TextLocalized.getText(code == 0 ? "STRING_Profile_Complete_Hint" : "STRING_Register_ConnectFail"));
+                pending.setOneButton(TextLocalized.getText("STRING_Profile_Complete"));
+                pending.hiddenButton(false);
+                pending.setIsConnection(false);
+                alertViewDownloadProfile = string.Empty;
+            }
+        }
     }
 
     public void didConnectionFail(int requestCode, Dictionary<string, string> header)
     {
         if (requestCode == Profile.REQUEST_GET_PROFILE)
 		{
-			// Any failure of the profile request retries it, reusing the same alert.
-			alertViewDownloadProfile = Profile.loadPreviousProfile(this,alertViewDownloadProfile);
+			// Any failure of the profile request retries it after a wait, reusing the same alert.
+			StartCoroutine(retryPreviousProfile(waitForRetrySecond));
 		}
+    }
+
+    private IEnumerator retryPreviousProfile(float second)
+    {
+        yield return new WaitForSeconds(second);
+        alertViewDownloadProfile = Profile.loadPreviousProfile(this,alertViewDownloadProfile);
     }
 
     public void didConnectionUpdate(float progress)

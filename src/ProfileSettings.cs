@@ -177,9 +177,9 @@ public class ProfileSettings : MonoBehaviour, AlertControllerDelegate, ETButtonS
 		// and the character that goes over the budget is kept. For example, "abcdefghijklmnopq"
 		// (17 chars) is cut to 16, and 9 wide characters are cut to 9 (costing 18).
 		int i = 0;
-		for (; i < _tfName.text.Length; i ++)
+		for (; i < nameString.Length; i ++)
 		{
-			string sub = _tfName.text.Substring(i,1);
+			string sub = nameString.Substring(i,1);
 			Char aa = Char.Parse(sub);
 
 			int length2 = aa;
@@ -194,8 +194,8 @@ public class ProfileSettings : MonoBehaviour, AlertControllerDelegate, ETButtonS
 			}
 		}
 
-		// The cut is applied to the raw text, so the trimmed nameString above is thrown away.
-		nameString = _tfName.text.Substring (0, i);
+		// The cut is applied to the trimmed name.
+		nameString = nameString.Substring (0, i);
 
 	   if (nameString.Length > 0) {
 			if (_editingProfile == null) {

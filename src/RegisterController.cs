@@ -85,6 +85,11 @@ public class RegisterController : MonoBehaviour, AlertControllerDelegate,Connect
 			AppConfig.userConfig.registerPassword = string.Empty;
 			AppConfig.saveData();
 		}
+		else
+		{
+			// checkStatus sends nothing for an empty field, so no connecting alert is shown.
+			return;
+		}
 
 		alertView = AlertController.showAlert(this, string.Empty, TextLocalized.getText("STRING_Register_ConnectingTitle"), TextLocalized.getText("STRING_Register_Connecting"), true, true,TextLocalized.getText("STRING_ProfileSetting_Confirm"),string.Empty);
 
