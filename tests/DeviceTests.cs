@@ -58,11 +58,24 @@ public class DeviceTests
 	}
 
 	[Fact]
+	public void AnActionInFlightWhenTheAppStopsIsSentOnTheNextStart ()
+	{
+		using (var app = new App ()) {
+			Device.logAction ("Open", "Book", "2");
+			Device.logHistory ("CloseApp");
+			app.Relaunch ();
+			Assert.True (App.Until (() => Queue ("actionArray").Count == 0), "action left in the queue");
+		}
+	}
+
+	[Fact]
 	public void TheStoreCurrencyIsPostedOnce ()
 	{
 		using (var app = new App ()) {
 			Assert.True (App.Until (() => !AppManager.sharedManager.isWaittingToUploadCurrency));
 			Assert.Equal ("HKD", app.Server.Currencies [SystemInfo.deviceUniqueIdentifier]);
+			AppConfig.device.postCurrency ("TWD");
+			Assert.True (App.Until (() => app.Server.Currencies [SystemInfo.deviceUniqueIdentifier] == "TWD"), "a later currency dropped");
 			int posts = app.Server.RequestsTo ("DeviceCurrency.asp").Count;
 			app.Relaunch ();
 			Assert.Equal (posts, app.Server.RequestsTo ("DeviceCurrency.asp").Count);

@@ -28,7 +28,7 @@ public class RegisterTests
 	}
 
 	/// <summary>On the register screen (from Home unless given): types the e-mail, taps Register, opens the e-mail link,
-	/// waits for the status poll and taps OK on the success alert.</summary>
+	/// waits for the status poll, leaves the success alert a while (the poll goes on) and taps OK.</summary>
 	static void Register (App app, RegisterController screen = null)
 	{
 		screen = screen ?? OpenRegister ();
@@ -37,6 +37,7 @@ public class RegisterTests
 		Assert.True (App.Until (() => app.Server.RequestsTo ("MemberRegister.asp").Count == 1 && Alert ("") is AlertController a && a._panOneButton.activeSelf));
 		app.Server.VerifyMember (Email);
 		Assert.True (App.Until (() => Alert ("RegisterSuccess") != null, 10));
+		Host.RunFor (6);
 		Scenes.Click (Alert ("RegisterSuccess")._btnCancel1);
 		Assert.True (App.Until (() => App.Find<RegisterController> () == null));
 	}
@@ -65,6 +66,26 @@ public class RegisterTests
 		profile.profileName = name;
 		Profile.addProfile (profile);
 		return profile;
+	}
+
+	/// <summary>The member's other device deletes this profile on the server.</summary>
+	static void DeleteElsewhere (App app, int key)
+	{
+		var form = new Dictionary<string, string> { { "action", "EProfile" }, { "ProfileKey", key.ToString () }, { "IsDeleted", "1" },
+			{ "Email", Email }, { "Password", app.Server.Members.Single ().AccessToken } };
+		using (var client = new System.Net.Http.HttpClient ())
+			Assert.True (client.PostAsync (app.Server.BaseUrl + "MemberProfile.asp", new System.Net.Http.FormUrlEncodedContent (form)).Result.IsSuccessStatusCode);
+	}
+
+	/// <summary>The server is down for a second, then back: nothing reaches it in its first half second back.</summary>
+	static void ServerDownForASecond (App app, string action)
+	{
+		app.Server.Stop ();
+		Host.RunFor (1);
+		app.Server.Start ();
+		AppConfig.App_ServerIP = app.Server.Address;
+		Host.RunFor (0.5f);
+		Assert.DoesNotContain (app.Server.RequestsTo (action == "GProfile" ? "MemberProfile.asp" : "MemberProfileHistory.asp"), r => r.Form ["action"] == action);
 	}
 
 	static UserConfig SavedUserConfig () { return Storage.loadSave<UserConfig> ("UserConfig.dat"); }
@@ -115,6 +136,55 @@ public class RegisterTests
 			Assert.False (SavedUserConfig ().hasPreviousProfile);
 			Assert.Single (app.Server.Histories);
 			Assert.Empty (Host.Errors);
+		}
+	}
+
+	[Fact]
+	public void ARestoreFromHomeWaitsOutTheServerAndEndsWithNoProfilesLeft ()
+	{
+		using (var app = new App ()) {
+			int key = app.Server.AddProfile (Email, "Amy", new ProfileConfig ().toServerString ());
+			Register (app);
+			DeleteElsewhere (app, key);
+			app.Server.Stop ();
+			Scenes.Click (Alert (MemberRegister.ALERT_LOAD_PREVIOUS_PROFILE)._btnConfirm2);
+			ServerDownForASecond (app, "GProfile");
+			Assert.True (App.Until (() => Alert ("GetProfileAlertTag") is AlertController a && a._panOneButton.activeSelf, 10), "restore alert left waiting");
+			Assert.DoesNotContain (Profile.profiles, p => p.profileName == "Amy");
+		}
+	}
+
+	[Fact]
+	public void ARestoreFromTheProfileScreenWaitsOutTheServerAndEndsWithNoProfilesLeft ()
+	{
+		using (var app = new App ()) {
+			int key = app.Server.AddProfile (Email, "Amy", new ProfileConfig ().toServerString ());
+			ProfileController list = App.OpenProfiles ();
+			Confirm (list._profileSettingControl, "Ben");
+			Scenes.Click (list._btnAddProfile);
+			Assert.True (App.Until (() => Alert (ProfileController.ALERT_REGISTER_HINT) != null));
+			Scenes.Click (Alert (ProfileController.ALERT_REGISTER_HINT)._btnConfirm2);
+			Register (app, RegisterScreen ());
+			DeleteElsewhere (app, key);
+			app.Server.Stop ();
+			Scenes.Click (Alert (ProfileController.ALERT_LOAD_PREVIOUS_PROFILE)._btnConfirm2);
+			ServerDownForASecond (app, "GProfile");
+			Assert.True (App.Until (() => Alert ("GetProfileAlertTag") is AlertController a && a._panOneButton.activeSelf, 10), "restore alert left waiting");
+			Assert.Equal ("Ben", Profile.profiles.Single ().profileName);
+		}
+	}
+
+	[Fact]
+	public void HistoriesThatFailToLoadAreFetchedAgainAfterAWait ()
+	{
+		using (var app = new App ()) {
+			int key = app.Server.AddProfile (Email, "Amy", new ProfileConfig ().toServerString ());
+			app.Server.AddHistory (key, "1", "Level1", 1, 30, new DateTime (2020, 5, 1));
+			Register (app);
+			Scenes.Click (Alert (MemberRegister.ALERT_LOAD_PREVIOUS_PROFILE)._btnConfirm2);
+			ServerDownForASecond (app, "GHistory");
+			Assert.True (App.Until (() => Alert (MemberRegister.ALERT_LOAD_PREVIOUS_PROFILEHistory) is AlertController a && a._panOneButton.activeSelf, 10));
+			Assert.Single (Profile.profiles.Single ().profileHistoryArray);
 		}
 	}
 
@@ -173,6 +243,7 @@ public class RegisterTests
 			Assert.Empty (app.Server.RequestsTo ("MemberVerifyStatus.asp"));
 			Assert.Empty (app.Server.RequestsTo ("MemberRegister.asp"));
 			Assert.Equal ("", SavedUserConfig ().registerEmail);
+			Assert.Null (Alert (""));
 			Assert.Empty (Host.Errors);
 		}
 	}
