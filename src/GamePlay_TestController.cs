@@ -159,11 +159,13 @@ public class GamePlay_TestController : MonoBehaviour, LoadingManagerDelegate, Na
 					// This is -1 when the example does not contain the level word.
 					int obsIndex = example.IndexOf (level.text);
 					string wordWrong = string.Empty;
+					HashSet<string> candidates = new HashSet<string> (wordDict.Values);
+					candidates.RemoveWhere (w => w.Length == 0 || level.text.Contains (w));
 
 					// Collects candidates until the string holds at least 3 characters, skipping
-					// duplicates, empty strings and parts of the answer. The pool must offer
-					// enough such words, or this loop does not end.
-					while (wordWrong.Length < wrongWordNum) {
+					// duplicates, empty strings and parts of the answer. A pool of fewer such words
+					// gives as many as it has.
+					while (wordWrong.Length < Mathf.Min (wrongWordNum, candidates.Count)) {
 						int _index = Random.Range (0, wordDict.Count);
 						string _wrongWord = wordDict [_index];
 						if (_wrongWord.Length == 0 || wordWrong.Contains (_wrongWord) || level.text.Contains (_wrongWord)) {
@@ -259,9 +261,9 @@ public class GamePlay_TestController : MonoBehaviour, LoadingManagerDelegate, Na
 
 		_scrollableRect.anchoredPosition = Vector2.Lerp (_scrollableRect.anchoredPosition, destinationAnchorPos, (Time.deltaTime * scrollableSpeed));
 
-		if(LevelManagerLoadFlag){
+		if(LevelManagerLoadFlag && this._exampleCellList.Count > 0){
 			// _page must index a created cell, which the clamp in didButtonCompleteClicked keeps
-			// true.
+			// true; a level with no usable example has none.
 			GameObject addedPanel = this._exampleCellList[_page];
 			TestContentCell _oPanelItem = addedPanel.GetComponent<TestContentCell> ();
 			float distance = destinationAnchorPos.x - _scrollableRect.anchoredPosition.x;

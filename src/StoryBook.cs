@@ -192,8 +192,8 @@ public class StoryBook : MonoBehaviour, LoadingManagerDelegate,NavigationBarDele
             }else{
                 indexString = indexString + "|" + exampleString.IndexOf(bookLevelInfo.text).ToString();
             }
-            // The sentence and its positions are joined by ','. A comma inside a sentence would
-            // split this entry wrongly when it is read back.
+            // The sentence and its positions are joined by ','. The positions hold no comma, so
+            // the last one splits the entry back, whatever commas the sentence has.
             exampleStringList.Add(exampleString+","+indexString);
 			_maxPage ++;
         }
@@ -223,13 +223,12 @@ public class StoryBook : MonoBehaviour, LoadingManagerDelegate,NavigationBarDele
         yield return 0f;
         foreach(string str in stringList)
         {
-            int index = stringList.IndexOf(str);
+            int index = this._cellContentList.Count;
 
-            string[] splitString = str.Split(',');
-            string exampleString = splitString[0];
+            string exampleString = str.Substring(0, str.LastIndexOf(','));
 
             string leaningText = string.Empty;
-            string[] splitLeaningText = splitString[1].Split('|');
+            string[] splitLeaningText = str.Substring(str.LastIndexOf(',') + 1).Split('|');
             foreach(string strLeaningText in splitLeaningText)
             {
                 if(strLeaningText.Trim() != string.Empty)

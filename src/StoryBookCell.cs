@@ -56,6 +56,13 @@ public class StoryBookCell : MonoBehaviour,AudioManagerDelegate,FileManager.Audi
 
     public void clear()
     {
+        // Gives back the 225 units that a text of more than one line took, so the next text
+        // starts from the same layout.
+        if(_storyText != null && _storyText.Split('|').Length>1)
+        {
+            this._topPanel.GetComponent<RectTransform>().sizeDelta += new Vector2(0, 225);
+            this._bottomPanel.GetComponent<RectTransform>().anchoredPosition -= new Vector2(0, 225);
+        }
         _storyText = string.Empty;
         _topImage.sprite = null;
         if(_helperList == null)
@@ -204,7 +211,7 @@ public class StoryBookCell : MonoBehaviour,AudioManagerDelegate,FileManager.Audi
 		string[] splitTag = tag.Split ('|');
 		if (splitTag.Length > 1) {
 			tag = splitTag [0];
-			pitch = float.Parse (splitTag [1]);
+			pitch = float.Parse (splitTag [1], System.Globalization.CultureInfo.InvariantCulture);
 		}
         AudioManager.currentManager().play(tag,this,clip,false,pitch);
     }

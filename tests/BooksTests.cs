@@ -294,6 +294,24 @@ public class BooksTests
 	}
 
 	[Fact]
+	public void StoryBookLaysASentenceWithACommaAndASentenceToldTwiceEachOnItsOwnPage ()
+	{
+		using (var app = new App ()) {
+			string levels = FileManager.DefaultPreviewDirectory + "1/Levels_HK.xml";
+			File.WriteAllText (levels, File.ReadAllText (levels).Replace ("<Item>一人</Item>", "<Item>一,人</Item>").Replace ("<Item>6-0</Item>", "<Item>6-0</Item><Item>1-0</Item>"));
+			OpenStory ();
+			Assert.True (App.Until (() => GameObject.Find ("StoryCell_5") != null && !LoadingManager.sharedManager._isLoadingLevel), "the sixth page not laid out");
+			foreach (int page in new[] { 0, 5 }) {
+				StringDragDropHelper[] cells = Story (page)._bottomPanel.GetComponentsInChildren<StringDragDropHelper> ();
+				Assert.Equal ("一,人", string.Concat (cells.Select (c => c.text)));
+				Assert.Equal (new[] { Learned, Color.black, Color.black }, cells.Select (c => c.color));
+				Assert.Equal (page * (2048 + 300f), Story (page).GetComponent<RectTransform> ().anchoredPosition.x);
+			}
+			Assert.Empty (Host.Errors);
+		}
+	}
+
+	[Fact]
 	public void StoryBookReadsInPutonghuaForAPutonghuaProfile ()
 	{
 		using (var app = new App ()) {
@@ -321,6 +339,10 @@ public class BooksTests
 			Assert.Equal (new[] { new Vector2 (-100, 0), new Vector2 (100, 0), new Vector2 (-100, -200), new Vector2 (100, -200) },
 				cells.Select (c => c.GetComponent<RectTransform> ().anchoredPosition));
 			Assert.Equal (Learned, cells [1].color);
+			Vector2 top = page._topPanel.GetComponent<RectTransform> ().sizeDelta, bottom = page._bottomPanel.GetComponent<RectTransform> ().anchoredPosition;
+			page.initWithText ("大山|小木", "山");
+			Assert.Equal (top, page._topPanel.GetComponent<RectTransform> ().sizeDelta);
+			Assert.Equal (bottom, page._bottomPanel.GetComponent<RectTransform> ().anchoredPosition);
 		}
 	}
 

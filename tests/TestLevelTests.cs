@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
@@ -34,6 +35,17 @@ public class TestLevelTests
 		Assert.True (App.Until (() => GameObject.Find ("0_Vocabulary") != null));
 		Scenes.Click (GameObject.Find ("0_Vocabulary").GetComponent<VocabularyCell> ()._btnQuizList [slot]);
 		return Opened ();
+	}
+	/// <summary>Opens a quiz over these levels of book 1, as a level named "Quiz-a-b" opens one.</summary>
+	static GamePlay_TestController Over (GamePlay_TestController previous, params int[] levels)
+	{
+		BookInfo book = GameManager.currentManager.getBook ("1");
+		book.loadAdvancedInfo ();
+		GameManager.currentManager.selectedBook = book;
+		GameManager.currentManager.selectedBookLevel = book.advancedInfo.levels [5];
+		GameManager.currentManager.selectedTestList = levels.Select (i => new KeyValuePair<string, int> ("1", i)).ToList ();
+		LoadingManager.sharedManager.loadLevel ("GamePlay_Test");
+		return Opened (previous);
 	}
 	static GamePlay_TestController Opened (GamePlay_TestController previous = null)
 	{
@@ -277,6 +289,20 @@ public class TestLevelTests
 			Assert.Equal ("MissionMap", LoadingLevel ());
 			Assert.Equal (0, Profile.selectedProfile.missionRecordInfo.getQuizFinisedID ("1", "Quiz-1-4"));
 			Assert.Null (Profile.selectedProfile.profileHistoryArray);
+			Assert.Empty (Host.Errors);
+		}
+	}
+
+	[Fact]
+	public void AQuizOverTwoWordsOffersTheOtherAsTheOnlyWrongTileAndOneWithNoSingleWordShowsNoPage ()
+	{
+		using (var app = new App ()) {
+			GamePlay_TestController test = Over (null, 1, 2);
+			Assert.Equal (new[] { "一", "二" }, Tiles (Page (0)).Select (t => t.text).OrderBy (w => w));
+			Answer (test, 0);
+			Over (test, 5);
+			Assert.Null (GameObject.Find ("0_ExampleContent"));
+			Host.RunFor (1);
 			Assert.Empty (Host.Errors);
 		}
 	}
