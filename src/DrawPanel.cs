@@ -329,8 +329,8 @@ public class DrawPanel : MonoBehaviour, DrawDot.TriggerHandler, DrawLine.DrawLin
 		int index = drawNextList.IndexOf(collidedObject.gameObject);
 
 		// Before the first drag the lowest outline dot touched is recorded, so a stroke counts
-		// only if it begins on dot 0.
-		if( pointerDown && !pointerDragging ) 
+		// only if it begins on dot 0; other colliders leave it as it is.
+		if( pointerDown && !pointerDragging && index != -1 ) 
 		{
 			if( pointerFirstIndex == -1 ) pointerFirstIndex = index;
 			pointerFirstIndex = index<pointerFirstIndex?index:pointerFirstIndex;
@@ -367,6 +367,8 @@ public class DrawPanel : MonoBehaviour, DrawDot.TriggerHandler, DrawLine.DrawLin
 	// 載入劃線範圍
 	public void loadDrawOutlinePosition( string text )
 	{
+		// The strokes of a word loaded before are dropped, so keys start again at 0.
+		drawOutline.Clear();
 		if( !GameManager.currentManager.isWordExist(text) ) return;
 		
 		string folderName = GameManager.currentManager.wordDict[text];
@@ -386,8 +388,7 @@ public class DrawPanel : MonoBehaviour, DrawDot.TriggerHandler, DrawLine.DrawLin
 		foreach (XmlElement item in nl)
 		{
 			DrawOutline dl = new DrawOutline();
-			// Stroke keys go 0, 1, 2 in file order, which is the order drawNext uses; the
-			// dictionary must be empty first or Add throws on a duplicate key.
+			// Stroke keys go 0, 1, 2 in file order, which is the order drawNext uses.
 			drawOutline.Add(index++, dl);
 			
 			int count1 = 0;

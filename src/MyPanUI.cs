@@ -70,7 +70,13 @@ public class MyPanUI : MonoBehaviour {
     public void initPosition() {
         //----reset begin
         positionList.Clear();
+        foreach (List<GameObject> dots in panList.Values) {
+            foreach (GameObject dot in dots) {
+                Destroy(dot);
+            }
+        }
         panList.Clear();
+        keys.Clear();
         //----reset end
 
         foreach (GameObject obj in listenObject) {
@@ -81,8 +87,6 @@ public class MyPanUI : MonoBehaviour {
             RectTransform tran = obj.GetComponent<RectTransform>();
             Vector2 pos = tran.position;
             positionList.Add(index, pos);
-            // The keys list is not cleared, so calling this again adds duplicate keys and Update
-            // then processes each object more than once.
             keys.Add(index);
         }
     }
@@ -150,6 +154,10 @@ public class MyPanUI : MonoBehaviour {
 
         // The alpha is reset so the pen does not appear at its old opacity before Update sets it
         // again.
+        // Without a pen sprite there is no pen image to show or hide.
+        if (panImageComponent == null) {
+            return;
+        }
         if (!enable) {
             panImageComponent.color = new Color(1, 1, 1, 0);
         }

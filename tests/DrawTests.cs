@@ -269,6 +269,53 @@ public class DrawTests
 	}
 
 	[Fact]
+	public void TheOutlineLoadsAgainAndAStrokeBegunOnItsFirstDotCountsThoughTheFingerAlsoTouchesAnotherCollider ()
+	{
+		using (var app = new App ()) {
+			Open ("1", "一");
+			DrawPanel panel = ReadyToTrace ();
+			panel.loadDrawOutlinePosition ("一");
+			Vector2[] stroke = Outline ("一") [0];
+			GameObject stray = new GameObject ("Stray");
+			stray.transform.SetParent (panel.outlinePanel.transform);
+			stray.AddComponent<RectTransform> ().anchoredPosition = stroke [0];
+			stray.AddComponent<BoxCollider2D> ();
+			Trace (panel, stroke);
+			Assert.Empty (Dots (panel));
+			Assert.True (Shown (App.Find<GamePlay_DrawController> ()._btnNext));
+			Assert.Empty (Host.Errors);
+		}
+	}
+
+	[Fact]
+	public void ThePenTrailIsDroppedByAResetAndClearedWithoutAPenSprite ()
+	{
+		using (var app = new App ()) {
+			var brush = new GameObject ("Brush");
+			brush.AddComponent<RectTransform> ();
+			var mask = new GameObject ("Mask");
+			MyPanUI trail = new GameObject ("Trail").AddComponent<MyPanUI> ();
+			trail.listenObject = new List<GameObject> { brush };
+			trail.masks = new List<GameObject> { mask };
+			trail.spriteScale = 1;
+			Host.Step ();
+			brush.transform.position = new Vector3 (100, 0, 0);
+			Host.Step ();
+			Assert.Single (mask.GetComponentsInChildren<DrawDot> ());
+			trail.initPosition ();
+			Host.Step ();
+			Assert.Empty (mask.GetComponentsInChildren<DrawDot> ());
+			brush.transform.position = new Vector3 (200, 0, 0);
+			Host.Step ();
+			Assert.Single (mask.GetComponentsInChildren<DrawDot> ());
+			trail.clearAll ();
+			Host.Step ();
+			Assert.Empty (mask.GetComponentsInChildren<DrawDot> ());
+			Assert.Empty (Host.Errors);
+		}
+	}
+
+	[Fact]
 	public void AWrongDropSlidesTheTileBack ()
 	{
 		using (var app = new App ()) {
