@@ -160,15 +160,15 @@ public class ExampleContentCell : MonoBehaviour, AudioManagerDelegate, FileManag
         string[] strArr = tag.Split('|');
         if(strArr.Length > 1) {
             tag = strArr[0];
-            vol = float.Parse(strArr[1]);
+            vol = float.Parse(strArr[1], System.Globalization.CultureInfo.InvariantCulture);
         }
         AudioManager.currentManager().play(tag, this, clip, false, vol);
     }
 
     public void didAudioNotFound(string tag, string path) {
-        // A missing clip is still passed to play with null, presumably so the finish callback
-        // still fires.
-        AudioManager.currentManager().play(tag, this, null, false);
+        // A missing clip is still passed to play with null, under its tag without the volume,
+        // so the finish callback still fires with the tag the controller waits for.
+        AudioManager.currentManager().play(tag.Split('|')[0], this, null, false);
     }
 
     /// <summary>

@@ -56,9 +56,12 @@ public class FlyAnimation_Diamond : FlyAnimation, StoryDemo.StoryDemoDelegate
         pointQueue = pointQueue + convertPointToString(controlPoint02) + "|";
         pointQueue = pointQueue + convertPointToString(endPoint);
 
-        // AddComponent runs on every call, so repeated starts add more than one BezierCurve;
-        // GetComponent later returns only one of them.
-        BezierCurve _curve = starObject.AddComponent<BezierCurve>();
+        // A start after the first reuses the curve added then, as the move reads that one.
+        BezierCurve _curve = starObject.GetComponent<BezierCurve>();
+        if (_curve == null)
+        {
+            _curve = starObject.AddComponent<BezierCurve>();
+        }
         _curve.setCurve(pointQueue);
 
         if (_delegate != null)

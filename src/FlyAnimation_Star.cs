@@ -40,7 +40,12 @@ public class FlyAnimation_Star : FlyAnimation
         pointQueue = pointQueue + convertPointToString(controlPoint02, new Vector3(0, -(end.transform.position.y - start.transform.position.y) / 2.0f, 0)) + "|";
         pointQueue = pointQueue + convertPointToString(endPoint);
 
-        BezierCurve _curve = starObject.AddComponent<BezierCurve>();
+        // A start after the first reuses the curve added then, as the move reads that one.
+        BezierCurve _curve = starObject.GetComponent<BezierCurve>();
+        if (_curve == null)
+        {
+            _curve = starObject.AddComponent<BezierCurve>();
+        }
         _curve.setCurve(pointQueue);
 
         if (_delegate != null)

@@ -50,7 +50,12 @@ public class FlyAnimation_StarBall : FlyAnimation
             pointQueue = pointQueue + convertPointToString(controlPoint02) + "|";
             pointQueue = pointQueue + convertPointToString(endPoint);
 
-            BezierCurve _curve = starObject.AddComponent<BezierCurve>();
+            // A start after the first reuses the curve added then, as the move reads that one.
+            BezierCurve _curve = starObject.GetComponent<BezierCurve>();
+            if (_curve == null)
+            {
+                _curve = starObject.AddComponent<BezierCurve>();
+            }
             _curve.setCurve(pointQueue);
         }
 

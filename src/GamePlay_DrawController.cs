@@ -27,8 +27,8 @@ public class GamePlay_DrawController : MonoBehaviour, SceneLoaderDelegate, Navig
 	private int _page, _pageMaxCount, _pageAccessCount;
 	/// <summary>
 	/// waittingPlayExampleAudio stays true until the "StartAudio" clip reports finished.
-	/// isSentToPlayExampleAudio is set only after the delayed speak call, and both flags are reset
-	/// on every Next.
+	/// isSentToPlayExampleAudio is set when the delayed speak call is started, and both flags are
+	/// reset on every Next.
 	/// </summary>
 	private bool replayGame, waittingPlayExampleAudio = true, isSentToPlayExampleAudio;
 
@@ -196,6 +196,7 @@ public class GamePlay_DrawController : MonoBehaviour, SceneLoaderDelegate, Navig
 			
 			ExampleContentCell currentCell = this._exampleCellList [_page - 1];
 			if (!this.isSentToPlayExampleAudio) {
+				this.isSentToPlayExampleAudio = true;
 				StartCoroutine(this.updateEnumeratorPlayExample());
 			}
 			// The running animation waits until the example audio has been requested and has
@@ -215,7 +216,6 @@ public class GamePlay_DrawController : MonoBehaviour, SceneLoaderDelegate, Navig
 		yield return new WaitForSeconds (0.5f);
 		ExampleContentCell cell = this._exampleCellList[_page - 1];
 		cell.didButtonSpeakInDefaultLanguage ("StartAudio");
-		this.isSentToPlayExampleAudio = true;
 	}
 
 	/// <summary>
@@ -444,7 +444,7 @@ public class GamePlay_DrawController : MonoBehaviour, SceneLoaderDelegate, Navig
 	public void clearAnimationStar (bool isStoped)
 	{
 		if (_ListAnimationStar.Count > 0) {
-			for (int i = 0; i < _ListAnimationStar.Count; i++) {
+			for (int i = _ListAnimationStar.Count - 1; i >= 0; i--) {
 				GameObject temp = _ListAnimationStar [i];
 				Animator AnimationRef = temp.GetComponent<Animator> ();
 				if (isStoped) {

@@ -570,7 +570,7 @@ public class TestContentCell : MonoBehaviour, AudioManagerDelegate, FileManager.
         if (pictureTags.Length > 1)
         {
             tag = pictureTags[0];
-            _volume = float.Parse(pictureTags[1]);
+            _volume = float.Parse(pictureTags[1], System.Globalization.CultureInfo.InvariantCulture);
         }
 
         AudioManager.currentManager().play(tag, this, clip, false, _volume);

@@ -316,6 +316,28 @@ public class DrawTests
 	}
 
 	[Fact]
+	public void AnExamplePageWhoseClipIsMissingIsAskedForOnceAndGoesOn ()
+	{
+		using (var app = new App ()) {
+			System.IO.File.Delete (FileManager.DefaultBooksDirectory + "1/Example/1/0/Audio_HK.mp3");
+			GamePlay_DrawController game = Open ("1", "一");
+			Trace (ReadyToTrace (), Outline ("一") [0]);
+			Scenes.Click (game._btnNext);
+			ExampleContentCell cell = GameObject.Find ("0_ExampleContent").GetComponent<ExampleContentCell> ();
+			int asked = 0;
+			bool speaking = false;
+			Assert.True (App.Until (() => {
+				bool now = AudioManager.currentManager ().soundDict.ContainsKey ("StartAudio");
+				if (now && !speaking) asked++;
+				speaking = now;
+				return cell.isCompleteAnimation;
+			}, 10), "the page did not go on");
+			Assert.Equal (1, asked);
+			Assert.Empty (Host.Errors);
+		}
+	}
+
+	[Fact]
 	public void AWrongDropSlidesTheTileBack ()
 	{
 		using (var app = new App ()) {

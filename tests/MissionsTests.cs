@@ -188,6 +188,25 @@ public class MissionsTests
 		}
 	}
 
+	[Fact]
+	public void AStarOrADiamondFlownAgainFollowsItsNewPath ()
+	{
+		using (var app = new App ()) {
+			App.OpenLevel (0, 1, "GamePlay_Draw");
+			MissionMap map = FinishLevel ();
+			Assert.True (App.Until (() => map._scrollRect.GetComponent<CanvasGroup> ().blocksRaycasts));
+			map._flyStar._delegate = map._flyDiamond._delegate = null;
+			foreach (Vector3 to in new[] { new Vector3 (100, 200, 0), new Vector3 (300, 400, 0) }) {
+				GameObject end = new GameObject ("End");
+				end.transform.SetParent (map._gmFlyingPanel.transform);
+				end.transform.position = to;
+				map._flyStar.startAnimation (App.Cell (map, 2), end);
+				map._flyDiamond.startAnimation (App.Cell (map, 3), end);
+				Assert.True (App.Until (() => map._flyStar.starObject.transform.position == to && map._flyDiamond.starObject.transform.position == to, 10), "not flown to " + to);
+			}
+		}
+	}
+
 	// ---- helpers
 
 	static BookInfo Book (string id) { return GameManager.currentManager.getBook (id); }
