@@ -142,8 +142,9 @@ public class DrawDemo : MonoBehaviour {
 		
 		this.gameObject.SetActive(false);
 		
-		// The list includes this object's own transform, so this object is destroyed too.
-		Transform[] children = this.gameObject.GetComponentsInChildren<Transform>();
+		// The list includes this object's own transform, so this object is destroyed too; it is
+		// inactive by now, so inactive objects are asked for.
+		Transform[] children = this.gameObject.GetComponentsInChildren<Transform>(true);
 		foreach( Transform child in children )
 		{
 			GameObject.Destroy(child.gameObject);

@@ -471,18 +471,17 @@ public class ExampleContentCell : MonoBehaviour, AudioManagerDelegate, FileManag
     }
 
     /// <summary>
-    /// Clears the helper of each target that does not match, checking each target at most once,
-    /// then forgets saved scatter positions.
+    /// Clears the helper of each target whose held helper does not match it, checking each target
+    /// at most once and against its own helper only, then forgets saved scatter positions.
     /// </summary>
     public void resetPosition() {
         List<StringDragDropTarget> savedTarget = new List<StringDragDropTarget>();
 
         foreach(StringDragDropHelper helper in helperObjList) {
             foreach(StringDragDropTarget target in targetObjList) {
-                if(!savedTarget.Contains(target)) {
-                    int result = target.isComplete(helper, false);
+                if(!savedTarget.Contains(target) && target._helper == helper) {
                     
-                    if(result != StringDragDropTarget.Is_Complete_Match) {
+                    if(!target.text.Equals(helper.text)) {
                         target.clearHelper();
                         savedTarget.Add (target);
                     }

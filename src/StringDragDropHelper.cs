@@ -80,6 +80,8 @@ public class StringDragDropHelper : MonoBehaviour, FileManager.AudioDelegate, ID
 			isEnableAutoMove = false;
 			isClicked = true;
 			isOnDrag = true;
+			// A new touch starts with no drag, whatever a drag made while dragging was off left.
+			isDragging = false;
 
 			// Screen position assigned directly as world position, which matches only when the
 			// canvas uses screen-space overlay.
@@ -108,8 +110,8 @@ public class StringDragDropHelper : MonoBehaviour, FileManager.AudioDelegate, ID
 	}
 
 	public void OnPointerUp(PointerEventData eventData){
-		// isDragging is reset only in OnEndDrag, so a tap right after an interrupted drag is
-		// ignored here.
+		// isDragging is reset in OnEndDrag and at each touch down, so a tap after an interrupted
+		// drag still ends here.
 		if (!isDragging && enableDrag && isOnDrag) {
 			isOnDrag = false;
 			_delegate.didFinishDragDrop (this);
@@ -219,10 +221,10 @@ public class StringDragDropHelper : MonoBehaviour, FileManager.AudioDelegate, ID
 
 			if (isClicked){
 				float rotation = gameObject.transform.localEulerAngles.z;
-				// Euler z wraps to 0..360, so small negative tilts read near 360 and are also
-				// lerped toward zero.
+				// Euler z wraps to 0..360, so small negative tilts read near 360 and are lerped
+				// up to 360, the short way round.
 				if (rotation > 0.1f) {
-					gameObject.transform.localEulerAngles = Vector3.Lerp (gameObject.transform.localEulerAngles, Vector3.zero, Time.deltaTime * 10f);
+					gameObject.transform.localEulerAngles = Vector3.Lerp (gameObject.transform.localEulerAngles, rotation > 180f ? new Vector3 (0f, 0f, 360f) : Vector3.zero, Time.deltaTime * 10f);
 				}
 			}
 

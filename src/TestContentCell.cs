@@ -142,8 +142,8 @@ public class TestContentCell : MonoBehaviour, AudioManagerDelegate, FileManager.
 
     public void initTestContentCell()
     {
-        // Safe to call again: cells from a previous word are destroyed and the lists emptied
-        // before rebuilding.
+        // Safe to call again: cells and borders from a previous word are destroyed and the lists
+        // emptied before rebuilding.
         if (targetObjList == null)
         {
             targetObjList = new List<StringDragDropTarget>();
@@ -153,6 +153,13 @@ public class TestContentCell : MonoBehaviour, AudioManagerDelegate, FileManager.
             DestroyImmediate(targetObj.gameObject);
         }
         targetObjList.Clear();
+        foreach (Transform borderObj in _targetPanel.GetComponentsInChildren<Transform>())
+        {
+            if (borderObj.parent == _targetPanel.transform && borderObj.name.EndsWith("Border"))
+            {
+                DestroyImmediate(borderObj.gameObject);
+            }
+        }
 
         if (helperObjList == null)
         {

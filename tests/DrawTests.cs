@@ -175,9 +175,19 @@ public class DrawTests
 			Solve (cell);
 			Assert.True (App.Until (() => Shown (game._btnNext)), "example not finished");
 			Assert.All (Helpers (cell), h => Assert.Same (h, TargetOf (cell, h)._helper));
+			cell.resetPosition ();
+			Assert.All (Helpers (cell), h => Assert.Same (h, TargetOf (cell, h)._helper));
 			Assert.True (cell._imgBackground.color.a > 1);
 			Assert.NotNull (cell._imgBackground.sprite);
 			Assert.False (Shown (game._btnFinish));
+			// a placed tile dragged while locked, then tapped once Replay has reset the page
+			StringDragDropHelper one = Helpers (cell) [0];
+			Drag (one, Target (cell, 1).transform.position);
+			cell.resetGameClicked ();
+			var tap = new PointerEventData (EventSystem.current) { pointerId = 0, position = one.transform.position };
+			one.OnPointerDown (tap);
+			one.OnPointerUp (tap);
+			Assert.False (App.Until (() => one._adjustPanel.transform.localScale.x > 1.1f, 0.5f), "the tapped tile stays lifted");
 			Assert.Empty (Host.Errors);
 		}
 	}

@@ -308,6 +308,21 @@ public class TestLevelTests
 	}
 
 	[Fact]
+	public void APageLoadedAgainKeepsOneSetOfBorders ()
+	{
+		using (var app = new App ()) {
+			Open ("1", "Quiz-1-4");
+			TestContentCell cell = Page (0);
+			StringDragDropTarget[] targets = cell._targetPanel.GetComponentsInChildren<StringDragDropTarget> ();
+			string content = string.Concat (targets.Select (t => t.text)) + "|" + System.Array.IndexOf (targets, Gap (cell)) + "|大小十";
+			int borders = cell._targetPanel.transform.Cast<Transform> ().Count (t => t.name.EndsWith ("Border"));
+			cell.setExampleContentCell (content);
+			Assert.Equal (borders, cell._targetPanel.transform.Cast<Transform> ().Count (t => t.name.EndsWith ("Border")));
+			Assert.Empty (Host.Errors);
+		}
+	}
+
+	[Fact]
 	public void TheDemoRunsOnTheFirstTestOnly ()
 	{
 		using (var app = new App ()) {
