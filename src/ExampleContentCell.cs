@@ -160,15 +160,15 @@ public class ExampleContentCell : MonoBehaviour, AudioManagerDelegate, FileManag
         string[] strArr = tag.Split('|');
         if(strArr.Length > 1) {
             tag = strArr[0];
-            vol = float.Parse(strArr[1]);
+            vol = float.Parse(strArr[1], System.Globalization.CultureInfo.InvariantCulture);
         }
         AudioManager.currentManager().play(tag, this, clip, false, vol);
     }
 
     public void didAudioNotFound(string tag, string path) {
-        // A missing clip is still passed to play with null, presumably so the finish callback
-        // still fires.
-        AudioManager.currentManager().play(tag, this, null, false);
+        // A missing clip is still passed to play with null, under its tag without the volume,
+        // so the finish callback still fires with the tag the controller waits for.
+        AudioManager.currentManager().play(tag.Split('|')[0], this, null, false);
     }
 
     /// <summary>
@@ -471,18 +471,17 @@ public class ExampleContentCell : MonoBehaviour, AudioManagerDelegate, FileManag
     }
 
     /// <summary>
-    /// Clears the helper of each target that does not match, checking each target at most once,
-    /// then forgets saved scatter positions.
+    /// Clears the helper of each target whose held helper does not match it, checking each target
+    /// at most once and against its own helper only, then forgets saved scatter positions.
     /// </summary>
     public void resetPosition() {
         List<StringDragDropTarget> savedTarget = new List<StringDragDropTarget>();
 
         foreach(StringDragDropHelper helper in helperObjList) {
             foreach(StringDragDropTarget target in targetObjList) {
-                if(!savedTarget.Contains(target)) {
-                    int result = target.isComplete(helper, false);
+                if(!savedTarget.Contains(target) && target._helper == helper) {
                     
-                    if(result != StringDragDropTarget.Is_Complete_Match) {
+                    if(!target.text.Equals(helper.text)) {
                         target.clearHelper();
                         savedTarget.Add (target);
                     }

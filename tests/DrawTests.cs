@@ -175,9 +175,19 @@ public class DrawTests
 			Solve (cell);
 			Assert.True (App.Until (() => Shown (game._btnNext)), "example not finished");
 			Assert.All (Helpers (cell), h => Assert.Same (h, TargetOf (cell, h)._helper));
+			cell.resetPosition ();
+			Assert.All (Helpers (cell), h => Assert.Same (h, TargetOf (cell, h)._helper));
 			Assert.True (cell._imgBackground.color.a > 1);
 			Assert.NotNull (cell._imgBackground.sprite);
 			Assert.False (Shown (game._btnFinish));
+			// a placed tile dragged while locked, then tapped once Replay has reset the page
+			StringDragDropHelper one = Helpers (cell) [0];
+			Drag (one, Target (cell, 1).transform.position);
+			cell.resetGameClicked ();
+			var tap = new PointerEventData (EventSystem.current) { pointerId = 0, position = one.transform.position };
+			one.OnPointerDown (tap);
+			one.OnPointerUp (tap);
+			Assert.False (App.Until (() => one._adjustPanel.transform.localScale.x > 1.1f, 0.5f), "the tapped tile stays lifted");
 			Assert.Empty (Host.Errors);
 		}
 	}
@@ -264,6 +274,75 @@ public class DrawTests
 			Trace (panel, stroke);
 			Assert.Empty (Dots (panel));
 			Assert.True (Shown (App.Find<GamePlay_DrawController> ()._btnNext));
+			Assert.Empty (Host.Errors);
+		}
+	}
+
+	[Fact]
+	public void TheOutlineLoadsAgainAndAStrokeBegunOnItsFirstDotCountsThoughTheFingerAlsoTouchesAnotherCollider ()
+	{
+		using (var app = new App ()) {
+			Open ("1", "一");
+			DrawPanel panel = ReadyToTrace ();
+			panel.loadDrawOutlinePosition ("一");
+			Vector2[] stroke = Outline ("一") [0];
+			GameObject stray = new GameObject ("Stray");
+			stray.transform.SetParent (panel.outlinePanel.transform);
+			stray.AddComponent<RectTransform> ().anchoredPosition = stroke [0];
+			stray.AddComponent<BoxCollider2D> ();
+			Trace (panel, stroke);
+			Assert.Empty (Dots (panel));
+			Assert.True (Shown (App.Find<GamePlay_DrawController> ()._btnNext));
+			Assert.Empty (Host.Errors);
+		}
+	}
+
+	[Fact]
+	public void ThePenTrailIsDroppedByAResetAndClearedWithoutAPenSprite ()
+	{
+		using (var app = new App ()) {
+			var brush = new GameObject ("Brush");
+			brush.AddComponent<RectTransform> ();
+			var mask = new GameObject ("Mask");
+			MyPanUI trail = new GameObject ("Trail").AddComponent<MyPanUI> ();
+			trail.listenObject = new List<GameObject> { brush };
+			trail.masks = new List<GameObject> { mask };
+			trail.spriteScale = 1;
+			Host.Step ();
+			brush.transform.position = new Vector3 (100, 0, 0);
+			Host.Step ();
+			Assert.Single (mask.GetComponentsInChildren<DrawDot> ());
+			trail.initPosition ();
+			Host.Step ();
+			Assert.Empty (mask.GetComponentsInChildren<DrawDot> ());
+			brush.transform.position = new Vector3 (200, 0, 0);
+			Host.Step ();
+			Assert.Single (mask.GetComponentsInChildren<DrawDot> ());
+			trail.clearAll ();
+			Host.Step ();
+			Assert.Empty (mask.GetComponentsInChildren<DrawDot> ());
+			Assert.Empty (Host.Errors);
+		}
+	}
+
+	[Fact]
+	public void AnExamplePageWhoseClipIsMissingIsAskedForOnceAndGoesOn ()
+	{
+		using (var app = new App ()) {
+			System.IO.File.Delete (FileManager.DefaultBooksDirectory + "1/Example/1/0/Audio_HK.mp3");
+			GamePlay_DrawController game = Open ("1", "一");
+			Trace (ReadyToTrace (), Outline ("一") [0]);
+			Scenes.Click (game._btnNext);
+			ExampleContentCell cell = GameObject.Find ("0_ExampleContent").GetComponent<ExampleContentCell> ();
+			int asked = 0;
+			bool speaking = false;
+			Assert.True (App.Until (() => {
+				bool now = AudioManager.currentManager ().soundDict.ContainsKey ("StartAudio");
+				if (now && !speaking) asked++;
+				speaking = now;
+				return cell.isCompleteAnimation;
+			}, 10), "the page did not go on");
+			Assert.Equal (1, asked);
 			Assert.Empty (Host.Errors);
 		}
 	}
