@@ -264,7 +264,7 @@ public class DrawContentCell : MonoBehaviour, AudioManagerDelegate, FileManager.
 			// Scales the loaded word panel so its size matches the local draw area on each axis.
 			float scaleX = drawRT.sizeDelta.x / rt.sizeDelta.x;
 			float scaleY = drawRT.sizeDelta.y / rt.sizeDelta.y; 
-			Vector2 newScale = new Vector2(scaleX, scaleY);
+			Vector3 newScale = new Vector3(scaleX, scaleY, rt.localScale.z);
 			rt.localScale = newScale;
 			rt.anchoredPosition = Vector2.zero;
 

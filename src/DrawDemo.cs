@@ -43,14 +43,14 @@ public class DrawDemo : MonoBehaviour {
 		_TargetBorder = GameObject.Instantiate(copy);
 		_TargetBorder.name += "_Demo";
 		_TargetBorder.transform.SetParent(this.gameObject.transform);
-		_TargetBorder.transform.localScale = Vector2.one;
+		_TargetBorder.transform.localScale = Vector3.one;
 		_TargetBorder.transform.position = copy.transform.position;
 		
 		copy_Helper = GameObject.Find("0_Helper");
 		_Helper = GameObject.Instantiate(copy_Helper);
 		_Helper.name += "_Demo";
 		_Helper.transform.SetParent(this.gameObject.transform);
-		_Helper.transform.localScale = Vector2.one;
+		_Helper.transform.localScale = Vector3.one;
 		_Helper.transform.position = copy_Helper.transform.position;
 		
 		// The copy loses its animator and drag handler so only this coroutine moves it.

@@ -177,7 +177,7 @@ public class DrawPanel : MonoBehaviour, DrawDot.TriggerHandler, DrawLine.DrawLin
 		newGamePanel.transform.SetParent( this.transform );
 
 		RectTransform newPan = newGamePanel.AddComponent<RectTransform>();
-		newPan.anchorMax = newPan.transform.localScale = Vector2.one;
+		newPan.anchorMax = newPan.transform.localScale = Vector3.one;
 		newPan.sizeDelta = Vector2.zero;
 		newPan.anchoredPosition = newPan.anchorMin = Vector2.zero;
 

@@ -233,10 +233,10 @@ public class StringDragDropHelper : MonoBehaviour, FileManager.AudioDelegate, ID
 			if (isOnDrag) {
 				// The inner panel grows and lifts while held; isPositionReach and isComplete
 				// assume this same scale and offset.
-				adjustPanel.localScale = Vector2.Lerp (adjustPanel.localScale, Vector2.one * draggingScaleSize, Time.deltaTime * 10f);
+				adjustPanel.localScale = Vector3.Lerp (adjustPanel.localScale, Vector3.one * draggingScaleSize, Time.deltaTime * 10f);
 				adjustPanel.anchoredPosition = Vector2.Lerp (adjustPanel.anchoredPosition, Vector2.zero + new Vector2(0f,draggingOffset), Time.deltaTime * 10f);
 			}else{
-				adjustPanel.localScale = Vector2.Lerp (adjustPanel.localScale, Vector2.one, Time.deltaTime * 10f);
+				adjustPanel.localScale = Vector3.Lerp (adjustPanel.localScale, Vector3.one, Time.deltaTime * 10f);
 				adjustPanel.anchoredPosition = Vector2.Lerp (adjustPanel.anchoredPosition, Vector2.zero, Time.deltaTime * 10f);
 			}
 		}

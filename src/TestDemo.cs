@@ -36,7 +36,7 @@ public class TestDemo : MonoBehaviour {
         _TargetBorder = GameObject.Instantiate(originTargetBorder) as GameObject;
         _TargetBorder.name = _TargetBorder.name + "_Demo";
         _TargetBorder.transform.SetParent(gameObject.transform);
-        _TargetBorder.transform.localScale = Vector2.one;
+        _TargetBorder.transform.localScale = Vector3.one;
         _TargetBorder.transform.position = originTargetBorder.transform.position;
 
         // The helper border is always taken from index 0, whatever targetIndex is.
@@ -44,14 +44,14 @@ public class TestDemo : MonoBehaviour {
         _HelperBorder = GameObject.Instantiate(originHelperBorder) as GameObject;
         _HelperBorder.name = originHelperBorder.name + "_Demo";
         _HelperBorder.transform.SetParent(gameObject.transform);
-        _HelperBorder.transform.localScale = Vector2.one;
+        _HelperBorder.transform.localScale = Vector3.one;
         _HelperBorder.transform.position = originHelperBorder.transform.position;
         
         GameObject originHelper = GameObject.Find(targetIndex + "_Helper");
         _Helper = GameObject.Instantiate(originHelper) as GameObject;
         _Helper.name = _Helper.name + "_Demo";
         _Helper.transform.SetParent(gameObject.transform);
-        _Helper.transform.localScale = Vector2.one;
+        _Helper.transform.localScale = Vector3.one;
         _Helper.transform.position = originHelper.transform.position;
         // Removing the Animator and drag helper keeps the clone from animating or reacting to
         // touches while the demo moves it.
