@@ -13,7 +13,8 @@ public class Device : ConnectionDelegate
 	private static readonly int REQUEST_LOGHistory = 1;
 	private static readonly int REQUEST_LOGACTION = 2;
 	private static readonly int REQUEST_Currency = 3;
-	public string deviceUID;	private static readonly string HISTORY_CLOSEAPP = "CloseApp";
+	public string deviceUID;
+	private static readonly string HISTORY_CLOSEAPP = "CloseApp";
 	private static readonly string HISTORY_CRASHAPP = "CrashApp";
 
 	public string deviceType;
