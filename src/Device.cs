@@ -109,7 +109,7 @@ public class Device : ConnectionDelegate
 
 	public void getGUID()
 	{
-		Dictionary<string, string> dictionary = new Dictionary<string, string>
+		Dictionary<string, string> postData = new Dictionary<string, string>
 		{
 			{
 				"DeviceID",
@@ -147,21 +147,21 @@ public class Device : ConnectionDelegate
 
 		if (AppConfig.AppDeviceType == AppConfig.AppDeviceTypeSamsung)
 		{
-			dictionary.Add("AppStore", "Samsung");
+			postData.Add("AppStore", "Samsung");
 		}
 		else
 		{
 			if (AppConfig.AppDeviceType == AppConfig.AppDeviceTypeGooglePlay)
 			{
-				dictionary.Add("AppStore", "Google");
+				postData.Add("AppStore", "Google");
 			}
 			else
 			{
-				dictionary.Add("AppStore", "Apple");			
+				postData.Add("AppStore", "Apple");			
 			}
 		}
 
-		Connection.POST(Device.REQUEST_GETGUID, this, "Device.asp", dictionary);
+		Connection.POST(Device.REQUEST_GETGUID, this, "Device.asp", postData);
 	}
 
 	/// <summary>
@@ -174,7 +174,7 @@ public class Device : ConnectionDelegate
 			return;
 		}
 		PlayerPrefs.SetString("isPostingCurrency", currency);
-		Dictionary<string, string> dictionary = new Dictionary<string, string>
+		Dictionary<string, string> postData = new Dictionary<string, string>
 		{
 			{
 				"DeviceID",
@@ -189,21 +189,21 @@ public class Device : ConnectionDelegate
 				"Android"
 			}
 		};
-		Connection.POST(Device.REQUEST_Currency, this, "DeviceCurrency.asp", dictionary);
+		Connection.POST(Device.REQUEST_Currency, this, "DeviceCurrency.asp", postData);
 	}
 
 	public void didConnectionSuccess(int requestCode, Dictionary<string, object> result, Dictionary<string, string> header)
 	{
 		// Expects a "result" object holding an integer "code"; a missing key or non-numeric code
 		// throws here.
-		Dictionary<string, object> dictionary = result["result"] as Dictionary<string, object>;
-		int num = int.Parse(dictionary["code"].ToString());
+		Dictionary<string, object> jsonResult = result["result"] as Dictionary<string, object>;
+		int code = int.Parse(jsonResult["code"].ToString());
 		if (requestCode == Device.REQUEST_GETGUID)
 		{
-			if (num == 0)
+			if (code == 0)
 			{
-				this.GUID = dictionary["GUID"].ToString();
-				this.GUIDVersion = dictionary["GUIDVersion"].ToString();
+				this.GUID = jsonResult["GUID"].ToString();
+				this.GUIDVersion = jsonResult["GUIDVersion"].ToString();
 				this.GUIDReady = true;
 				AppConfig.saveData();
 				Device.GUIDUpdated(this.GUID, this.GUIDVersion);
@@ -214,7 +214,7 @@ public class Device : ConnectionDelegate
 		{
 			if (requestCode == Device.REQUEST_LOGACTION)
 			{
-				if (num == 0)
+				if (code == 0)
 				{
 					// Removed only on code 0, then the next queued item is sent; on other codes
 					// the item stays at the head and is retried on the next uploadLogging call.
@@ -232,7 +232,7 @@ public class Device : ConnectionDelegate
 			{
 				if (requestCode == Device.REQUEST_LOGHistory)
 				{
-					if (num == 0)
+					if (code == 0)
 					{
 						this.historyArray.Remove(this.uploadingHistory);
 						this.uploadingHistory = null;
@@ -250,7 +250,7 @@ public class Device : ConnectionDelegate
 					{
 						// Currency uses code 1 for success, unlike the other requests; any other
 						// code releases the lock and posts the same value again.
-						if (num == 1)
+						if (code == 1)
 						{
 							PlayerPrefs.DeleteKey("isPostingCurrency");
 							AppManager.sharedManager.isWaittingToUploadCurrency = false;
@@ -305,21 +305,21 @@ public class Device : ConnectionDelegate
 		Device device = AppConfig.device;
 		if (device.actionArray != null && device.actionArray.Count > 0)
 		{
-			foreach (DeviceAction current in device.actionArray)
+			foreach (DeviceAction action in device.actionArray)
 			{
-				if (!current.isReady)
+				if (!action.isReady)
 				{
-					current.updateGUID(GUID, GUIDVersion);
+					action.updateGUID(GUID, GUIDVersion);
 				}
 			}
 		}
 		if (device.historyArray != null && device.historyArray.Count > 0)
 		{
-			foreach (DeviceHistory current2 in device.historyArray)
+			foreach (DeviceHistory history in device.historyArray)
 			{
-				if (!current2.isReady)
+				if (!history.isReady)
 				{
-					current2.updateGUID(GUID, GUIDVersion);
+					history.updateGUID(GUID, GUIDVersion);
 				}
 			}
 		}
@@ -350,17 +350,17 @@ public class Device : ConnectionDelegate
 		{
 			device.historyArray = new List<DeviceHistory>();
 		}
-		string text = device.historyPage;
-		DateTime value = device.historyTime;
-		if (page.Equals(text))
+		string previousPage = device.historyPage;
+		DateTime previousTime = device.historyTime;
+		if (page.Equals(previousPage))
 		{
 			return;
 		}
-		if (!string.IsNullOrEmpty(text))
+		if (!string.IsNullOrEmpty(previousPage))
 		{
 			// Example: on "Home" since 10:00 then logHistory("Book") at 10:05 queues Home→Book
 			// with enter 10:00 and exit 10:05.
-			device.historyArray.Add(DeviceHistory.createHistory(text, page, value, DateTime.Now, false, device._configString));
+			device.historyArray.Add(DeviceHistory.createHistory(previousPage, page, previousTime, DateTime.Now, false, device._configString));
 		}
 		// Close and crash end the session, so no new page is opened and the next call records
 		// nothing for the gap.
