@@ -64,12 +64,12 @@ public class AppManager : CheckUpdateMonoBehaviour, AppFileDownloaderDelegate, F
 		}
 	}
 
-	private void setOOBDownloaded(string isDownloaded)
+	private void setOOBDownloaded(string progress)
 	{
-		obbFileProgress = isDownloaded;
+		obbFileProgress = progress;
 		// Only the exact string "100" marks the file as downloaded; any other progress value
 		// leaves the flag unchanged.
-		if (isDownloaded == "100")
+		if (progress == "100")
 		{
 			obbFileDownloaded = true;
 		}

@@ -133,8 +133,8 @@ public class MemberRegister : AlertControllerDelegate, ConnectionDelegate, Regis
             if (code == 0)
             {
                 // A hasData of "1" means the server holds earlier profiles.
-                bool hasNewAccount = dict["hasData"].ToString().Equals("1");
-                if (hasNewAccount)
+                bool hasData = dict["hasData"].ToString().Equals("1");
+                if (hasData)
                 {
                     List<object> UserProfileAry = (List<object>)dict["profileData"];
 

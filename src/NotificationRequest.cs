@@ -12,7 +12,7 @@ public class NotificationRequest : ConnectionDelegate
 
     public interface NotificationRequestDelegate
     {
-        void didRequestUploadDeviceToken(NotificationRequest request, bool c);
+        void didRequestUploadDeviceToken(NotificationRequest request, bool complete);
     }
 
     private static string Device_Token_Uploaded_Flag = "Device_Token_Uploaded_Flag";

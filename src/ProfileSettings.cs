@@ -146,15 +146,15 @@ public class ProfileSettings : MonoBehaviour, AlertControllerDelegate, ETButtonS
 	public void onCancelButtonClicked() {
 		// Ask before discarding only when something changed: the name differs from the stored one,
 		// a setting was touched, or a new profile has typed text.
-		bool hasMDiy = isEdit;
+		bool hasModified = isEdit;
 
 		if (_editingProfile != null) {
-			hasMDiy = !_editingProfile.profileName.Equals(_tfName.text) || (isEdit);
+			hasModified = !_editingProfile.profileName.Equals(_tfName.text) || (isEdit);
 		} else {
-			hasMDiy = _tfName.text.Length > 0;
+			hasModified = _tfName.text.Length > 0;
 		}
 
-		if (!hasMDiy) {
+		if (!hasModified) {
 			showUI(false);
 			return;
 		}
@@ -180,11 +180,11 @@ public class ProfileSettings : MonoBehaviour, AlertControllerDelegate, ETButtonS
 		for (; i < nameString.Length; i ++)
 		{
 			string sub = nameString.Substring(i,1);
-			Char aa = Char.Parse(sub);
+			Char character = Char.Parse(sub);
 
-			int length2 = aa;
-			AppConsloe.log ("InputString("+sub+"):"+length2, false);
-			if (length2 > 255) {
+			int charCode = character;
+			AppConsloe.log ("InputString("+sub+"):"+charCode, false);
+			if (charCode > 255) {
 				length += 2;
 			} else {
 				length += 1;
