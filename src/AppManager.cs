@@ -59,8 +59,7 @@ public class AppManager : CheckUpdateMonoBehaviour, AppFileDownloaderDelegate, F
 		{
 			// Looks the object up by name on every access, so a scene object named "AppManager"
 			// with this component must exist or this throws.
-			GameObject gameObject = GameObject.Find("AppManager");
-			return gameObject.GetComponent<AppManager>();
+			return GameObject.Find("AppManager").GetComponent<AppManager>();
 		}
 	}
 

@@ -35,8 +35,7 @@ public abstract class CheckUpdateMonoBehaviour : MonoBehaviour, AppFileDownloade
 
 	private string getToday()
 	{
-		DateTime dateTime = DateTime.Now;
-		return dateTime.ToString("MM/dd/yyyy");
+		return DateTime.Now.ToString("MM/dd/yyyy");
 	}
 
 	static readonly string ALERT_Force_Update1 = "AlertForceUpdate1";

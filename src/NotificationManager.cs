@@ -82,16 +82,13 @@ public class NotificationManager : MonoBehaviour, NotificationRequest.Notificati
     {
         get
         {
-            NotificationManager temp;
-
-            GameObject x = GameObject.Find("NotificationManager");
-            if (x == null)
+            GameObject managerObject = GameObject.Find("NotificationManager");
+            if (managerObject == null)
             {
                 return null;
             }
 
-            temp = x.GetComponent<NotificationManager>();
-            return temp;
+            return managerObject.GetComponent<NotificationManager>();
             
         }
     }
