@@ -19,7 +19,7 @@ public class ProfileHistory : StorageData, ConnectionDelegate
 	
 	public string missionID {
 		get {
-			return (string)this.getData<string>(ProfileHistory.TAG_BookID);
+			return this.getData<string>(ProfileHistory.TAG_BookID);
 		}
 		set {
 			this.setData(ProfileHistory.TAG_BookID, value);
@@ -28,7 +28,7 @@ public class ProfileHistory : StorageData, ConnectionDelegate
 	
 	public string missionText {
 		get {
-			return (string)this.getData<string>(ProfileHistory.TAG_Text);
+			return this.getData<string>(ProfileHistory.TAG_Text);
 		}
 		set {
 			this.setData(ProfileHistory.TAG_Text, value);
