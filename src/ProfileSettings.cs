@@ -253,15 +253,15 @@ public class ProfileSettings : MonoBehaviour, AlertControllerDelegate, ETButtonS
         _btnDelete.interactable = false;
         _btnDelete.GetComponentInChildren<Text>().color = _btnDelete.colors.disabledColor;
 		if (refProfileInfo == null) {
-			_groupTextLang.setIndexSelected (0);
-			_groupSpeakLang.setIndexSelected (0);
-            _groupDualLang.setIndexSelected(0);
-            _groupTranning.setIndexSelected(0);
-			_groupAutoDraw.setIndexSelected(0);
-            _groupPath.setIndexSelected(0);
-            // New profiles start at draw speed index 1; every other group starts at 0.
-            _groupDrawSpeed.setIndexSelected(1);
-            _groupWriteSide.setIndexSelected(0);
+			_groupTextLang.setIndexSelected (ProfileConfig.TextLanguage_HongKong);
+			_groupSpeakLang.setIndexSelected (ProfileConfig.SpeakLanguage_Cantonese);
+            _groupDualLang.setIndexSelected(ProfileConfig.DaulLanguage_Open);
+            _groupTranning.setIndexSelected(ProfileConfig.Tranning_Open);
+			_groupAutoDraw.setIndexSelected(ProfileConfig.AutoDraw_Open);
+            _groupPath.setIndexSelected(ProfileConfig.Border_8Path);
+            // New profiles start from the same defaults as a new ProfileConfig.
+            _groupDrawSpeed.setIndexSelected(ProfileConfig.DrawSpeed_Normal);
+            _groupWriteSide.setIndexSelected(ProfileConfig.Write_Side_Right);
         } else {
 			_groupTextLang.setIndexSelected (refProfileInfo.profileConfig.textLang);
 			_groupSpeakLang.setIndexSelected (refProfileInfo.profileConfig.speakLang);
