@@ -124,9 +124,9 @@ public class Profile : ConnectionDelegate
 				profile.isWaitDownloadHistory = true;
 				profile.isSavedToServer = true;
 				
-				DateTime compareDate;
-				DateTime.TryParse(createDateString, out compareDate);
-				profile.createDate = compareDate;
+				DateTime createDate;
+				DateTime.TryParse(createDateString, out createDate);
+				profile.createDate = createDate;
 
 				Profile.addProfile(profile);
 			}		

@@ -104,15 +104,15 @@ public class StorageData
     /// <summary>
     /// An existing key is overwritten.
     /// </summary>
-    public void setData(int key, object obj)
+    public void setData(int key, object data)
     {
         if(dataDict.ContainsKey(key))
         {
-            dataDict[key] = obj;
+            dataDict[key] = data;
         }
         else
         {
-            dataDict.Add(key, obj);
+            dataDict.Add(key, data);
         }
     }
 
