@@ -23,11 +23,11 @@ public class AppFile : FileManager.CreateFileDelegate, FileManager.UnZipFileDele
 		this.fileType = fileType;
 		// "path|size" sets the expected byte size; with no '|', size 0 marks a local archive that
 		// is unzipped without downloading.
-		string[] ss = filePath.Split('|');
-		this.filePath = ss[0];
-		if( ss.Length > 1 )
+		string[] pathAndSize = filePath.Split('|');
+		this.filePath = pathAndSize[0];
+		if( pathAndSize.Length > 1 )
 		{
-			this.fileSize = double.Parse(ss[1]);
+			this.fileSize = double.Parse(pathAndSize[1]);
 		}
 		else
 		{
@@ -61,9 +61,9 @@ public class AppFile : FileManager.CreateFileDelegate, FileManager.UnZipFileDele
 		// version and must parse as int.
 		if( fileType == AppFileType.Root )
 		{
-			string[] s1 = path.Split('/');
-			string[] s2 = s1[s1.Length - 1].Split('.');
-			string version = s2[0];
+			string[] pathParts = path.Split('/');
+			string[] nameParts = pathParts[pathParts.Length - 1].Split('.');
+			string version = nameParts[0];
 			AppConfig.userConfig.dataVersion = int.Parse(version);
 			AppConfig.saveData();
 		}
@@ -140,9 +140,9 @@ public class AppFile : FileManager.CreateFileDelegate, FileManager.UnZipFileDele
 		// report 450.
 		if( fileSize != 0 )
 		{
-			double d1 = (double)((double)downloadProgress * (fileSize * 0.9));
-			double d2 = (double)((double)unzipProgress * (fileSize * 0.1));
-			_delegate.didAppFileDownloadProgress(this, (double)(d1 + d2));
+			double downloadedPart = (double)((double)downloadProgress * (fileSize * 0.9));
+			double unzippedPart = (double)((double)unzipProgress * (fileSize * 0.1));
+			_delegate.didAppFileDownloadProgress(this, (double)(downloadedPart + unzippedPart));
 		}
 		else
 		{

@@ -61,42 +61,42 @@ public class AppFileDownloader : MonoBehaviour, AppFile.AppFileDelegate, AlertCo
 		{
 			if( resultObj.ContainsKey("Books") )
 			{
-				List<object> list = (List<object>)resultObj["Books"];
+				List<object> fileNames = (List<object>)resultObj["Books"];
 				// Entries may carry a size after a '|' ("name|size"), which AppFile splits off; a
 				// non-string entry throws the cast here.
-				foreach(string fileName in list)
+				foreach(string fileName in fileNames)
 				{
 					addDownload(fileName, AppFileType.Book);
 				}
 			}
 			if( resultObj.ContainsKey("Words") )
 			{
-				List<object> list = (List<object>)resultObj["Words"];
-				foreach(string fileName in list)
+				List<object> fileNames = (List<object>)resultObj["Words"];
+				foreach(string fileName in fileNames)
 				{
 					addDownload(fileName, AppFileType.Word);
 				}
 			}
 			if( resultObj.ContainsKey("Previews") )
 			{
-				List<object> list = (List<object>)resultObj["Previews"];
-				foreach(string fileName in list)
+				List<object> fileNames = (List<object>)resultObj["Previews"];
+				foreach(string fileName in fileNames)
 				{
 					addDownload(fileName, AppFileType.Perview);
 				}
 			}
 			if( resultObj.ContainsKey("Others") )
 			{
-				List<object> list = (List<object>)resultObj["Others"];
-				foreach(string fileName in list)
+				List<object> fileNames = (List<object>)resultObj["Others"];
+				foreach(string fileName in fileNames)
 				{
 					addDownload(fileName, AppFileType.Other);
 				}
 			}
 			if( resultObj.ContainsKey("Roots") )
 			{
-				List<object> list = (List<object>)resultObj["Roots"];
-				foreach(string fileName in list)
+				List<object> fileNames = (List<object>)resultObj["Roots"];
+				foreach(string fileName in fileNames)
 				{
 					addDownload(fileName, AppFileType.Root);
 				}
@@ -246,20 +246,20 @@ public class AppFileDownloader : MonoBehaviour, AppFile.AppFileDelegate, AlertCo
         string loadBookIDs = string.Empty;
         string loadBookWords = string.Empty;
         string[] books = bookIDs.Split('|');
-        foreach( string k in books ) {
+        foreach( string bookID in books ) {
         	// Book "1" is always unpacked again, even if its advanced info is marked downloaded.
-        	if( !GameManager.currentManager.getBook(k).isDownloadedAdvancedInfo || k.Equals("1") ) {
+        	if( !GameManager.currentManager.getBook(bookID).isDownloadedAdvancedInfo || bookID.Equals("1") ) {
 	        	if( loadBookIDs.Length > 0 ) {
 		        	loadBookIDs += "|";
 		        }
-	        	loadBookIDs += k;
+	        	loadBookIDs += bookID;
 	        }
 	        
 	        // Gathers each character of the requirement string missing from wordDict, once each,
 	        // so its word archive gets unpacked.
-	        string requirement = GameManager.currentManager.getBook(k).basicInfo.requirement;
-	        for( int i2 = 0; i2 < requirement.Length ; i2 ++ ) {
-	        	string c = requirement.Substring(i2, 1);
+	        string requirement = GameManager.currentManager.getBook(bookID).basicInfo.requirement;
+	        for( int i = 0; i < requirement.Length ; i ++ ) {
+	        	string c = requirement.Substring(i, 1);
 	        	if( !GameManager.currentManager.wordDict.ContainsKey(c) ) {
 	        		if( !loadBookWords.Contains(c) ) {
 		        		loadBookWords += c;
@@ -284,28 +284,28 @@ public class AppFileDownloader : MonoBehaviour, AppFile.AppFileDelegate, AlertCo
 		_fileTotalSize = 0;
 		
 		string[] books = bookIDs.Split('|');
-		foreach( string k in books )
+		foreach( string bookID in books )
 		{
 			// Skips the empty piece Split yields for an empty ID list.
-			if( k.Length == 0 )
+			if( bookID.Length == 0 )
 			{
 				continue;
 			}
 
 			if( AppConfig.AppDeviceType == AppConfig.AppDeviceTypeGooglePlay )
 			{
-				addDownload(FileManager.AddAppStoragePath("download") + "/Books/" + k + ".zip", AppFileType.Book);
+				addDownload(FileManager.AddAppStoragePath("download") + "/Books/" + bookID + ".zip", AppFileType.Book);
 			}
 			else
 			{
-				addDownload(Application.streamingAssetsPath + "/Books/" + k + ".zip", AppFileType.Book);
+				addDownload(Application.streamingAssetsPath + "/Books/" + bookID + ".zip", AppFileType.Book);
 			}
 
 			_fileTotalSize += 1;
 		}
 
-		for(int i2 = 0; i2 < bookTexts.Length ; i2 ++ )  {
-    		string c = bookTexts.Substring(i2, 1);
+		for(int i = 0; i < bookTexts.Length ; i ++ )  {
+    		string c = bookTexts.Substring(i, 1);
 			if( AppConfig.AppDeviceType == AppConfig.AppDeviceTypeGooglePlay )
 			{
 				// Word archives are named by the hex form of the character, not by the character

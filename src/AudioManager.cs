@@ -140,16 +140,16 @@ public class AudioManager : MonoBehaviour
 				return;
 			}
 			AudioManager.BackgroundMusic.stopDefaultBackgroundMusic();
-			string text = string.Empty;
+			string musicName = string.Empty;
 			if (musicIndex == 0)
 			{
-				text = "Happiness";
+				musicName = "Happiness";
 			}
 			else
 			{
 				if (musicIndex == 1)
 				{
-					text = "BeHappy";
+					musicName = "BeHappy";
 				}
 				else
 				{
@@ -157,14 +157,14 @@ public class AudioManager : MonoBehaviour
 					// stopped.
 					if (musicIndex == 99)
 					{
-						text = "Test";
+						musicName = "Test";
 					}
 				}
 			}
-			if (text.Length > 0)
+			if (musicName.Length > 0)
 			{
 				AudioManager.BackgroundMusic.playingBackgroundAudioIndex = musicIndex;
-				string path = string.Format("Audio/Background/{0}", text);
+				string path = string.Format("Audio/Background/{0}", musicName);
 				AudioClip clip = Resources.Load<AudioClip>(path);
 				AudioManager.currentManager().play(AudioManager.BackgroundMusic.playingBackgroundAudioTag, null, clip, true, volume);
 			}

@@ -238,9 +238,9 @@ public class BookInfo
 	#endregion
 	public string getMissingText(){
 		string missingText = string.Empty;
-		string quiz1 = GameManager.currentManager.getBook (bookID).basicInfo.requirement;
-		for (int i = 0; i < quiz1.Length; i++) {
-			string single = quiz1.Substring (i, 1);
+		string requirement = GameManager.currentManager.getBook (bookID).basicInfo.requirement;
+		for (int i = 0; i < requirement.Length; i++) {
+			string single = requirement.Substring (i, 1);
 			if (GameManager.currentManager.wordDict.ContainsKey (single) == false) {
 				missingText += single;
 			}

@@ -42,10 +42,10 @@ public class FileManager : MonoBehaviour
             // object exists, this returns null and tries again on the next call.
             if (staticManager == null)
             {
-                GameObject obj = GameObject.Find("FileManager");
-                if (obj != null)
+                GameObject managerObject = GameObject.Find("FileManager");
+                if (managerObject != null)
                 {
-                    staticManager = obj.GetComponent<FileManager>();
+                    staticManager = managerObject.GetComponent<FileManager>();
                 }
             }
             return staticManager;
@@ -93,11 +93,11 @@ public class FileManager : MonoBehaviour
     {
         if (path.Contains("jar:file://"))
         {
-            WWW obj = new WWW(path);
+            WWW request = new WWW(path);
             // Busy-waits on the calling thread until the request finishes or fails, so this call
             // blocks the frame.
-            while (!obj.isDone && string.IsNullOrEmpty(obj.error)){}
-            return string.IsNullOrEmpty(obj.error);
+            while (!request.isDone && string.IsNullOrEmpty(request.error)){}
+            return string.IsNullOrEmpty(request.error);
         }
         else
         {
@@ -566,8 +566,8 @@ public class FileManager : MonoBehaviour
 	}
 
 	public static void logSplitString(string text){
-		string[] array = text.Split(' ');
-			foreach (string tmp in array) {
+		string[] words = text.Split(' ');
+			foreach (string tmp in words) {
 			Debug.Log (tmp);
 			}
 	}

@@ -73,12 +73,12 @@ public partial class GameManager : MonoBehaviour {
 	private void loadWords(){
 		// Load All Words
 		this.wordDictionary = new Dictionary<string, string>();
-		List<string> li = FileManager.listDirectory(FileManager.DefaultWordsDirectory, false, true, true);
-		for (int i = 0; i < li.Count; i++) {
-			string[] li_item = li[i].Split(new char[]{'/'});
+		List<string> wordFolders = FileManager.listDirectory(FileManager.DefaultWordsDirectory, false, true, true);
+		for (int i = 0; i < wordFolders.Count; i++) {
+			string[] pathParts = wordFolders[i].Split(new char[]{'/'});
 			// The last path part is the hex folder name, decoded to get the word; a duplicate
 			// decoded word makes Add throw.
-			string word_id = li_item[li_item.Length-1];
+			string word_id = pathParts[pathParts.Length-1];
 			string word_text = FileManager.ConvertHexToString(word_id);
 			this.wordDictionary.Add(word_text, word_id);
 		}

@@ -168,10 +168,10 @@ public class InAppPurchaseManager : MonoBehaviour
 		if(text=="1")
 		{ 
 			isReady = true;
-			GameObject cc=GameObject.Find("PurchaseController");
-			if(cc!=null)
+			GameObject controller=GameObject.Find("PurchaseController");
+			if(controller!=null)
 			{
-				cc.GetComponent<PurchaseController>().showPachageView();
+				controller.GetComponent<PurchaseController>().showPachageView();
 			}
 		}else{
 		}
@@ -196,28 +196,28 @@ public class InAppPurchaseManager : MonoBehaviour
 		Debug.Log("didLoadInformationData:"+text);
 		ProductInformation pInfo=new ProductInformation();
 
-		string[] texts=text.Split('|');
-		foreach(string t0 in texts){
-			if(t0.Length>0){
-				string[] ts=t0.Split(':');
-				if(ts.Length>1){
-					string M=ts[0];
-					string V=ts[1];
-					if(M.Equals("pid"))
+		string[] fields=text.Split('|');
+		foreach(string field in fields){
+			if(field.Length>0){
+				string[] keyValue=field.Split(':');
+				if(keyValue.Length>1){
+					string key=keyValue[0];
+					string value=keyValue[1];
+					if(key.Equals("pid"))
 					{
-						pInfo.productID=V;
-					}else if(M.Equals("title"))
+						pInfo.productID=value;
+					}else if(key.Equals("title"))
 					{
-						pInfo.title=V;
-					}else if(M.Equals("desc"))
+						pInfo.title=value;
+					}else if(key.Equals("desc"))
 					{
-						pInfo.description=V;
-					}else if(M.Equals("price"))
+						pInfo.description=value;
+					}else if(key.Equals("price"))
 					{
-						pInfo.price=V;
-					}else if (M.Equals("locale"))
+						pInfo.price=value;
+					}else if (key.Equals("locale"))
 					{
-						pInfo.currencyInfo = V;
+						pInfo.currencyInfo = value;
 					}
 				}
 			}
@@ -290,31 +290,31 @@ public class InAppPurchaseManager : MonoBehaviour
 	
 	public bool isLoadedAllProduct()
 	{
-		List<string> xs = getProductID (0);
-		List<string> xcs = xs.GetRange (0, xs.Count);
+		List<string> productIDs = getProductID (0);
+		List<string> missingIDs = productIDs.GetRange (0, productIDs.Count);
 		Debug.Log ("StartChecking");
-		int ssz = 0;
-		foreach (string z0 in xcs){
-			Debug.Log("AllPurchaseHere:"+(ssz++)+":"+z0);
+		int count = 0;
+		foreach (string productID in missingIDs){
+			Debug.Log("AllPurchaseHere:"+(count++)+":"+productID);
 		}
 
 
 		foreach (KeyValuePair<string, ProductInformation> entry in productList)
 		{
-			if (xcs.Contains(entry.Key)) 
+			if (missingIDs.Contains(entry.Key)) 
 			{
-				xcs.Remove(entry.Key);
+				missingIDs.Remove(entry.Key);
 			}
 		}
 
 
 		Debug.Log ("FinishChecking");
-		ssz = 0;
-		foreach (string z0 in xcs){
-			Debug.Log("Missing:"+(ssz++)+":"+z0);
+		count = 0;
+		foreach (string productID in missingIDs){
+			Debug.Log("Missing:"+(count++)+":"+productID);
 		}
 
-		if(xcs.Count==0)
+		if(missingIDs.Count==0)
 		{
 			return true;
 		}

@@ -48,7 +48,7 @@ public class PurchaseController : MonoBehaviour, AppFileDownloaderDelegate,Alert
 	private string                         myAlert;
 	public static string DailyLoadPurchaseFlag=string.Empty;
 	
-	private PurchaseProduct                productNameWaitting   = null;
+	private PurchaseProduct                waitingProduct   = null;
 	public string                          selectedPurchaseSKU ;
 	public string                          selectedPurchaseSKUForPlay;
 	public string                          selectedPurchaseSKUForPush;
@@ -73,7 +73,7 @@ public class PurchaseController : MonoBehaviour, AppFileDownloaderDelegate,Alert
 	}
 	void Start () {
 		string alertTitle = TextLocalized.getText("Animation_PurchaseNotReady_Title");
-		string alert = TextLocalized.getText("Animation_PurchaseNotReady_Message");
+		string alertMessage = TextLocalized.getText("Animation_PurchaseNotReady_Message");
 		string alertCancel = TextLocalized.getText("Animation_PurchaseNotReady_Cancel");
 
 		_navigationBar._delegate = this;	
@@ -94,7 +94,7 @@ public class PurchaseController : MonoBehaviour, AppFileDownloaderDelegate,Alert
 			InAppPurchaseManager.sharedManager.initPurchase();
 			iWaittingPurchaseInfo = waittingPurchaseInfo();
 			mReloadPurchaseCounting = 0;
-			mAlert=AlertController.showAlert( this, ALERT_Purchase_Not_Ready,alertTitle,alert, false,false,alertCancel,string.Empty);
+			mAlert=AlertController.showAlert( this, ALERT_Purchase_Not_Ready,alertTitle,alertMessage, false,false,alertCancel,string.Empty);
 			StartCoroutine(iWaittingPurchaseInfo);
 		}		
 	}
@@ -212,9 +212,9 @@ public class PurchaseController : MonoBehaviour, AppFileDownloaderDelegate,Alert
 			// with y = -260, and that becomes the panel height.
 			y -= rectT.sizeDelta.y + gap;
 			
-			PurchaseCell navItm = item.GetComponent<PurchaseCell>();
-			navItm.setDelegate(this);
-			navItm.setProduct(product);
+			PurchaseCell cell = item.GetComponent<PurchaseCell>();
+			cell.setDelegate(this);
+			cell.setProduct(product);
 			
 			_cellList.Add(item);			
 		}
@@ -351,7 +351,7 @@ public class PurchaseController : MonoBehaviour, AppFileDownloaderDelegate,Alert
 	#region --- PurchaseCellDelegate -----
 	public void didPurchaseCellDelegateClicked(PurchaseProduct product){
 		
-		productNameWaitting = null;
+		waitingProduct = null;
 		
 		if (InAppPurchaseManager.sharedManager.isReady) {
 			purchasePackageView._delegate = this;
@@ -359,14 +359,14 @@ public class PurchaseController : MonoBehaviour, AppFileDownloaderDelegate,Alert
 		} else {
 			// The product is held until the store is ready, and showPachageView is then expected
 			// to open it.
-			productNameWaitting = product;
+			waitingProduct = product;
 			InAppPurchaseManager._iabManager.Call("getProductList","01");
 		}	
 	}
 	public void showPachageView(){
-		if (productNameWaitting != null) {
+		if (waitingProduct != null) {
 			purchasePackageView._delegate = this;
-			purchasePackageView.showView(productNameWaitting);
+			purchasePackageView.showView(waitingProduct);
 		}
 	}
 	
@@ -612,8 +612,8 @@ public class PurchaseController : MonoBehaviour, AppFileDownloaderDelegate,Alert
 	public void downloadNext(){
 		_prepareDownloadIndex ++;
 		string needDownloadBook = string.Empty;
-		foreach (string s in _prepareDownloadBooks) {
-			BookInfo book = GameManager.currentManager.getBook(s);
+		foreach (string bookID in _prepareDownloadBooks) {
+			BookInfo book = GameManager.currentManager.getBook(bookID);
 			book.loadAdvancedInfo();
 			// A book needs downloading when its advanced info is absent or any of its text is
 			// missing. The IDs are joined with "|", giving for example "3|7".
@@ -621,7 +621,7 @@ public class PurchaseController : MonoBehaviour, AppFileDownloaderDelegate,Alert
 				if(needDownloadBook.Length > 0){
 					needDownloadBook += "|";
 				}
-				needDownloadBook += s;
+				needDownloadBook += bookID;
 			}
 		}	
 		if(needDownloadBook.Length > 0){

@@ -32,24 +32,24 @@ public class Purchase_TierList {
         }
 
         string path = FileManager.AddAppStoragePath(tierLocation);
-        string textAsset = FileManager.currentManager.loadTextFileFromPath(path);
+        string xmlText = FileManager.currentManager.loadTextFileFromPath(path);
         XmlDocument xmlDoc = new XmlDocument();
-        xmlDoc.LoadXml(textAsset);
+        xmlDoc.LoadXml(xmlText);
         XmlNodeList xmlNodeList = xmlDoc.SelectSingleNode("Tier").ChildNodes;
 
         // Top-level elements under Tier are currencies, and their child elements are tiers. A
         // repeated name at either level makes Add throw.
-        foreach (XmlElement xml1 in xmlNodeList)
+        foreach (XmlElement currencyNode in xmlNodeList)
         {
             Dictionary<string, string> subList = new Dictionary<string, string>();
-            foreach (XmlElement xml2 in xml1.ChildNodes)
+            foreach (XmlElement tierNode in currencyNode.ChildNodes)
             {
-                string name = xml2.Name;
-                string text = xml2.InnerText;
+                string name = tierNode.Name;
+                string text = tierNode.InnerText;
                 subList.Add(name, text);
             }
 
-            string xmlname = xml1.Name;
+            string xmlname = currencyNode.Name;
             tierList.Add(xmlname, subList);
         }
     }

@@ -83,12 +83,12 @@ public class root_banner_info_controller : MonoBehaviour {
 			return;
 
 		page = index;
-		string text = string.Empty;
+		string languageSuffix = string.Empty;
 		// Chinese text language adds "_cn", e.g. "tutorial_3_cn".
 		if (Profile.selectedProfile.profileConfig.textLang == ProfileConfig.TextLanguage_China) {
-			text = "_cn";
+			languageSuffix = "_cn";
 		}
-		string file_path = "Animation/banner_info/sprite/tutorial_" + index + text;
+		string file_path = "Animation/banner_info/sprite/tutorial_" + index + languageSuffix;
 		_imgContent.sprite = Resources.Load<Sprite> (file_path);
 		_btnPrevious.gameObject.SetActive (page > 1);
 		_btnNext.gameObject.SetActive (page < 4);
