@@ -117,7 +117,7 @@ public class AppFile : FileManager.CreateFileDelegate, FileManager.UnZipFileDele
 	{
 		isDownloading = false;
 		
-		FileManager.currentManager.unZipFile((FileManager.UnZipFileDelegate)this, filePath, string.Empty, AppFileType.toPath(fileType), true);
+		FileManager.currentManager.unZipFile(this, filePath, string.Empty, AppFileType.toPath(fileType), true);
 	}
 	
 	public void didCreateFileFail( string filePath )
@@ -140,15 +140,15 @@ public class AppFile : FileManager.CreateFileDelegate, FileManager.UnZipFileDele
 		// report 450.
 		if( fileSize != 0 )
 		{
-			double downloadedPart = (double)((double)downloadProgress * (fileSize * 0.9));
-			double unzippedPart = (double)((double)unzipProgress * (fileSize * 0.1));
-			_delegate.didAppFileDownloadProgress(this, (double)(downloadedPart + unzippedPart));
+			double downloadedPart = downloadProgress * (fileSize * 0.9);
+			double unzippedPart = unzipProgress * (fileSize * 0.1);
+			_delegate.didAppFileDownloadProgress(this, downloadedPart + unzippedPart);
 		}
 		else
 		{
 			// Sized-less files report unzip progress 0..1, the same unit as their 1 count in the
 			// owner's total.
-			_delegate.didAppFileDownloadProgress(this, (double)unzipProgress);
+			_delegate.didAppFileDownloadProgress(this, unzipProgress);
 		}
 	}
 }

@@ -196,7 +196,7 @@ public class Purchase_Package_View : MonoBehaviour,Purchase_Package_Content_View
 
             if (cells.Count != 0)
             {
-                GameObject spLine = (GameObject)Instantiate(_defaultSplitCell);
+                GameObject spLine = Instantiate(_defaultSplitCell);
                 spLine.SetActive(true);
                 spLine.transform.SetParent(_scrollView.content);
                 spLine.transform.localScale = Vector3.one;
@@ -212,7 +212,7 @@ public class Purchase_Package_View : MonoBehaviour,Purchase_Package_Content_View
             // and one card already make two cells.
             _scrollView.horizontal = (cells.Count >= 2);
 
-            GameObject item = (GameObject)Instantiate(_defaultCell);
+            GameObject item = Instantiate(_defaultCell);
             item.SetActive(true);
             item.transform.SetParent(_scrollView.content);
             item.transform.localScale = Vector3.one;
