@@ -280,8 +280,7 @@ public class AudioManager : MonoBehaviour
 
 		public static string playSoundEffect(AudioManager.SoundEffect.Type type, bool loop)
 		{
-			string text = string.Empty;
-			return AudioManager.SoundEffect.playSoundEffect(type, loop, text);
+			return AudioManager.SoundEffect.playSoundEffect(type, loop, string.Empty);
 		}
 
 		public static string playSoundEffect(AudioManager.SoundEffect.Type type, bool loop, string tag)

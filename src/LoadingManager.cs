@@ -79,9 +79,7 @@ public class LoadingManager : MonoBehaviour
         
         //背景Loading開始讀取
 
-        AsyncOperation async = SceneManager.LoadSceneAsync(_loadingLevelName);
-
-        yield return async;
+        yield return SceneManager.LoadSceneAsync(_loadingLevelName);
     }
 
     /// <summary>

@@ -44,13 +44,10 @@ public class Purchase_TierList {
             Dictionary<string, string> subList = new Dictionary<string, string>();
             foreach (XmlElement tierNode in currencyNode.ChildNodes)
             {
-                string name = tierNode.Name;
-                string text = tierNode.InnerText;
-                subList.Add(name, text);
+                subList.Add(tierNode.Name, tierNode.InnerText);
             }
 
-            string xmlname = currencyNode.Name;
-            tierList.Add(xmlname, subList);
+            tierList.Add(currencyNode.Name, subList);
         }
     }
     #endregion
