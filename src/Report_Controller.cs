@@ -55,7 +55,7 @@ public class Report_Controller : MonoBehaviour, NavigationBarDelegate {
                 continue;
             }
 
-            GameObject obj = Instantiate(_userSubContent.gameObject) as GameObject;
+            GameObject obj = Instantiate(_userSubContent.gameObject);
             obj.SetActive(true);
 
             obj.transform.SetParent(_scrContent.content);
