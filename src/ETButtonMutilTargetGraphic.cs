@@ -59,8 +59,7 @@ public class ETButtonMutilTargetGraphic : MonoBehaviour, IEventSystemHandler, IP
 					newTargetColor = targetColor * originColor;
 
 				// Eases 20% toward the target each frame; exact equality may take many frames.
-				Color newAllColor = Color.Lerp(image.color, newTargetColor, 0.2f);
-				image.color = newAllColor;
+				image.color = Color.Lerp(image.color, newTargetColor, 0.2f);
 
 				if( image.color != newTargetColor ) allIsFinish = false;
 			}

@@ -42,8 +42,7 @@ public class ETMethod : MonoBehaviour
 
     public static Sprite loadImageFromResource(string path)
     {
-        Sprite i = Resources.Load<Sprite>(path);
-        return i;
+        return Resources.Load<Sprite>(path);
     }
 
 	/// <summary>

@@ -55,11 +55,10 @@ public class GameMenu : CheckUpdateMonoBehaviour, AlertControllerDelegate, Navig
 		ETMethod.setButtonText (_btnReport, TextLocalized.getText ("STRING_Game_Menu_Report"));
 		ETMethod.setButtonText (_btnPurchase, TextLocalized.getText ("STRING_Game_Menu_Purchase"));
 		
-		Profile selectProfile = Profile.selectedProfile;
 		_navigationBar._delegate = this;
 		_navigationBar.enableTitle (true);
 		// Assumes a profile is selected; with none, this throws.
-		_navigationBar.setTitle(selectProfile.profileName, 80);
+		_navigationBar.setTitle(Profile.selectedProfile.profileName, 80);
 		_navigationBar.enableScore (true);
 		_navigationBar.reloadScore ();
 
