@@ -55,16 +55,16 @@ public class Report_Controller : MonoBehaviour, NavigationBarDelegate {
                 continue;
             }
 
-            GameObject obj = Instantiate(_userSubContent.gameObject);
-            obj.SetActive(true);
+            GameObject subContentObject = Instantiate(_userSubContent.gameObject);
+            subContentObject.SetActive(true);
 
-            obj.transform.SetParent(_scrContent.content);
-            obj.transform.localScale = Vector3.one;
+            subContentObject.transform.SetParent(_scrContent.content);
+            subContentObject.transform.localScale = Vector3.one;
 
-            RectTransform rectTrans = obj.GetComponent<RectTransform>();
+            RectTransform rectTrans = subContentObject.GetComponent<RectTransform>();
             rectTrans.anchoredPosition = new Vector2(0, currentYPosition);
 
-            Report_User_Sub_Content subContent = obj.GetComponent<Report_User_Sub_Content>();
+            Report_User_Sub_Content subContent = subContentObject.GetComponent<Report_User_Sub_Content>();
             subContent.setImageBackground(bookInfo.getReportSprite(Profile.selectedProfile.profileConfig.textLang));
 
 
