@@ -50,7 +50,7 @@ public class ETMethod : MonoBehaviour
 	/// RectTransform or this throws.
 	/// </summary>
 	public static Vector2 getNatSize(RectTransform rect){ //原本大小
-		Vector2 diff = rect.sizeDelta;
+		Vector2 size = rect.sizeDelta;
 		Vector2 anchormin = rect.anchorMin;
 		Vector2 anchormax = rect.anchorMax;
 		if (anchormin.x != anchormax.x || anchormin.y != anchormax.y) {
@@ -58,13 +58,13 @@ public class ETMethod : MonoBehaviour
 			if(anchormin.x != anchormax.x){
 				// On a stretched axis sizeDelta is an offset from the parent size, e.g. parent 800
 				// with delta -100 gives 700.
-				diff.x = panrentSizeDelta.x + diff.x;
+				size.x = panrentSizeDelta.x + size.x;
 			}
 			if(anchormin.y != anchormax.y){
-				diff.y = panrentSizeDelta.y + diff.y;
+				size.y = panrentSizeDelta.y + size.y;
 			}
 		}
-		return diff;
+		return size;
 	}
 
     #endregion
