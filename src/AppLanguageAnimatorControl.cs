@@ -31,26 +31,26 @@ public class AppLanguageAnimatorControl : MonoBehaviour
 	/// </summary>
 	public void UpdateLang( int lang )
 	{
-		string poseString = "";
+		string suffix = "";
 		if( lang == ProfileConfig.TextLanguage_China )
 		{
-			poseString = "_cn";
+			suffix = "_cn";
 		}
 		else if( lang == ProfileConfig.TextLanguage_HongKong )
 		{
 		}
 		else if( lang == ProfileConfig.TextLanguage_Taiwan )
 		{
-			poseString = "_tw";
+			suffix = "_tw";
 			
-			_animator.runtimeAnimatorController = Resources.Load<RuntimeAnimatorController>(animatorFileName + poseString);
+			_animator.runtimeAnimatorController = Resources.Load<RuntimeAnimatorController>(animatorFileName + suffix);
 			Debug.Log("_image.sprite:" + (_animator.runtimeAnimatorController == null));
 			if( _animator.runtimeAnimatorController != null )
 				return;
-			poseString = "";
+			suffix = "";
 		}
 		
-		_animator.runtimeAnimatorController = Resources.Load<RuntimeAnimatorController>(animatorFileName + poseString);
+		_animator.runtimeAnimatorController = Resources.Load<RuntimeAnimatorController>(animatorFileName + suffix);
 	}
     
 }

@@ -35,26 +35,26 @@ public class AppLanguageImageControl : MonoBehaviour
 	/// </summary>
 	public void UpdateLang( int lang )
 	{
-		string poseString = "";
+		string suffix = "";
 		if( lang == ProfileConfig.TextLanguage_China )
 		{
-			poseString = "_cn";
+			suffix = "_cn";
 		}
 		else if( lang == ProfileConfig.TextLanguage_HongKong )
 		{
 		}
 		else if( lang == ProfileConfig.TextLanguage_Taiwan )
 		{
-			poseString = "_tw";
+			suffix = "_tw";
 			
-			_image.sprite = Resources.Load<Sprite>(imageFileName + poseString);
+			_image.sprite = Resources.Load<Sprite>(imageFileName + suffix);
 			Debug.Log("_image.sprite:" + (_image.sprite == null));
 			if( _image.sprite != null )
 				return;
-			poseString = "";
+			suffix = "";
 		}
 		
-		_image.sprite = Resources.Load<Sprite>(imageFileName + poseString);
+		_image.sprite = Resources.Load<Sprite>(imageFileName + suffix);
 	}
     
 }
