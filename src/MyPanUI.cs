@@ -142,8 +142,8 @@ public class MyPanUI : MonoBehaviour {
 
         foreach (int key in keys) {
 
-            foreach (GameObject obj in panList[key]) {
-                Destroy(obj);
+            foreach (GameObject dot in panList[key]) {
+                Destroy(dot);
             }
 
             panList[key].Clear();

@@ -264,9 +264,9 @@ public class StoryBook : MonoBehaviour, LoadingManagerDelegate,NavigationBarDele
 
 			// A cell fills the canvas, less 220 units of height. Its x position is
 			// index*(width+300): with a width of 1024, page 2 starts at 2648.
-			Vector2 v2 = this._canvas.gameObject.GetComponent<RectTransform>().sizeDelta;
-			v2.y -= 220;
-			rect.sizeDelta = v2;
+			Vector2 cellSize = this._canvas.gameObject.GetComponent<RectTransform>().sizeDelta;
+			cellSize.y -= 220;
+			rect.sizeDelta = cellSize;
             
 			rect.anchoredPosition = new Vector2(index*(rect.sizeDelta.x + this._paggingOffset.x),0);
 			StoryBookCell storyBookCell = newGameObject.GetComponent<StoryBookCell> ();

@@ -31,19 +31,19 @@ public class StoryBookCell : MonoBehaviour,AudioManagerDelegate,FileManager.Audi
 		// With one language only, the other speak button is hidden and its animator is left out of
 		// the idle animation. If only Cantonese is kept, it moves to the Putonghua button's place.
 		if (Profile.selectedProfile.profileConfig.dualLang == ProfileConfig.DaulLanguage_Close) {
-			Button defaultBtn;
+			Button hiddenBtn;
 			if (Profile.selectedProfile.profileConfig.speakLang == ProfileConfig.SpeakLanguage_Putonghua) {
-				defaultBtn = this._btnSpeakCantonese;
+				hiddenBtn = this._btnSpeakCantonese;
 			} else {
-				defaultBtn = this._btnSpeakPutonghua;
+				hiddenBtn = this._btnSpeakPutonghua;
 
 				this._btnSpeakCantonese.gameObject.transform.localPosition = this._btnSpeakPutonghua.gameObject.transform.localPosition;
 			}
-			defaultBtn.gameObject.SetActive (false);
+			hiddenBtn.gameObject.SetActive (false);
 
-			List<Animator> tempList = new List<Animator> (idleTrigger.animators);
-			tempList.Remove(defaultBtn.gameObject.GetComponent<Animator> ());
-			idleTrigger.animators = tempList.ToArray ();
+			List<Animator> animators = new List<Animator> (idleTrigger.animators);
+			animators.Remove(hiddenBtn.gameObject.GetComponent<Animator> ());
+			idleTrigger.animators = animators.ToArray ();
 		}
         
 		this._btnSpeakCantonese.onClick.AddListener (() => {
@@ -159,7 +159,7 @@ public class StoryBookCell : MonoBehaviour,AudioManagerDelegate,FileManager.Audi
 
 	void speakCantonese(string tag)
 	{
-		// The "|0.6" suffix carries a pitch, which didAudioLoaded splits back out of the tag.
+		// The "|0.6" suffix carries a volume, which didAudioLoaded splits back out of the tag.
 		GameManager.currentManager.selectedBook.getExampleClip (this, tag+"|0.6", this._storyText, "HK");
 	}
 
@@ -205,20 +205,20 @@ public class StoryBookCell : MonoBehaviour,AudioManagerDelegate,FileManager.Audi
 
     public void didAudioLoaded(string tag, string path, AudioClip clip)
     {
-		float pitch = 1;
-		// "GamePlay|0.6" plays with tag "GamePlay" at pitch 0.6. A tag without '|' plays at pitch
+		float volume = 1;
+		// "GamePlay|0.6" plays with tag "GamePlay" at volume 0.6. A tag without '|' plays at volume
 		// 1.
 		string[] splitTag = tag.Split ('|');
 		if (splitTag.Length > 1) {
 			tag = splitTag [0];
-			pitch = float.Parse (splitTag [1], System.Globalization.CultureInfo.InvariantCulture);
+			volume = float.Parse (splitTag [1], System.Globalization.CultureInfo.InvariantCulture);
 		}
-        AudioManager.currentManager().play(tag,this,clip,false,pitch);
+        AudioManager.currentManager().play(tag,this,clip,false,volume);
     }
 
     public void didAudioNotFound(string tag, string path)
     {
-        // A missing clip is still passed on, with null, under the same tag without its pitch.
+        // A missing clip is still passed on, with null, under the same tag without its volume.
         AudioManager.currentManager().play(tag.Split('|')[0],this,null,false);
     }
 

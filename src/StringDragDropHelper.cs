@@ -169,14 +169,14 @@ public class StringDragDropHelper : MonoBehaviour, FileManager.AudioDelegate, ID
 
 		Vector2 di = gameObject.transform.localPosition - helper.gameObject.transform.localPosition;
 
-		float deltaPosition = di.x * helper.draggingScaleSize ;
+		float deltaX = di.x * helper.draggingScaleSize ;
 		// Matches the lifted, scaled panel drawn while dragging: e.g. dy=150, scale 1.5, offset
 		// 100 gives 225-150=75, within the 320 window.
-		float deltaPosition1 = di.y * helper.draggingScaleSize - helper.draggingOffset * helper.draggingScaleSize;
+		float deltaY = di.y * helper.draggingScaleSize - helper.draggingOffset * helper.draggingScaleSize;
 
 		float finish_move_sensitivity = finishMoveSensitivity;
 
-		if (deltaPosition > -finish_move_sensitivity && deltaPosition < finish_move_sensitivity && deltaPosition1 > -finish_move_sensitivity && deltaPosition1 < finish_move_sensitivity) {
+		if (deltaX > -finish_move_sensitivity && deltaX < finish_move_sensitivity && deltaY > -finish_move_sensitivity && deltaY < finish_move_sensitivity) {
 			return true;
 		}
 		return false;

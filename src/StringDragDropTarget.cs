@@ -58,14 +58,14 @@ public class StringDragDropTarget : MonoBehaviour {
 	{
 		Vector2 di = gameObject.transform.localPosition - helper.gameObject.transform.localPosition;
 
-		float deltaPosition = di.x * helper.draggingScaleSize ;
+		float deltaX = di.x * helper.draggingScaleSize ;
 		// Same offset maths as StringDragDropHelper.isPositionReach so both agree on what counts
 		// as a drop onto the slot.
-		float deltaPosition1 = di.y * helper.draggingScaleSize - helper.draggingOffset * helper.draggingScaleSize;
+		float deltaY = di.y * helper.draggingScaleSize - helper.draggingOffset * helper.draggingScaleSize;
 
 		float finish_move_sensitivity = finishMoveSensitivity;
 
-		if (deltaPosition > -finish_move_sensitivity && deltaPosition < finish_move_sensitivity && deltaPosition1 > -finish_move_sensitivity && deltaPosition1 < finish_move_sensitivity) {
+		if (deltaX > -finish_move_sensitivity && deltaX < finish_move_sensitivity && deltaY > -finish_move_sensitivity && deltaY < finish_move_sensitivity) {
 			// An occupied slot rejects any tile, even a matching one, until clearHelper runs.
 			if (_helper != null) {
 				return Is_Complete_PositionReachButCompeleted;

@@ -182,18 +182,18 @@ public class TestContentCell : MonoBehaviour, AudioManagerDelegate, FileManager.
         _imgBackground.sprite = _backgroundSource;
 
         //生成target
-        float pos_x = 20;
+        float spacing = 20;
         float objWidth = _defaultTargetCell.GetComponent<RectTransform>().sizeDelta.x;
-        // Centres the row on zero. With 3 characters, pos_x 20 and width 100, the offset is
+        // Centres the row on zero. With 3 characters, spacing 20 and width 100, the offset is
         // (3-1)/2*120 = 120, giving x = -120, 0, 120.
-        float fixedPosition = (_exampleString.Length - 1) / 2f * (pos_x + objWidth);
+        float fixedPosition = (_exampleString.Length - 1) / 2f * (spacing + objWidth);
         // Scattered helpers must land outside this rectangle (half the row width by half a cell
         // pitch) so they never cover the word.
-        limitedPosition = new Vector2(Mathf.Abs(fixedPosition), (objWidth + pos_x) / 2f);
+        limitedPosition = new Vector2(Mathf.Abs(fixedPosition), (objWidth + spacing) / 2f);
 
         for (int i = 0; i < _exampleString.Length; i++)
         {
-            Vector2 newPosition = new Vector2(-fixedPosition + i * (pos_x + objWidth), 0);
+            Vector2 newPosition = new Vector2(-fixedPosition + i * (spacing + objWidth), 0);
             Vector2 panelOffset = _gamePanel.GetComponent<RectTransform>().anchoredPosition - _targetLocationPanel.GetComponent<RectTransform>().anchoredPosition;
             // Targets live in _targetPanel, but positions are laid out relative to
             // _targetLocationPanel, so the difference between the panels is removed.
@@ -293,16 +293,16 @@ public class TestContentCell : MonoBehaviour, AudioManagerDelegate, FileManager.
             choosedHelperList.Add(choosedHelperObjArr[choice]);
         }
 
-        pos_x = 40;
+        spacing = 40;
         objWidth = _defaultTargetCell.GetComponent<RectTransform>().sizeDelta.x;
         // Divides by Length, not Length-1, while there is one more chosen cell than candidates.
         // The row therefore starts one half pitch further left than the target row does.
-        fixedPosition = _exampleStringChoose.Length / 2f * (pos_x + objWidth);
+        fixedPosition = _exampleStringChoose.Length / 2f * (spacing + objWidth);
         int grid_i = 0;
         foreach (StringDragDropHelper helperObj in choosedHelperObjArr)
         {
 
-            Vector2 newPosition = new Vector2(-fixedPosition + choosedHelperList.IndexOf(helperObj) * (pos_x + objWidth), 0);
+            Vector2 newPosition = new Vector2(-fixedPosition + choosedHelperList.IndexOf(helperObj) * (spacing + objWidth), 0);
 
             // Drops the choice row from the cell's centre down to the centre of
             // _chooseLocationPanel, using half of each height.
@@ -340,26 +340,26 @@ public class TestContentCell : MonoBehaviour, AudioManagerDelegate, FileManager.
 
 
     /// <summary>
-    /// For each target, removes at most one matched helper. tempList stops a target from being
+    /// For each target, removes at most one matched helper. clearedTargets stops a target from being
     /// cleared twice in the same pass.
     /// </summary>
     public void resetPosition()
     {
-        List<StringDragDropTarget> tempList = new List<StringDragDropTarget>();
+        List<StringDragDropTarget> clearedTargets = new List<StringDragDropTarget>();
         foreach (StringDragDropHelper helperObj in helperObjList)
         {
             foreach (StringDragDropTarget targetObj in targetObjList)
             {
-                if (tempList.Contains(targetObj))
+                if (clearedTargets.Contains(targetObj))
                     continue;
                 if (targetObj.isComplete(helperObj, false) == StringDragDropTarget.Is_Complete_Match)
                 {
                     targetObj.clearHelper();
-                    tempList.Add(targetObj);
+                    clearedTargets.Add(targetObj);
                 }
             }
         }
-        tempList.Clear();
+        clearedTargets.Clear();
     }
 
     /// <summary>
@@ -573,11 +573,11 @@ public class TestContentCell : MonoBehaviour, AudioManagerDelegate, FileManager.
     {
         float _volume = 1.0f;
         // A tag of "name|volume" plays at that volume. A plain tag plays at 1.0.
-        string[] pictureTags = tag.Split('|');
-        if (pictureTags.Length > 1)
+        string[] splitTag = tag.Split('|');
+        if (splitTag.Length > 1)
         {
-            tag = pictureTags[0];
-            _volume = float.Parse(pictureTags[1], System.Globalization.CultureInfo.InvariantCulture);
+            tag = splitTag[0];
+            _volume = float.Parse(splitTag[1], System.Globalization.CultureInfo.InvariantCulture);
         }
 
         AudioManager.currentManager().play(tag, this, clip, false, _volume);

@@ -135,11 +135,11 @@ public class TestDemo : MonoBehaviour {
         PlayerPrefs.SetString(testDemoTag, "1");
         PlayerPrefs.Save();
         gameObject.SetActive(false);
-        Transform[] transform = gameObject.GetComponentsInChildren<Transform>();
+        Transform[] transforms = gameObject.GetComponentsInChildren<Transform>();
         // GetComponentsInChildren includes this object's own transform, so this object is
         // destroyed as well.
-        foreach(Transform item in transform) Destroy(item.gameObject);
-        transform = null;
+        foreach(Transform item in transforms) Destroy(item.gameObject);
+        transforms = null;
     }
 		
 }
