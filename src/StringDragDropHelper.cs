@@ -174,9 +174,7 @@ public class StringDragDropHelper : MonoBehaviour, FileManager.AudioDelegate, ID
 		// 100 gives 225-150=75, within the 320 window.
 		float deltaY = di.y * helper.draggingScaleSize - helper.draggingOffset * helper.draggingScaleSize;
 
-		float finish_move_sensitivity = finishMoveSensitivity;
-
-		if (deltaX > -finish_move_sensitivity && deltaX < finish_move_sensitivity && deltaY > -finish_move_sensitivity && deltaY < finish_move_sensitivity) {
+		if (deltaX > -finishMoveSensitivity && deltaX < finishMoveSensitivity && deltaY > -finishMoveSensitivity && deltaY < finishMoveSensitivity) {
 			return true;
 		}
 		return false;
@@ -184,8 +182,7 @@ public class StringDragDropHelper : MonoBehaviour, FileManager.AudioDelegate, ID
 
     private void Update()
     {
-		Color color = _imageText.color;
-		_imageText.color = Color.Lerp (color, _color, Time.deltaTime * 75f);
+		_imageText.color = Color.Lerp (_imageText.color, _color, Time.deltaTime * 75f);
 		// Waits until the animator has entered "moving_text" and then returned to "stop" before
 		// gliding, so a "stop" state seen before the animation starts does not trigger the move.
 		if (isWaitAnimation) { //start and finish animation

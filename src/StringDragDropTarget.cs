@@ -63,9 +63,7 @@ public class StringDragDropTarget : MonoBehaviour {
 		// as a drop onto the slot.
 		float deltaY = di.y * helper.draggingScaleSize - helper.draggingOffset * helper.draggingScaleSize;
 
-		float finish_move_sensitivity = finishMoveSensitivity;
-
-		if (deltaX > -finish_move_sensitivity && deltaX < finish_move_sensitivity && deltaY > -finish_move_sensitivity && deltaY < finish_move_sensitivity) {
+		if (deltaX > -finishMoveSensitivity && deltaX < finishMoveSensitivity && deltaY > -finishMoveSensitivity && deltaY < finishMoveSensitivity) {
 			// An occupied slot rejects any tile, even a matching one, until clearHelper runs.
 			if (_helper != null) {
 				return Is_Complete_PositionReachButCompeleted;

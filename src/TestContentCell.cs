@@ -129,8 +129,7 @@ public class TestContentCell : MonoBehaviour, AudioManagerDelegate, FileManager.
         // makes int.Parse throw.
         string[] contentString = exampleString.Split('|');
         _exampleString = contentString[0];
-        Sprite newBackground = GameManager.currentManager.selectedBook.getExampleStorySprite(_exampleString);
-        _backgroundSource = newBackground;
+        _backgroundSource = GameManager.currentManager.selectedBook.getExampleStorySprite(_exampleString);
 
         // The index is not range-checked; if it falls outside the word, no gap is created and the
         // answer-finished callback can index past targetObjList.
