@@ -33,7 +33,7 @@ public class TestDemo : MonoBehaviour {
         // The originals are found by name, such as "2_TargetBorder" for targetIndex 2, and cloned
         // so the real pieces are never moved.
         GameObject originTargetBorder = GameObject.Find(targetIndex + "_TargetBorder");
-        _TargetBorder = GameObject.Instantiate(originTargetBorder) as GameObject;
+        _TargetBorder = GameObject.Instantiate(originTargetBorder);
         _TargetBorder.name = _TargetBorder.name + "_Demo";
         _TargetBorder.transform.SetParent(gameObject.transform);
         _TargetBorder.transform.localScale = Vector3.one;
@@ -41,14 +41,14 @@ public class TestDemo : MonoBehaviour {
 
         // The helper border is always taken from index 0, whatever targetIndex is.
         GameObject originHelperBorder = GameObject.Find("0_HelperBorder");
-        _HelperBorder = GameObject.Instantiate(originHelperBorder) as GameObject;
+        _HelperBorder = GameObject.Instantiate(originHelperBorder);
         _HelperBorder.name = originHelperBorder.name + "_Demo";
         _HelperBorder.transform.SetParent(gameObject.transform);
         _HelperBorder.transform.localScale = Vector3.one;
         _HelperBorder.transform.position = originHelperBorder.transform.position;
         
         GameObject originHelper = GameObject.Find(targetIndex + "_Helper");
-        _Helper = GameObject.Instantiate(originHelper) as GameObject;
+        _Helper = GameObject.Instantiate(originHelper);
         _Helper.name = _Helper.name + "_Demo";
         _Helper.transform.SetParent(gameObject.transform);
         _Helper.transform.localScale = Vector3.one;
