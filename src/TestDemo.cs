@@ -139,7 +139,6 @@ public class TestDemo : MonoBehaviour {
         // GetComponentsInChildren includes this object's own transform, so this object is
         // destroyed as well.
         foreach(Transform item in transforms) Destroy(item.gameObject);
-        transforms = null;
     }
 		
 }
