@@ -47,7 +47,7 @@ public class StoryDemo : MonoBehaviour
             borderAlpha -= 0.02f;
         }
 
-        // Alpha is clamped to 0.01 or 0.99 at the ends to flip direction, but line 755 then
+        // Alpha is clamped to 0.01 or 0.99 at the ends to flip direction, but the last line then
         // overwrites it with the unclamped value. CanvasGroup clamps it to 0..1 anyway.
         if (borderAlpha < 0)
         {
