@@ -76,9 +76,9 @@ public class MissionExample : MonoBehaviour
     /// </summary>
     public void setMissionIsComingSoon(bool isComingSoon, string title)
     {
-        ((Graphic)this._imgContent).color = new Color(0.5f, 0.5f, 0.5f);
-        ((Component)this._imgComingSoon).gameObject.SetActive(isComingSoon);
-        ((Component)this._imgPreparing).gameObject.SetActive(!isComingSoon);
+        this._imgContent.color = new Color(0.5f, 0.5f, 0.5f);
+        this._imgComingSoon.gameObject.SetActive(isComingSoon);
+        this._imgPreparing.gameObject.SetActive(!isComingSoon);
     }
 
     private void didSelfClicked() {

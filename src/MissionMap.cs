@@ -311,7 +311,7 @@ public class MissionMap : MonoBehaviour, AppFileDownloaderDelegate, LoadingManag
         }
         this._gmScrollable.GetComponent<RectTransform>().sizeDelta = new Vector2(sizeX, sizeY);
 
-        RectTransform _gPlayer_transform = (RectTransform)this._gPlayer.GetComponent<RectTransform>();
+        RectTransform _gPlayer_transform = this._gPlayer.GetComponent<RectTransform>();
 
         if (this.moveToLevel < 0)
         {
@@ -415,8 +415,8 @@ public class MissionMap : MonoBehaviour, AppFileDownloaderDelegate, LoadingManag
 
     private void movePlayerToScrollViewCenter()
     {
-        RectTransform _scrollRect_transform = (RectTransform)this._scrollRect.GetComponent<RectTransform>();
-        RectTransform _content_transform = (RectTransform)this._scrollRect.content;
+        RectTransform _scrollRect_transform = this._scrollRect.GetComponent<RectTransform>();
+        RectTransform _content_transform = this._scrollRect.content;
         RectTransform _gPlayer_transform = this._gPlayer.GetComponent<RectTransform>();
 
         Vector2 scrollSize = ETMethod.getNatSize(_scrollRect_transform);
@@ -447,8 +447,8 @@ public class MissionMap : MonoBehaviour, AppFileDownloaderDelegate, LoadingManag
         float above = 500;
         float under = 1100;
 
-        RectTransform _scrollRect_transform = (RectTransform)this._scrollRect.GetComponent<RectTransform>();
-        RectTransform _content_transform = (RectTransform)this._scrollRect.content;
+        RectTransform _scrollRect_transform = this._scrollRect.GetComponent<RectTransform>();
+        RectTransform _content_transform = this._scrollRect.content;
         RectTransform _gPlayer_transform = this._gPlayer.GetComponent<RectTransform>();
 
         Vector2 scrollSize = ETMethod.getNatSize(_scrollRect_transform);
@@ -649,8 +649,8 @@ public class MissionMap : MonoBehaviour, AppFileDownloaderDelegate, LoadingManag
             float topPadding = 50;
             float scrollPadding = 500;
 
-            RectTransform _scrollRect_transform = (RectTransform)this._scrollRect.GetComponent<RectTransform>();
-            RectTransform _content_transform = (RectTransform)this._scrollRect.content;
+            RectTransform _scrollRect_transform = this._scrollRect.GetComponent<RectTransform>();
+            RectTransform _content_transform = this._scrollRect.content;
             RectTransform _gPlayer_transform = this._gPlayer.GetComponent<RectTransform>();
 
             Vector2 scrollSize = ETMethod.getNatSize(_scrollRect_transform);

@@ -134,7 +134,7 @@ public class MissionSelection : CheckUpdateMonoBehaviour, AppFileDownloaderDeleg
 
         for (int i = 0; i < tableRowCount(); i++)
         {
-            GameObject c = Instantiate((UnityEngine.Object)_defaultCell) as GameObject;
+            GameObject c = Instantiate(_defaultCell);
 
             c.transform.SetParent(_scrollablePanel.transform);
             c.transform.localScale = new Vector3(1,1,1);

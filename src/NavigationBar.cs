@@ -822,7 +822,7 @@ public class NavigationBar : MonoBehaviour
         // Each heart is cloned from a scene object named "root_life". The object must exist in the
         // scene when hearts are created.
         GameObject gm0 = GameObject.Find("root_life");
-        GameObject gm = (GameObject)MonoBehaviour.Instantiate(gm0);
+        GameObject gm = MonoBehaviour.Instantiate(gm0);
         gm.name = "Life_" + index;
 
         RectTransform rt = gm.GetComponent<RectTransform>();

@@ -577,7 +577,7 @@ public class VocabularyController : MonoBehaviour, LoadingManagerDelegate, Navig
         for (int i = 0; i < GameManager.currentManager.getBookCount(); i++)
         {
             BookInfo book = GameManager.currentManager.getBook(i);
-            GameObject instance = (GameObject)Instantiate(_defaultExampleCell);
+            GameObject instance = Instantiate(_defaultExampleCell);
 
             instance.transform.SetParent(_scrollabelPanel.transform);
             instance.transform.localScale = new Vector3(1, 1, 1);
