@@ -929,11 +929,11 @@ public class MissionMap : MonoBehaviour, AppFileDownloaderDelegate, LoadingManag
                         BookInfo info = GameManager.currentManager.selectedBook;
                         // finishedLevel is -1 when not returning from a game, so this reads level
                         // 0 in that case.
-                        BookLevelInfo currentLevel = info.advancedInfo.levels[MissionMap.finishedLevel + 1];
+                        BookLevelInfo finishedLevelInfo = info.advancedInfo.levels[MissionMap.finishedLevel + 1];
 
 
                         // Only the quiz just finished waits unlocked for its stars to fly in.
-                        if (currentLevel.type == LevelType.Quiz && i == MissionMap.finishedLevel + 1)
+                        if (finishedLevelInfo.type == LevelType.Quiz && i == MissionMap.finishedLevel + 1)
                         {
                             anim.CrossFade("starball_idle_unlocked", 0.0f);
                         }

@@ -376,15 +376,15 @@ public class NavigationBar : MonoBehaviour
             {
                 //index
                 diamondImage = new GameObject("gameObjectImageDiamond");
-                RectTransform starRectTransform = diamondImage.AddComponent<RectTransform>();
-                starRectTransform.SetParent(panelDiamondRectTransform.gameObject.transform, false);
-                starRectTransform.localScale = Vector3.one;
-                starRectTransform.pivot = new Vector2(1, 0.5f);
-                starRectTransform.anchorMin = starRectTransform.anchorMax = new Vector2(1, 0.5f);
-                starRectTransform.anchoredPosition = new Vector2(0, 0);
-                Sprite starSprite = ETMethod.loadImageFromResource("Data/NavigationBar/NavigationDiamond");
-                diamondImage.AddComponent<Image>().sprite = starSprite;
-                starRectTransform.sizeDelta = starSprite.rect.size;
+                RectTransform diamondRectTransform = diamondImage.AddComponent<RectTransform>();
+                diamondRectTransform.SetParent(panelDiamondRectTransform.gameObject.transform, false);
+                diamondRectTransform.localScale = Vector3.one;
+                diamondRectTransform.pivot = new Vector2(1, 0.5f);
+                diamondRectTransform.anchorMin = diamondRectTransform.anchorMax = new Vector2(1, 0.5f);
+                diamondRectTransform.anchoredPosition = new Vector2(0, 0);
+                Sprite diamondSprite = ETMethod.loadImageFromResource("Data/NavigationBar/NavigationDiamond");
+                diamondImage.AddComponent<Image>().sprite = diamondSprite;
+                diamondRectTransform.sizeDelta = diamondSprite.rect.size;
                 {
                     //score
                     _panelDiamondCounter = new GameObject("_panelDiamondCounter");
@@ -821,8 +821,8 @@ public class NavigationBar : MonoBehaviour
     {
         // Each heart is cloned from a scene object named "root_life". The object must exist in the
         // scene when hearts are created.
-        GameObject gm0 = GameObject.Find("root_life");
-        GameObject gm = MonoBehaviour.Instantiate(gm0);
+        GameObject rootLife = GameObject.Find("root_life");
+        GameObject gm = MonoBehaviour.Instantiate(rootLife);
         gm.name = "Life_" + index;
 
         RectTransform rt = gm.GetComponent<RectTransform>();
@@ -918,17 +918,17 @@ public class NavigationBar : MonoBehaviour
         for (int i = scoreString.Length - 1; i >= 0; i--)
         {
             string item = scoreString.Substring(i, 1);
-            Sprite num;
+            Sprite spriteNumber;
             if (item.Equals("/"))
             {
                 string spriteName2 = "Data/Number/NumberSpace_3_A";
-                num = Resources.Load<Sprite>(spriteName2);
+                spriteNumber = Resources.Load<Sprite>(spriteName2);
             }
             else
             {
                 int number = int.Parse(item);
                 string spriteName = "Data/Number/NumberStyle_1_" + number;
-                num = Resources.Load<Sprite>(spriteName);
+                spriteNumber = Resources.Load<Sprite>(spriteName);
             }
             //show left
             //create image for 
@@ -942,9 +942,9 @@ public class NavigationBar : MonoBehaviour
             NumberRectTransform.pivot = new Vector2(1, 0.5f);
             NumberRectTransform.anchorMin = NumberRectTransform.anchorMax = new Vector2(1, 0.5f);
             NumberRectTransform.anchoredPosition = new Vector2(left_space, 0);
-            NumberRectTransform.sizeDelta = num.rect.size * scale;
+            NumberRectTransform.sizeDelta = spriteNumber.rect.size * scale;
             Image NumberImage = Number.AddComponent<Image>();
-            NumberImage.sprite = num;
+            NumberImage.sprite = spriteNumber;
 
             left_space -= NumberRectTransform.sizeDelta.x;// //move right position
             _gmTestLevelList.Add(Number);

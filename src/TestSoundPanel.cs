@@ -36,9 +36,9 @@ public class TestSoundPanel : MonoBehaviour {
 		
 		_txtVOVolunm.text = string.Format("Volume: {0}", voVolume);
 		// Stops the previous "VOV" clip first so the two test voices never overlap.
-		_btnVO1.onClick.AddListener(()=>{AudioManager.currentManager().stop("VOV"); string text = "test1"; string file_path = string.Format("Audio/Background/{0}", text); AudioClip clip = Resources.Load<AudioClip>(file_path);
+		_btnVO1.onClick.AddListener(()=>{AudioManager.currentManager().stop("VOV"); string clipName = "test1"; string file_path = string.Format("Audio/Background/{0}", clipName); AudioClip clip = Resources.Load<AudioClip>(file_path);
 			AudioManager.currentManager().play("VOV", null, clip, true, voVolume);});
-		_btnVO2.onClick.AddListener(()=>{AudioManager.currentManager().stop("VOV"); string text = "test2"; string file_path = string.Format("Audio/Background/{0}", text); AudioClip clip = Resources.Load<AudioClip>(file_path);
+		_btnVO2.onClick.AddListener(()=>{AudioManager.currentManager().stop("VOV"); string clipName = "test2"; string file_path = string.Format("Audio/Background/{0}", clipName); AudioClip clip = Resources.Load<AudioClip>(file_path);
 			AudioManager.currentManager().play("VOV", null, clip, true, voVolume);});
 		_btnAddVO.onClick.AddListener(()=>{voVolume += 0.1f; if(voVolume>1f){voVolume = 1f;} _txtVOVolunm.text = string.Format("Volume: {0}", voVolume);
 				// Requires a "VOV" entry in soundDict, so a voice button must be pressed before

@@ -249,16 +249,16 @@ public class VocabularyCell : MonoBehaviour
                 // because cellIndex is always below the count.
                 int lastCellIndex = this._btnQuizList.Count - cellIndex;
 
-                int temp = lastIndex;
+                int quizStartIndex = lastIndex;
                 // Splits the remaining entries evenly across the unfilled buttons. For example, 13
                 // entries with lastIndex 4 and 3 buttons left gives (12 - 4) / 3 + 4 = 6.
                 lastIndex = (_mission.basicInfo.text.Count - 1 - lastIndex) / lastCellIndex + lastIndex;
 
                 for (int i = cellIndex; i < _btnQuizList.Count; i++)
                 {
-                    // The name is built from temp and maxIndex, neither of which changes inside
-                    // this loop, so each pass produces the same name.
-                    string quizName = string.Format("Quiz-{0}-{1}", temp, maxIndex);
+                    // The name is built from quizStartIndex and maxIndex, neither of which changes
+                    // inside this loop, so each pass produces the same name.
+                    string quizName = string.Format("Quiz-{0}-{1}", quizStartIndex, maxIndex);
                     int finishedID = Profile.selectedProfile.missionRecordInfo.getQuizFinisedID(_mission.bookID, quizName);
                     if (finishedID > 0)
                     {
@@ -519,14 +519,14 @@ public class VocabularyController : MonoBehaviour, LoadingManagerDelegate, Navig
             // Each page is one cell width plus the fixed 90 gap used in loadContent. The panel
             // moves left by page times that width.
             float moveToPosition = -_page * (exampleCellSize.x + 90);
-            RectTransform exampleCellRect = _scrollabelPanel.GetComponent<RectTransform>();
-            float differenceX = moveToPosition - exampleCellRect.anchoredPosition.x;
+            RectTransform scrollableRect = _scrollabelPanel.GetComponent<RectTransform>();
+            float differenceX = moveToPosition - scrollableRect.anchoredPosition.x;
             // Within one unit the panel snaps exactly onto the page. Otherwise it eases toward it,
             // since Lerp alone would never reach the target.
             if (differenceX <= 1 && differenceX >= -1)
-                exampleCellRect.anchoredPosition = new Vector2(moveToPosition, 0);
+                scrollableRect.anchoredPosition = new Vector2(moveToPosition, 0);
             else
-                exampleCellRect.anchoredPosition = Vector2.Lerp(exampleCellRect.anchoredPosition, new Vector2(moveToPosition, 0), Time.deltaTime * 5);
+                scrollableRect.anchoredPosition = Vector2.Lerp(scrollableRect.anchoredPosition, new Vector2(moveToPosition, 0), Time.deltaTime * 5);
         }
 
         // Started every fixed step. The coroutine does its work synchronously before its single
@@ -539,12 +539,12 @@ public class VocabularyController : MonoBehaviour, LoadingManagerDelegate, Navig
     IEnumerator changeEnableScrollingButton()
     {
         Vector2 exampleCellSize = _defaultExampleCell.GetComponent<RectTransform>().sizeDelta;
-        Vector2 exampleCellPosition = _scrollabelPanel.GetComponent<RectTransform>().anchoredPosition;
+        Vector2 scrollablePosition = _scrollabelPanel.GetComponent<RectTransform>().anchoredPosition;
 
         float pageSize = exampleCellSize.x + 90;
         // Rounds to the nearest page. For example, with a 600-wide cell the page size is 690, and
         // x = -400 gives (400 + 345) / 690 = page 1.
-        int currentPage_page = (int)((Mathf.Abs(exampleCellPosition.x) + pageSize / 2) / pageSize);
+        int currentPage_page = (int)((Mathf.Abs(scrollablePosition.x) + pageSize / 2) / pageSize);
 
         // The page buttons are only toggled when the page changes. Starting from -1 forces the
         // first evaluation.
@@ -608,11 +608,11 @@ public class VocabularyController : MonoBehaviour, LoadingManagerDelegate, Navig
 
     void didButtonPageClicked(bool isNext)
     {
-        Vector2 exampleCellPosition = _scrollabelPanel.GetComponent<RectTransform>().anchoredPosition;
+        Vector2 scrollablePosition = _scrollabelPanel.GetComponent<RectTransform>().anchoredPosition;
         Vector2 exampleCellSize = _defaultExampleCell.GetComponent<RectTransform>().sizeDelta;
 
         float pageSize = exampleCellSize.x + 90;
-        int currentPage_page = (int)((Mathf.Abs(exampleCellPosition.x) + pageSize / 2) / pageSize);
+        int currentPage_page = (int)((Mathf.Abs(scrollablePosition.x) + pageSize / 2) / pageSize);
 
         // Stops ScrollRect inertia, which would otherwise keep fighting the Lerp in FixedUpdate.
         _contentPanel.GetComponent<ScrollRect>().StopMovement();
