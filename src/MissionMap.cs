@@ -344,8 +344,7 @@ public class MissionMap : MonoBehaviour, AppFileDownloaderDelegate, LoadingManag
             this._isFirstPlay = true;
 
             BezierCurve curve = new BezierCurve();
-            string c = GameManager.currentManager.selectedBook.advancedInfo.curves1[this.moveToLevel];
-            curve.setCurve(c);
+            curve.setCurve(GameManager.currentManager.selectedBook.advancedInfo.curves1[this.moveToLevel]);
             // On first play the player starts at the curve's beginning instead of on the level
             // cell.
             this._gPlayer.GetComponent<RectTransform>().anchoredPosition = curve.GetPoint(0f);

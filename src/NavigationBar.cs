@@ -921,8 +921,7 @@ public class NavigationBar : MonoBehaviour
             Sprite spriteNumber;
             if (item.Equals("/"))
             {
-                string spriteName2 = "Data/Number/NumberSpace_3_A";
-                spriteNumber = Resources.Load<Sprite>(spriteName2);
+                spriteNumber = Resources.Load<Sprite>("Data/Number/NumberSpace_3_A");
             }
             else
             {
