@@ -311,7 +311,7 @@ public class MissionMap : MonoBehaviour, AppFileDownloaderDelegate, LoadingManag
         }
         this._gmScrollable.GetComponent<RectTransform>().sizeDelta = new Vector2(sizeX, sizeY);
 
-        RectTransform _gPlayer_transform = (RectTransform)this._gPlayer.GetComponent<RectTransform>();
+        RectTransform _gPlayer_transform = this._gPlayer.GetComponent<RectTransform>();
 
         if (this.moveToLevel < 0)
         {
@@ -344,8 +344,7 @@ public class MissionMap : MonoBehaviour, AppFileDownloaderDelegate, LoadingManag
             this._isFirstPlay = true;
 
             BezierCurve curve = new BezierCurve();
-            string c = GameManager.currentManager.selectedBook.advancedInfo.curves1[this.moveToLevel];
-            curve.setCurve(c);
+            curve.setCurve(GameManager.currentManager.selectedBook.advancedInfo.curves1[this.moveToLevel]);
             // On first play the player starts at the curve's beginning instead of on the level
             // cell.
             this._gPlayer.GetComponent<RectTransform>().anchoredPosition = curve.GetPoint(0f);
@@ -415,8 +414,8 @@ public class MissionMap : MonoBehaviour, AppFileDownloaderDelegate, LoadingManag
 
     private void movePlayerToScrollViewCenter()
     {
-        RectTransform _scrollRect_transform = (RectTransform)this._scrollRect.GetComponent<RectTransform>();
-        RectTransform _content_transform = (RectTransform)this._scrollRect.content;
+        RectTransform _scrollRect_transform = this._scrollRect.GetComponent<RectTransform>();
+        RectTransform _content_transform = this._scrollRect.content;
         RectTransform _gPlayer_transform = this._gPlayer.GetComponent<RectTransform>();
 
         Vector2 scrollSize = ETMethod.getNatSize(_scrollRect_transform);
@@ -447,8 +446,8 @@ public class MissionMap : MonoBehaviour, AppFileDownloaderDelegate, LoadingManag
         float above = 500;
         float under = 1100;
 
-        RectTransform _scrollRect_transform = (RectTransform)this._scrollRect.GetComponent<RectTransform>();
-        RectTransform _content_transform = (RectTransform)this._scrollRect.content;
+        RectTransform _scrollRect_transform = this._scrollRect.GetComponent<RectTransform>();
+        RectTransform _content_transform = this._scrollRect.content;
         RectTransform _gPlayer_transform = this._gPlayer.GetComponent<RectTransform>();
 
         Vector2 scrollSize = ETMethod.getNatSize(_scrollRect_transform);
@@ -649,8 +648,8 @@ public class MissionMap : MonoBehaviour, AppFileDownloaderDelegate, LoadingManag
             float topPadding = 50;
             float scrollPadding = 500;
 
-            RectTransform _scrollRect_transform = (RectTransform)this._scrollRect.GetComponent<RectTransform>();
-            RectTransform _content_transform = (RectTransform)this._scrollRect.content;
+            RectTransform _scrollRect_transform = this._scrollRect.GetComponent<RectTransform>();
+            RectTransform _content_transform = this._scrollRect.content;
             RectTransform _gPlayer_transform = this._gPlayer.GetComponent<RectTransform>();
 
             Vector2 scrollSize = ETMethod.getNatSize(_scrollRect_transform);
@@ -929,11 +928,11 @@ public class MissionMap : MonoBehaviour, AppFileDownloaderDelegate, LoadingManag
                         BookInfo info = GameManager.currentManager.selectedBook;
                         // finishedLevel is -1 when not returning from a game, so this reads level
                         // 0 in that case.
-                        BookLevelInfo currentLevel = info.advancedInfo.levels[MissionMap.finishedLevel + 1];
+                        BookLevelInfo finishedLevelInfo = info.advancedInfo.levels[MissionMap.finishedLevel + 1];
 
 
                         // Only the quiz just finished waits unlocked for its stars to fly in.
-                        if (currentLevel.type == LevelType.Quiz && i == MissionMap.finishedLevel + 1)
+                        if (finishedLevelInfo.type == LevelType.Quiz && i == MissionMap.finishedLevel + 1)
                         {
                             anim.CrossFade("starball_idle_unlocked", 0.0f);
                         }
