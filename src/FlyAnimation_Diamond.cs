@@ -163,12 +163,12 @@ public class FlyAnimation_Diamond : FlyAnimation, StoryDemo.StoryDemoDelegate
 
                 Vector3 newPosition = moveObj.GetComponent<BezierCurve>().GetPoint(movePoint);
 
-                float yMax = Mathf.Max(newPosition.x, _endObj.transform.position.x);
-                float yMin = Mathf.Min(newPosition.x, _endObj.transform.position.x);
+                float xMax = Mathf.Max(newPosition.x, _endObj.transform.position.x);
+                float xMin = Mathf.Min(newPosition.x, _endObj.transform.position.x);
 
                 // Tilts the object toward the end point; when x equals the target x the divisor is
                 // zero and Atan receives an infinity or NaN.
-                float newDegree = (Mathf.Atan((newPosition.y - _endObj.transform.position.y) / (yMin - yMax)) * 180.0f / 3.14159f) + 270.0f;
+                float newDegree = (Mathf.Atan((newPosition.y - _endObj.transform.position.y) / (xMin - xMax)) * 180.0f / 3.14159f) + 270.0f;
 
                 // At the end the rotation is reset upright.
                 if (movePoint >= 1.0f)

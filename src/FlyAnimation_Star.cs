@@ -133,12 +133,12 @@ public class FlyAnimation_Star : FlyAnimation
 
                 Vector3 newPosition = moveObj.GetComponent<BezierCurve>().GetPoint(movePoint);
 
-                float yMax = Mathf.Max(newPosition.x, _endObj.transform.position.x);
-                float yMin = Mathf.Min(newPosition.x, _endObj.transform.position.x);
+                float xMax = Mathf.Max(newPosition.x, _endObj.transform.position.x);
+                float xMin = Mathf.Min(newPosition.x, _endObj.transform.position.x);
 
                 // When newPosition.x equals the end x the divisor is zero, so the angle comes from
                 // an infinite or NaN ratio.
-                float newDegree = (Mathf.Atan((newPosition.y - _endObj.transform.position.y) / (yMin - yMax)) * 180.0f / 3.14159f) + 270.0f;
+                float newDegree = (Mathf.Atan((newPosition.y - _endObj.transform.position.y) / (xMin - xMax)) * 180.0f / 3.14159f) + 270.0f;
 
                 if (movePoint >= 1.0f)
                 {

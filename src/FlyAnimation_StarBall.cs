@@ -175,11 +175,11 @@ public class FlyAnimation_StarBall : FlyAnimation
 
                 Vector3 newPosition = moveObj.GetComponent<BezierCurve>().GetPoint(movePoint);
 
-                // Despite the names these hold x values; equal x makes the divisor below zero.
-                float yMax = Mathf.Max(newPosition.x, _endObj.transform.position.x);
-                float yMin = Mathf.Min(newPosition.x, _endObj.transform.position.x);
+                // Equal x values make the divisor below zero.
+                float xMax = Mathf.Max(newPosition.x, _endObj.transform.position.x);
+                float xMin = Mathf.Min(newPosition.x, _endObj.transform.position.x);
 
-                float newDegree = (Mathf.Atan((newPosition.y - _endObj.transform.position.y) / (yMin - yMax)) * 180.0f / 3.14159f) + 270.0f;
+                float newDegree = (Mathf.Atan((newPosition.y - _endObj.transform.position.y) / (xMin - xMax)) * 180.0f / 3.14159f) + 270.0f;
 
                 if (movePoint >= 1.0f)
                 {
