@@ -305,7 +305,7 @@ public class ExampleContentCell : MonoBehaviour, AudioManagerDelegate, FileManag
                 _exampleStringList.Add(charactorString);
 
                 // Set Target
-                GameObject newTargetObj = Instantiate (_defaultTargetCell) as GameObject;
+                GameObject newTargetObj = Instantiate (_defaultTargetCell);
 
                 newTargetObj.transform.SetParent(_targetPanel.transform);
                 newTargetObj.transform.localScale = new Vector3(1, 1, 1);
@@ -322,7 +322,7 @@ public class ExampleContentCell : MonoBehaviour, AudioManagerDelegate, FileManag
                 targetObjList.Add(_target);
 
                 // Set Helper
-                GameObject newHelperObj = Instantiate (_defaultHelperCell) as GameObject;
+                GameObject newHelperObj = Instantiate (_defaultHelperCell);
 
                 newHelperObj.transform.SetParent(_helperPanel.transform);
                 newHelperObj.transform.localScale = new Vector3(1, 1, 1);

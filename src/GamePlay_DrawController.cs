@@ -144,7 +144,7 @@ public class GamePlay_DrawController : MonoBehaviour, SceneLoaderDelegate, Navig
 		// This local shadows the _page field; it only counts cells here.
 		int _page = 0;
 		foreach (string content in exampleContentList) {
-			GameObject _oItem = GameObject.Instantiate (this._defaultExampleCell) as GameObject;
+			GameObject _oItem = GameObject.Instantiate (this._defaultExampleCell);
 			_oItem.name = _page.ToString() + "_ExampleContent";
 			RectTransform _oItemRect = _oItem.GetComponent<RectTransform> ();
 			_oItemRect.SetParent (this._scrollabelPanel.transform);
@@ -421,7 +421,7 @@ public class GamePlay_DrawController : MonoBehaviour, SceneLoaderDelegate, Navig
 					float randomY = (parentRect.y / 2) - 500;
 
 					GameObject AnimationStar;
-					AnimationStar = GameObject.Instantiate (gmAnimationStarObject) as GameObject;
+					AnimationStar = GameObject.Instantiate (gmAnimationStarObject);
 					RectTransform rtAnimationStar = AnimationStar.GetComponent<RectTransform> ();
 					rtAnimationStar.SetParent (_gmAnimationPanel.transform);
 					rtAnimationStar.localScale = Vector3.one;

@@ -224,7 +224,7 @@ public class GamePlay_TestController : MonoBehaviour, LoadingManagerDelegate, Na
 
 		int _page = 0;
 		foreach (string content in exampleContentList) {
-			GameObject _oItem = GameObject.Instantiate (this._defaultExampleCell) as GameObject;
+			GameObject _oItem = GameObject.Instantiate (this._defaultExampleCell);
 			_oItem.name = _page.ToString() + "_ExampleContent";
 
 			TestContentCell _cell = _oItem.GetComponent<TestContentCell> ();
