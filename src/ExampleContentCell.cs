@@ -86,9 +86,9 @@ public class ExampleContentCell : MonoBehaviour, AudioManagerDelegate, FileManag
             }
 
             unsetButton.gameObject.SetActive(false);
-            List<Animator> Hamsters = new List<Animator>(idleTrigger.animators);
-            Hamsters.Remove(unsetButton.gameObject.GetComponent<Animator>());
-            idleTrigger.animators = Hamsters.ToArray();
+            List<Animator> animators = new List<Animator>(idleTrigger.animators);
+            animators.Remove(unsetButton.gameObject.GetComponent<Animator>());
+            idleTrigger.animators = animators.ToArray();
         }
 
         _btnSpeakCantonese.onClick.AddListener(() => {didButtonSpeakCantoneseClicked("GamePlay");});
