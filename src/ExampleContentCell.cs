@@ -98,9 +98,7 @@ public class ExampleContentCell : MonoBehaviour, AudioManagerDelegate, FileManag
     public void setExampleContentCell(Sprite spriteSource, string exampleString) {
         // The spriteSource argument is not used; the background comes from the selected book by
         // phrase.
-        Sprite _exampleStorySprite = GameManager.currentManager.selectedBook.getExampleStorySprite(exampleString);
-
-        _backgroundSource = _exampleStorySprite;
+        _backgroundSource = GameManager.currentManager.selectedBook.getExampleStorySprite(exampleString);
         _exampleString = exampleString;
 
         initExampleContentCell();
