@@ -130,8 +130,7 @@ public class DrawDemo : MonoBehaviour {
 	public string convertPointToString( Vector3 point )
 	{
 		//x,y,z
-		string s = "{0},{1},{2}";
-		return string.Format(s, (int)point.x, (int)point.y, (int)point.z);
+		return string.Format("{0},{1},{2}", (int)point.x, (int)point.y, (int)point.z);
 	}
 
 	public void endDemo()

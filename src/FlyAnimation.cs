@@ -16,13 +16,11 @@ public abstract class FlyAnimation : MonoBehaviour
     /// </summary>
     public string convertPointToString(Vector3 point, Vector3 adjustSize)
     {
-        string format = "{0},{1},{2}";
-
         Vector3 currentPoint = point + adjustSize;
         int _x = (int)currentPoint.x;
         int _y = (int)currentPoint.y;
         int _z = (int)currentPoint.z;
 
-        return string.Format(format, _x, _y, _z);
+        return string.Format("{0},{1},{2}", _x, _y, _z);
     }
 }
