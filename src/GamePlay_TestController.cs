@@ -155,7 +155,6 @@ public class GamePlay_TestController : MonoBehaviour, LoadingManagerDelegate, Na
 						|| example.Contains ("|")) {
 						continue;
 					}
-					string exampleWord = example;
 					// This is -1 when the example does not contain the level word.
 					int obsIndex = example.IndexOf (level.text);
 					string wordWrong = string.Empty;
@@ -173,7 +172,7 @@ public class GamePlay_TestController : MonoBehaviour, LoadingManagerDelegate, Na
 						}
 						wordWrong += _wrongWord;
 					}
-					_exampleList.Add (exampleWord + "|" + obsIndex + "|" + wordWrong);
+					_exampleList.Add (example + "|" + obsIndex + "|" + wordWrong);
 				}
 			}
 		}
