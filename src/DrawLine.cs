@@ -38,8 +38,8 @@ public class DrawLine : MonoBehaviour
 	{
 		for (int i=0; i<dotList.Count; i++) 
 		{
-			GameObject line = dotList[i];
-			Destroy(line);
+			GameObject dot = dotList[i];
+			Destroy(dot);
 		}
 		dotList.Clear();
 
@@ -57,15 +57,15 @@ public class DrawLine : MonoBehaviour
 	{
 		// Gives about one frame per 100 dots; for example 250 dots gives a step of 3, so the fade
 		// takes about 84 frames.
-		int xValue = (dotList.Count/100)+1;
+		int step = (dotList.Count/100)+1;
 		for (int i=dotList.Count-1; i>=0; i--) 
 		{
-			GameObject line = dotList[i];
-			Color c = line.GetComponent<Image>().color;
+			GameObject dot = dotList[i];
+			Color c = dot.GetComponent<Image>().color;
 			c.a = 0;
-			line.GetComponent<Image>().color = c;
+			dot.GetComponent<Image>().color = c;
 			
-			if( i % xValue == 0 ) 
+			if( i % step == 0 ) 
 				yield return 0;
 		}
 		
@@ -87,10 +87,10 @@ public class DrawLine : MonoBehaviour
 	{
 		for (int i=0; i<dotList.Count; i++) 
 		{
-			GameObject line = dotList[i];
-			Color c = line.GetComponent<Image>().color;
+			GameObject dot = dotList[i];
+			Color c = dot.GetComponent<Image>().color;
 			c.a = 1;
-			line.GetComponent<Image>().color = c;
+			dot.GetComponent<Image>().color = c;
 			
 			// Shows one dot every 10 ms, so 300 dots take at least 3 seconds.
 			yield return new WaitForSeconds(0.01f);
