@@ -38,9 +38,9 @@ public class BezierCurve : MonoBehaviour {
 		int i = 0;
 		string[] ps = path.Split ('|');
 		foreach (string p in ps) {
-			string[] aa = p.Split (',');
-			points [i].x = float.Parse(aa[0]);
-			points [i].y = float.Parse(aa[1]);
+			string[] coords = p.Split (',');
+			points [i].x = float.Parse(coords[0]);
+			points [i].y = float.Parse(coords[1]);
 			points[i].z = 0.0f;
 			i++;
 		}
