@@ -222,9 +222,9 @@ public class DrawContentCell : MonoBehaviour, AudioManagerDelegate, FileManager.
 						addEmptyDrawPanel = true;
 						drawPanel = t.gameObject.AddComponent<DrawPanel> ();
 						RectTransform[] rectTrans = t.gameObject.GetComponentsInChildren<RectTransform> ();
-						foreach (RectTransform childGameObject in rectTrans) {
-							if(childGameObject.gameObject != t.gameObject) {
-								drawPanel.outlinePanel = childGameObject.gameObject;
+						foreach (RectTransform childRect in rectTrans) {
+							if(childRect.gameObject != t.gameObject) {
+								drawPanel.outlinePanel = childRect.gameObject;
 								break;
 							}
 						}
