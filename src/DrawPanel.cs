@@ -391,14 +391,14 @@ public class DrawPanel : MonoBehaviour, DrawDot.TriggerHandler, DrawLine.DrawLin
 			// Stroke keys go 0, 1, 2 in file order, which is the order drawNext uses.
 			drawOutline.Add(index++, dl);
 			
-			int count1 = 0;
+			int pointIndex = 0;
 			foreach( XmlNode dot in item.ChildNodes )
 			{
 				string info = dot.InnerText;
 				string[] paramater = info.Split(new char[]{','});
 				Vector2 position = new Vector2(int.Parse(paramater[0]), int.Parse(paramater[1]));
 				Vector3 rotation = new Vector3(0, 0, int.Parse(paramater[2]));
-				dl.addPoint(count1++, position, rotation, false);
+				dl.addPoint(pointIndex++, position, rotation, false);
 			}
 		}
 		
