@@ -445,18 +445,18 @@ public class GamePlay_DrawController : MonoBehaviour, SceneLoaderDelegate, Navig
 	{
 		if (_ListAnimationStar.Count > 0) {
 			for (int i = _ListAnimationStar.Count - 1; i >= 0; i--) {
-				GameObject temp = _ListAnimationStar [i];
-				Animator AnimationRef = temp.GetComponent<Animator> ();
+				GameObject star = _ListAnimationStar [i];
+				Animator AnimationRef = star.GetComponent<Animator> ();
 				if (isStoped) {
 					if (AnimationRef != null) {
 						if (AnimationRef.GetCurrentAnimatorStateInfo (0).IsName ("stop")) {
-							Destroy (temp);
-							_ListAnimationStar.Remove (temp);
+							Destroy (star);
+							_ListAnimationStar.Remove (star);
 						}
 					}
 				} else {
-					Destroy (temp);
-					_ListAnimationStar.Remove (temp);
+					Destroy (star);
+					_ListAnimationStar.Remove (star);
 				}
 			}
 		}
