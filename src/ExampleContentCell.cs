@@ -221,8 +221,8 @@ public class ExampleContentCell : MonoBehaviour, AudioManagerDelegate, FileManag
             targetObjList = new List<StringDragDropTarget>();
         }
 
-        foreach(StringDragDropTarget obj in targetObjList) {
-            Destroy(obj.gameObject);
+        foreach(StringDragDropTarget target in targetObjList) {
+            Destroy(target.gameObject);
         }
         
         targetObjList.Clear();
@@ -231,8 +231,8 @@ public class ExampleContentCell : MonoBehaviour, AudioManagerDelegate, FileManag
             helperObjList = new List<StringDragDropHelper>();
         }
 
-        foreach(StringDragDropHelper obj in helperObjList) {
-            Destroy(obj.gameObject);
+        foreach(StringDragDropHelper helper in helperObjList) {
+            Destroy(helper.gameObject);
         }
         
         helperObjList.Clear();
