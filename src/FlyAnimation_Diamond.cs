@@ -74,7 +74,7 @@ public class FlyAnimation_Diamond : FlyAnimation, StoryDemo.StoryDemoDelegate
 
 
 
-    private void isAnimationReach(GameObject obj)
+    private void isAnimationReach(GameObject moveObj)
     {
         finishedCount++;
 

@@ -58,7 +58,7 @@ public class FlyAnimation_Star : FlyAnimation
 
 
 
-    private void isAnimationReach(GameObject obj)
+    private void isAnimationReach(GameObject moveObj)
     {
         finishedCount++;
 

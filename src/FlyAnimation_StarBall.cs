@@ -73,7 +73,7 @@ public class FlyAnimation_StarBall : FlyAnimation
     /// Flown and hidden stars share finishedCount, so isFinished runs once, after the last of all
     /// starList items completes.
     /// </summary>
-    private void isAnimationReach(GameObject obj)
+    private void isAnimationReach(GameObject moveObj)
     {
         finishedCount++;
 
@@ -89,7 +89,7 @@ public class FlyAnimation_StarBall : FlyAnimation
         }
     }
 
-    private void isAnimationHide(GameObject obj)
+    private void isAnimationHide(GameObject moveObj)
     {
         finishedCount++;
 
