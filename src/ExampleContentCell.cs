@@ -86,9 +86,9 @@ public class ExampleContentCell : MonoBehaviour, AudioManagerDelegate, FileManag
             }
 
             unsetButton.gameObject.SetActive(false);
-            List<Animator> Hamsters = new List<Animator>(idleTrigger.animators);
-            Hamsters.Remove(unsetButton.gameObject.GetComponent<Animator>());
-            idleTrigger.animators = Hamsters.ToArray();
+            List<Animator> animators = new List<Animator>(idleTrigger.animators);
+            animators.Remove(unsetButton.gameObject.GetComponent<Animator>());
+            idleTrigger.animators = animators.ToArray();
         }
 
         _btnSpeakCantonese.onClick.AddListener(() => {didButtonSpeakCantoneseClicked("GamePlay");});
@@ -98,9 +98,7 @@ public class ExampleContentCell : MonoBehaviour, AudioManagerDelegate, FileManag
     public void setExampleContentCell(Sprite spriteSource, string exampleString) {
         // The spriteSource argument is not used; the background comes from the selected book by
         // phrase.
-        Sprite _exampleStorySprite = GameManager.currentManager.selectedBook.getExampleStorySprite(exampleString);
-
-        _backgroundSource = _exampleStorySprite;
+        _backgroundSource = GameManager.currentManager.selectedBook.getExampleStorySprite(exampleString);
         _exampleString = exampleString;
 
         initExampleContentCell();
@@ -223,8 +221,8 @@ public class ExampleContentCell : MonoBehaviour, AudioManagerDelegate, FileManag
             targetObjList = new List<StringDragDropTarget>();
         }
 
-        foreach(StringDragDropTarget obj in targetObjList) {
-            Destroy(obj.gameObject);
+        foreach(StringDragDropTarget target in targetObjList) {
+            Destroy(target.gameObject);
         }
         
         targetObjList.Clear();
@@ -233,8 +231,8 @@ public class ExampleContentCell : MonoBehaviour, AudioManagerDelegate, FileManag
             helperObjList = new List<StringDragDropHelper>();
         }
 
-        foreach(StringDragDropHelper obj in helperObjList) {
-            Destroy(obj.gameObject);
+        foreach(StringDragDropHelper helper in helperObjList) {
+            Destroy(helper.gameObject);
         }
         
         helperObjList.Clear();
@@ -305,7 +303,7 @@ public class ExampleContentCell : MonoBehaviour, AudioManagerDelegate, FileManag
                 _exampleStringList.Add(charactorString);
 
                 // Set Target
-                GameObject newTargetObj = Instantiate (_defaultTargetCell) as GameObject;
+                GameObject newTargetObj = Instantiate (_defaultTargetCell);
 
                 newTargetObj.transform.SetParent(_targetPanel.transform);
                 newTargetObj.transform.localScale = new Vector3(1, 1, 1);
@@ -322,7 +320,7 @@ public class ExampleContentCell : MonoBehaviour, AudioManagerDelegate, FileManag
                 targetObjList.Add(_target);
 
                 // Set Helper
-                GameObject newHelperObj = Instantiate (_defaultHelperCell) as GameObject;
+                GameObject newHelperObj = Instantiate (_defaultHelperCell);
 
                 newHelperObj.transform.SetParent(_helperPanel.transform);
                 newHelperObj.transform.localScale = new Vector3(1, 1, 1);
